@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace WOK.Controllers
+{
+    /// <summary>
+    /// Holds no members; it only serves as a component to attach in a scene.
+    /// </summary>
+    public class InAppPurchasingController : MonoBehaviour
+    {
+    }
+}
