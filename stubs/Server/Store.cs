@@ -1,0 +1,75 @@
+// Stand-in for the backend's database and auth: accounts, bearer tokens and one-time codes, in memory.
+using System.Collections.Concurrent;
+using System.Security.Cryptography;
+
+namespace WOK.Server
+{
+    public class User
+    {
+        public string Id = Guid.NewGuid().ToString("N");
+        public string Name, Email, PhoneNumber, Password, ProfilePicture;
+        public bool Verified;
+        public int IsNotificationEnabled = 1;
+    }
+
+    public partial class Store
+    {
+        readonly TimeSpan tokenLifetime;
+        public readonly object Lock = new object();
+        public readonly List<User> Users = new List<User>();
+        readonly ConcurrentDictionary<string, (string userId, DateTime expires)> tokens = new ConcurrentDictionary<string, (string, DateTime)>();
+        readonly ConcurrentDictionary<string, string> codes = new ConcurrentDictionary<string, string>();
+
+        public Store(IConfiguration config)
+        {
+            tokenLifetime = TimeSpan.FromSeconds(double.TryParse(config["token-lifetime"], out var s) ? s : 86400);
+        }
+
+        public string IssueToken(User user)
+        {
+            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
+            tokens[token] = (user.Id, DateTime.UtcNow + tokenLifetime);
+            return token;
+        }
+
+        public void RevokeTokens(User user)
+        {
+            foreach (var t in tokens.Where(t => t.Value.userId == user.Id).ToList()) tokens.TryRemove(t.Key, out _);
+        }
+
+        /// <summary>The signed-in user of a request, or the failure to answer with.</summary>
+        public User Authorize(HttpContext context, out IResult failure)
+        {
+            failure = null;
+            var header = context.Request.Headers.Authorization.ToString();
+            if (!header.StartsWith("Bearer ")) { failure = Reply.Fail("Access token is missing", 401); return null; }
+            if (!tokens.TryGetValue(header.Substring(7), out var entry)) { failure = Reply.Fail("Access token is invalid", 401); return null; }
+            if (entry.expires < DateTime.UtcNow) { failure = Reply.Fail("Access token has expired", 401); return null; }
+            lock (Lock)
+            {
+                var user = Users.FirstOrDefault(u => u.Id == entry.userId);
+                if (user == null) failure = Reply.Fail("Access token is invalid", 401);
+                return user;
+            }
+        }
+
+        /// <summary>Makes a six-digit code for a purpose and delivers it to this console.</summary>
+        public string SendCode(string to, string purpose)
+        {
+            var code = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6");
+            codes[purpose + ":" + to.ToLowerInvariant()] = code;
+            Console.WriteLine($"[code] {purpose} code for {to}: {code}");
+            return code;
+        }
+
+        /// <summary>True once for the right code; the code is used up.</summary>
+        public bool CheckCode(string to, string purpose, string code) =>
+            !string.IsNullOrEmpty(to) && codes.TryGetValue(purpose + ":" + to.ToLowerInvariant(), out var c) && c == code &&
+            codes.TryRemove(purpose + ":" + to.ToLowerInvariant(), out _);
+
+        public User FindByEmail(string email)
+        {
+            lock (Lock) return Users.FirstOrDefault(u => string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}
