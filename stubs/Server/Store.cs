@@ -12,6 +12,14 @@ namespace WOK.Server
         public int IsNotificationEnabled = 1;
     }
 
+    public class Notification
+    {
+        public string Id = Guid.NewGuid().ToString("N");
+        public string UserId, Title, Message;
+        public bool IsRead;
+        public long CreatedAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+
     public partial class Store
     {
         readonly TimeSpan tokenLifetime;
@@ -66,6 +74,14 @@ namespace WOK.Server
         public bool CheckCode(string to, string purpose, string code) =>
             !string.IsNullOrEmpty(to) && codes.TryGetValue(purpose + ":" + to.ToLowerInvariant(), out var c) && c == code &&
             codes.TryRemove(purpose + ":" + to.ToLowerInvariant(), out _);
+
+        public readonly List<Notification> Notifications = new List<Notification>();
+
+        /// <summary>Adds a notification to a user's list (what a push would carry).</summary>
+        public void Notify(User user, string title, string message)
+        {
+            lock (Lock) Notifications.Add(new Notification { UserId = user.Id, Title = title, Message = message });
+        }
 
         public User FindByEmail(string email)
         {
