@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Events: UnityAction and UnityEvent with runtime listeners.
+// Stand-in for UnityEngine.Events: UnityAction and UnityEvent with runtime listeners and the
+// persistent listeners a scene wires (kept, and re-pointed inside the clone, by Instantiate).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -10,6 +12,27 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        internal readonly List<(Object target, string method, object argument)> m_Persistent = new List<(Object, string, object)>();
+
+        /// <summary>A listener as a scene wires it: a method of a target object, with an optional
+        /// fixed argument (an object of the scene, a string, a number).</summary>
+        public void AddPersistentListener(Object target, string methodName, object argument = null) =>
+            m_Persistent.Add((target, methodName, argument));
+
+        protected void InvokePersistent(object dynamicArgument, bool hasDynamic)
+        {
+            foreach (var (target, method, argument) in m_Persistent.ToArray())
+            {
+                if (!target) continue;
+                var args = argument != null ? new[] { argument } : hasDynamic ? new[] { dynamicArgument } : new object[0];
+                var m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null,
+                    argument != null ? new[] { argument.GetType() } : hasDynamic && dynamicArgument != null ? new[] { dynamicArgument.GetType() } : Type.EmptyTypes, null)
+                    ?? target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+                if (m == null) { Debug.LogError($"{target.GetType().Name} has no method {method}"); continue; }
+                m.Invoke(target, m.GetParameters().Length == 0 ? null : args);
+            }
+        }
+
         public abstract int GetListenerCount();
     }
 
@@ -22,6 +45,7 @@ namespace UnityEngine.Events
         public override int GetListenerCount() => m_Listeners.Count;
         public void Invoke()
         {
+            InvokePersistent(null, false);
             foreach (var l in m_Listeners.ToArray()) l();
         }
     }
@@ -35,6 +59,7 @@ namespace UnityEngine.Events
         public override int GetListenerCount() => m_Listeners.Count;
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0, true);
             foreach (var l in m_Listeners.ToArray()) l(arg0);
         }
     }

@@ -358,9 +358,15 @@ namespace UnityEngine
             for (var t = from.GetType(); t != null && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (EngineFields.Contains(f.Name) || f.IsInitOnly && f.FieldType.IsClass && IsRuntimeOnly(f.FieldType)) continue;
-                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || IsRuntimeOnly(f.FieldType)) continue;
+                    if (EngineFields.Contains(f.Name)) continue;
                     if (t == typeof(MonoBehaviour) || t == typeof(Behaviour)) continue;
+                    if (f.GetValue(from) is Events.UnityEventBase e && f.GetValue(to) is Events.UnityEventBase fresh)
+                    {
+                        foreach (var (target, method, argument) in e.m_Persistent)
+                            fresh.AddPersistentListener((Object)CopyValue(target, null, map), method, CopyValue(argument, null, map));
+                        continue;
+                    }
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || IsRuntimeOnly(f.FieldType)) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), f.GetValue(to), map));
                 }
         }
