@@ -20,6 +20,8 @@ namespace DG.Tweening
 
         public static Sequence Sequence() => new DG.Tweening.Sequence();
 
+        public static int TotalPlayingTweens() => s_Tweens.FindAll(t => t.m_Active && t.m_Owner == null).Count;
+
         internal static void Add(Tween t)
         {
             if (!s_Hooked) { s_Hooked = true; FrameLoop.OnUpdate += Update; }
