@@ -3,14 +3,14 @@ using UnityEngine;
 namespace UIToolkit.UI
 {
     /// <summary>
-    /// A screen of the app. Views stay active while hidden; SetVisible shows or hides the view's
-    /// camera and canvas, and the appear/disappear calls frame each change.
+    /// A screen of the app. Views start hidden and stay active while hidden; SetVisible shows or
+    /// hides the view's camera and canvas, and the appear/disappear calls frame each change.
     /// </summary>
     public class UIView : MonoBehaviour
     {
         public Camera camera;
 
-        public bool IsVisible { get; private set; } = true;
+        public bool IsVisible { get; private set; }
 
         public virtual void Awake()
         {
@@ -18,6 +18,7 @@ namespace UIToolkit.UI
             {
                 camera = GetComponentInChildren<Camera>(true);
             }
+            SetVisible(false);
         }
 
         public virtual void ViewWillAppear(UIView sourceView = null)
