@@ -13,6 +13,8 @@ namespace TMPro
         public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
         public class SelectionEvent : UnityEvent<string> { }
+        /// <summary>Only how the text is shown: Password masks it.</summary>
+        public enum ContentType { Standard, Password }
 
         [SerializeField] string m_Text = "";
         bool m_Focused;
@@ -23,6 +25,7 @@ namespace TMPro
         public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
 
         public bool isFocused => m_Focused;
+        public ContentType contentType { get; set; }
 
         public string text
         {
