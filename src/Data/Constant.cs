@@ -52,7 +52,7 @@ namespace WOK
         public const string CHECK_EMPTY_FIELD_NOTE = "Please enter a note";
         public const string CHECK_INVALID_EMAIL_FORMAT = "Please enter a valid email address";
         public const string CHECK_INVALID_PASSWORD_FORMAT = "The password needs at least 8 characters with a letter and a digit";
-        public const string CHECK_INVALID_PHONENUMBER_FORMAT = "Please enter a valid phone number";
+        public const string CHECK_INVALID_PHONENUMBER_FORMAT = "Please enter a valid phone number of 10 to 15 digits";
         public const string CHECK_USEREMAIL_AS_SENDEREMAIL_FORMAT = "You can not send a ping to your own email address";
         public const string CHECK_FIRSTNAME_MIN_MAX_LENGTH = "The first name needs 2 to 30 characters";
         public const string CHECK_LASTNAME_MIN_MAX_LENGTH = "The last name needs 2 to 30 characters";

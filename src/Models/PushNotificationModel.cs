@@ -31,6 +31,8 @@ namespace WOK.Models
             // Init replaces the editor placeholder with another placeholder and always reports
             // success.
             firebaseToken = "STANDALONE";
+            FirebaseMessaging.MessageReceived += OnMessageReceived;
+            FirebaseMessaging.TokenReceived += OnTokenReceived;
 
             OnInitCompleted?.Invoke(this);
         }

@@ -1,0 +1,260 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Vuplex.WebView;
+using WOK.Controllers;
+using WOK.Data;
+using WOK.Models;
+using WOK.Server;
+using WOK.UI;
+using Xunit;
+
+namespace WOK.Tests
+{
+    public class AccountTests
+    {
+        const string WrongCode = "The code is wrong or has expired";
+        readonly APIModel api;
+        readonly PlayerModel playerModel;
+        readonly PlayerController player;
+        readonly GameRegistrationController registration;
+
+        public AccountTests()
+        {
+            TestHost.Start();
+            api = Add<APIModel>();
+            var push = Add<PushNotificationModel>();
+            var webview = Add<StandaloneWebviewModel>();
+            webview.canvasWebViewPrefab = Add<CanvasWebViewPrefab>();
+            Add<StandaloneWebView>().StandaloneWebviewModel = webview;
+            Add<LoadingView>();
+            var apple = Add<AppleLoginDispatcher>();
+            apple.StandaloneWebviewModel = webview;
+            var google = Add<GoogleLoginDispatcher>();
+            google.StandaloneWebviewModel = webview;
+            playerModel = Add<PlayerModel>();
+            (playerModel.APIModel, playerModel.AppleLoginDispatcher, playerModel.GoogleLoginDispatcher, playerModel.PushNotificationModel) = (api, apple, google, push);
+            playerModel.defaultPlayer = Picture(4);
+            player = Add<PlayerController>();
+            player.PlayerModel = playerModel;
+            var registrationModel = Add<GameRegistrationModel>();
+            (registrationModel.APIModel, registrationModel.PlayerModel) = (api, playerModel);
+            registration = Add<GameRegistrationController>();
+            registration.GameRegistrationModel = registrationModel;
+            foreach (IModel model in new IModel[] { push, webview, apple, google, playerModel, registrationModel }) model.Init(null, null);
+        }
+
+        static T Add<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
+
+        static Sprite Picture(int size) => Sprite.Create(new Texture2D(size, size), new Rect(0, 0, size, size), Vector2.zero);
+
+        /// <summary>Runs a call until it answers; null on success, else the error.</summary>
+        static string Call(Action<Action, Action<string>> call)
+        {
+            bool done = false;
+            string error = null;
+            call(() => done = true, e => { error = e; done = true; });
+            TestHost.Wait(() => done);
+            return error;
+        }
+
+        string Login(string email, string password)
+        {
+            player.SetUserEmail(email);
+            player.SetUserPassword(password);
+            return Call((ok, fail) => player.LoginUser(_ => ok(), fail));
+        }
+
+        /// <summary>A verified account named "Ann Lee" with a phone number; answers its email.</summary>
+        string Register(string password)
+        {
+            var email = TestHost.UniqueEmail();
+            registration.RegistrationInit();
+            registration.SetUserName("Ann Lee");
+            registration.SetPhoneNumber("+447700900123");
+            registration.SetUserEmail(email);
+            registration.SetUserPassword(password);
+            Assert.Null(Call((ok, fail) => registration.SignUpUser(ok, fail)));
+            registration.SetOTP(TestHost.LastCode(email));
+            Assert.Null(Call((ok, fail) => registration.VarifySignUpOTP((e, p) => ok(), fail)));
+            return email;
+        }
+
+        [Fact]
+        public void SignUpWithAnEmailedCodeAndResendIt()
+        {
+            var email = TestHost.UniqueEmail();
+            registration.RegistrationInit();
+            registration.SetUserName("Ann Lee");
+            registration.SetUserEmail(email);
+            registration.SetUserPassword("secret123");
+            registration.SetProfilePic(Picture(6));
+            Assert.Null(Call((ok, fail) => registration.SignUpUser(ok, fail)));
+            string first = TestHost.LastCode(email);
+            Assert.Equal("Please verify your email address first", Login(email, "secret123"));
+
+            Assert.Null(Call((ok, fail) => registration.ResendOTP(_ => ok(), fail)));
+            string second = TestHost.LastCode(email);
+            registration.SetOTP(first != second ? first : "wrong");
+            Assert.Equal(WrongCode, Call((ok, fail) => registration.VarifySignUpOTP((e, p) => ok(), fail)));
+            registration.SetOTP(second);
+            string[] answer = null;
+            Assert.Null(Call((ok, fail) => registration.VarifySignUpOTP((e, p) => { answer = new[] { e, p }; ok(); }, fail)));
+            Assert.Equal(new[] { email, "secret123" }, answer);
+
+            // The verification signed in: the profile loads with the uploaded picture.
+            Assert.Null(Call((ok, fail) => player.GetProfile(ok, fail)));
+            Assert.Equal("Ann Lee", player.Name);
+            TestHost.Wait(() => playerModel.User.ProfileImage != null);
+            Assert.Equal(6, playerModel.User.ProfileImage.texture.width);
+        }
+
+        [Fact]
+        public void ForgotPasswordVerifyTheCodeAndReset()
+        {
+            var email = Register("secret123");
+            registration.RegistrationInit();
+            registration.SetUserEmail(email);
+            registration.SetUserPassword("newpass123");
+            Assert.Null(Call((ok, fail) => registration.ForgotPassword(ok, fail)));
+            Assert.Equal("Please verify the code first", Call((ok, fail) => registration.ResetPassword(ok, fail)));
+            registration.SetOTP("x");
+            Assert.Equal(WrongCode, Call((ok, fail) => registration.VarifyForgotPasswordOTP(ok, fail)));
+            registration.SetOTP(TestHost.LastCode(email));
+            Assert.Null(Call((ok, fail) => registration.VarifyForgotPasswordOTP(ok, fail)));
+            Assert.Null(Call((ok, fail) => registration.ResetPassword(ok, fail)));
+
+            Assert.Equal("Wrong email or password", Login(email, "secret123"));
+            Assert.Null(Login(email, "newpass123"));
+        }
+
+        [Fact]
+        public void SignInWithEmailAndPassword()
+        {
+            var email = Register("secret123");
+            Assert.Equal("Wrong email or password", Login(email, "secret124"));
+            Assert.False(PlayerPrefs.HasKey(Constant.AccessToken));
+
+            bool hasPhoneNumber = false;
+            player.SetUserEmail(email);
+            player.SetUserPassword("secret123");
+            Assert.Null(Call((ok, fail) => player.LoginUser(p => { hasPhoneNumber = p; ok(); }, fail)));
+            Assert.True(hasPhoneNumber);
+            Assert.Equal(0, PlayerPrefs.GetInt(Constant.LoginType, -1));
+            Assert.Equal(email, PlayerPrefs.GetString(Constant.Email));
+            Assert.Equal("secret123", PlayerPrefs.GetString(Constant.Password));
+            Assert.Equal("Ann Lee", PlayerPrefs.GetString(Constant.Name));
+            Assert.True(PlayerPrefs.HasKey(Constant.AccessToken));
+        }
+
+        [Fact]
+        public void SignInWithAppleAndGoogleOnDesktop()
+        {
+            foreach (var (provider, loginType) in new[] { ("Apple", 2), ("Google", 1) })
+            {
+                PlayerPrefs.DeleteKey(Constant.LoginType);
+                PlayerPrefs.DeleteKey(Constant.AccessToken);
+                Action<Action<bool>, Action<string>> login = provider == "Apple" ? player.AppleLogin : player.GoogleLogin;
+                bool hasPhoneNumber = true;
+                Assert.Null(Call((ok, fail) => login(p => { hasPhoneNumber = p; ok(); }, fail)));
+                Assert.False(hasPhoneNumber);
+                Assert.Equal(provider + " user", player.Name);
+                Assert.Equal(loginType, PlayerPrefs.GetInt(Constant.LoginType));
+                Assert.True(PlayerPrefs.HasKey(Constant.AccessToken));
+                Assert.False(StandaloneWebView.Instance.IsVisible);
+            }
+            Assert.Equal("The sign-in code is unknown or already used",
+                Call((ok, fail) => api.SocialAuthExchange(new APIModel.SocialAuthExchangeRequest { Code = "used" }, _ => ok(), fail)));
+        }
+
+        [Fact]
+        public void ProfileEditsWithTheCodeStepPasswordAndDeletion()
+        {
+            var email = Register("secret123");
+            Assert.Null(Login(email, "secret123"));
+            bool codeSent = true;
+            var edit = new UserData { Name = "Ann Mary Lee", Email = email, PhoneNumber = player.PhoneNumber, Password = "secret123" };
+            Assert.Null(Call((ok, fail) => player.UpdateProfile(edit, s => { codeSent = s; ok(); }, fail)));
+            Assert.False(codeSent);
+            Assert.Equal("Ann Mary Lee", player.Name);
+
+            var newEmail = TestHost.UniqueEmail();
+            edit = new UserData { Name = player.Name, Email = newEmail, PhoneNumber = player.PhoneNumber, Password = "secret123" };
+            Assert.Null(Call((ok, fail) => player.UpdateProfile(edit, s => { codeSent = s; ok(); }, fail)));
+            Assert.True(codeSent);
+            Assert.Null(Call((ok, fail) => player.UpdateProfileResendOTP(_ => ok(), fail)));
+            player.SetOTP("x");
+            Assert.Equal(WrongCode, Call((ok, fail) => player.UpdateProfileSendOTP(ok, fail)));
+            player.SetOTP(TestHost.LastCode(newEmail));
+            Assert.Null(Call((ok, fail) => player.UpdateProfileSendOTP(ok, fail)));
+            Assert.Equal(newEmail, player.Email);
+
+            player.SetUserPassword("notmine123");
+            Assert.Equal("The current password is wrong", Call((ok, fail) => player.ChangePassword(new UserData { Password = "newpass123" }, ok, fail)));
+            player.SetUserPassword("secret123");
+            Assert.Null(Call((ok, fail) => player.ChangePassword(new UserData { Password = "newpass123" }, ok, fail)));
+
+            Assert.Null(Call((ok, fail) => player.DeleteAccountSendOTP(ok, fail)));
+            player.SetOTP(TestHost.LastCode(newEmail));
+            Assert.Null(Call((ok, fail) => player.DeleteAccount(ok, fail)));
+            Assert.Equal("Wrong email or password", Login(newEmail, "newpass123"));
+        }
+
+        [Fact]
+        public void LogoutRevokesTheToken()
+        {
+            Assert.Null(Login(Register("secret123"), "secret123"));
+            var token = PlayerPrefs.GetString(Constant.AccessToken);
+            Assert.Null(Call((ok, fail) => player.LogoutUser(_ => ok(), fail)));
+            Assert.False(PlayerPrefs.HasKey(Constant.LoginType));
+            Assert.Equal("Access token is missing", Call((ok, fail) => player.GetProfile(ok, fail)));
+            PlayerPrefs.SetString(Constant.AccessToken, token);
+            Assert.Equal("Access token is invalid", Call((ok, fail) => player.GetProfile(ok, fail)));
+            PlayerPrefs.DeleteKey(Constant.AccessToken);
+        }
+
+        [Fact]
+        public void SettingsAndTheForcedUpdateGate()
+        {
+            var settings = Add<SettingsController>();
+            settings.SettingsModel = Add<SettingsModel>();
+            settings.SettingsModel.APIModel = api;
+            VersionGate gate = new VersionGate();
+            Assert.Null(Call((ok, fail) => settings.GetSettings(g => { gate = g; ok(); }, fail)));
+            Assert.Null(gate);
+            Assert.Equal(Constant.BaseUrl + "terms", Constant.TermsAndConditionsURL);
+
+            AccountEndpoints.VersionGates["desktop"] = "1.0.1";
+            try
+            {
+                Assert.Null(Call((ok, fail) => settings.GetSettings(g => { gate = g; ok(); }, fail)));
+                Assert.Equal("1.0.1", gate?.Version);
+            }
+            finally
+            {
+                AccountEndpoints.VersionGates["desktop"] = "1.0.0";
+            }
+        }
+
+        [Fact]
+        public void ThumbnailsFromRemoteMemoryAndFile()
+        {
+            string url = null;
+            Assert.Null(Call((ok, fail) => api.UploadProfilePic(Picture(5).texture.EncodeToJPG(), r => { url = r.ResponseData.Upload.Url; ok(); }, fail)));
+            var thumbnails = Add<ThumbnailsController>();
+            thumbnails.ThumbnailsCacheModel = Add<ThumbnailsModel>();
+            Texture2D remote = null, memory = null, local = null;
+            thumbnails.GetThumbnailImage(url, t => remote = t);
+            TestHost.Wait(() => remote != null);
+            Assert.Equal(5, remote.width);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, Path.GetFileName(url))));
+            thumbnails.GetThumbnailImage(url, t => memory = t);
+            Assert.Same(remote, memory);
+
+            // A file already kept is read without asking the server, which has no such picture.
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "kept.png"), Picture(3).texture.EncodeToPNG());
+            thumbnails.GetThumbnailImage(Constant.BaseUrl + "api/v2/profile-pictures/kept.png", t => local = t);
+            Assert.Equal(3, local?.width);
+        }
+    }
+}
