@@ -3,7 +3,7 @@ using UIToolkit.UI;
 namespace WOK.UI
 {
     /// <summary>
-    /// The busy overlay shown while a call runs; hidden until Show.
+    /// The busy overlay shown while a call runs.
     /// </summary>
     public class LoadingView : UIView
     {
@@ -13,7 +13,6 @@ namespace WOK.UI
         {
             base.Awake();
             Instance = this;
-            SetVisible(false);
         }
 
         public void Show()

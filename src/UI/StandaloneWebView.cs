@@ -17,7 +17,6 @@ namespace WOK.UI
         {
             base.Awake();
             Instance = this;
-            SetVisible(false);
         }
 
         public void ShowWebView()
