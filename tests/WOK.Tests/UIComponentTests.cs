@@ -82,7 +82,7 @@ namespace WOK.Tests
         {
             RecordingView.Source = new GameObject("A").AddComponent<RecordingView>();
             RecordingView.Target = new GameObject("B").AddComponent<RecordingView>();
-            RecordingView.Target.SetVisible(false);
+            RecordingView.Source.SetVisible(true);
             var segue = SceneBuilder.Child("segueToB", RecordingView.Source.transform).AddComponent<UISegue>();
             segue.targetView = RecordingView.Target;
             RecordingView.Log.Clear();
