@@ -54,10 +54,14 @@ namespace WOK.Controllers
 
         public void Subscribe()
         {
+            MobileInputModel.OnKeyboardShow += OnKeyboardShow;
+            MobileInputModel.OnKeyboardHide += OnKeyboardHide;
         }
 
         public void UnSubscribe()
         {
+            MobileInputModel.OnKeyboardShow -= OnKeyboardShow;
+            MobileInputModel.OnKeyboardHide -= OnKeyboardHide;
         }
 
         private void OnKeyboardShow(int height)

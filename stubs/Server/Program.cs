@@ -23,6 +23,11 @@ namespace WOK.Server
             var app = builder.Build();
             var store = new Store(builder.Configuration);
             app.MapGroup("/api/v2").MapAccount(store);
+            app.MapGroup("/api/v2").MapPurchases(store);
+            app.MapCheckoutPages(store);
+            app.MapGroup("/api/v2").MapReminders(store);
+            app.MapGroup("/api/v2").MapNotifications(store);
+            app.MapGroup("/api/v2").MapTempSignIn(store);
             return app;
         }
     }
