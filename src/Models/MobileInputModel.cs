@@ -7,7 +7,8 @@ namespace WOK.Models
     /// <summary>
     /// The on-screen keyboard and the sums that keep a focused input above it. The desktop player
     /// has no on-screen keyboard: the events are raised only when the host reports one through
-    /// KeyboardShown(height in pixels) and KeyboardHidden().
+    /// KeyboardShown(height in pixels) and KeyboardHidden(), on the next frame as a device's
+    /// keyboard events arrive.
     /// </summary>
     public class MobileInputModel : MonoBehaviour
     {
@@ -21,12 +22,12 @@ namespace WOK.Models
 
         public void KeyboardShown(int height)
         {
-            OnKeyboardShow?.Invoke(height);
+            FrameLoop.Post(() => OnKeyboardShow?.Invoke(height));
         }
 
         public void KeyboardHidden()
         {
-            OnKeyboardHide?.Invoke();
+            FrameLoop.Post(() => OnKeyboardHide?.Invoke());
         }
 
         /// <summary>
