@@ -24,6 +24,10 @@ namespace WOK.Server
             var store = new Store(builder.Configuration);
             app.MapGroup("/api/v2").MapAccount(store);
             app.MapSignInReturn();
+            app.MapGroup("/api/v2").MapPurchases(store);
+            app.MapCheckoutPages(store);
+            app.MapGroup("/api/v2").MapReminders(store);
+            app.MapGroup("/api/v2").MapNotifications(store);
             return app;
         }
     }

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
@@ -35,6 +38,24 @@ namespace WOK.Tests
         {
             var m = Regex.Matches(console.ToString(), @"code for " + Regex.Escape(to) + @": (\d{6})");
             return m.Count == 0 ? null : m[m.Count - 1].Groups[1].Value;
+        }
+
+        /// <summary>Signs up a new user over the server's API (code read from the console) and
+        /// keeps its token as the client does; answers the email.</summary>
+        public static string SignIn(string password = "secret123")
+        {
+            string email = UniqueEmail();
+            Post("auth/signup", new { FullName = "Test User", Email = email, Password = password });
+            var answer = Post("auth/verify-signup", new { Email = email, OTP = LastCode(email) });
+            PlayerPrefs.SetString(Constant.AccessToken, (string)answer["ResponseData"]["AccessToken"]);
+            return email;
+        }
+
+        static JObject Post(string path, object body)
+        {
+            using var http = new HttpClient();
+            var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            return JObject.Parse(http.PostAsync(Constant.BaseUrl + "api/v2/" + path, content).Result.Content.ReadAsStringAsync().Result);
         }
 
         public static string UniqueEmail() => "user" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
