@@ -23,6 +23,7 @@ namespace WOK.Server
             var app = builder.Build();
             var store = new Store(builder.Configuration);
             app.MapGroup("/api/v2").MapAccount(store);
+            app.MapGroup("/api/v2").MapBricks(store);
             return app;
         }
     }

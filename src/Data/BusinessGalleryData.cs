@@ -1,0 +1,11 @@
+using System;
+
+namespace WOK.Data
+{
+    [Serializable]
+    public class BusinessGalleryData
+    {
+        public string Id;
+        public string Image;
+    }
+}
