@@ -83,10 +83,11 @@ namespace WOK.Server
             {
                 var b = Label(body.LableId);
                 if (b == null) return Reply.Fail("Label not found", 404);
+                if (string.IsNullOrWhiteSpace(body.Recipients)) return Reply.Fail("Please add at least one receiver");
                 List<Receiver> receivers;
                 try
                 {
-                    receivers = JsonSerializer.Deserialize<List<Receiver>>(body.Recipients ?? "");
+                    receivers = JsonSerializer.Deserialize<List<Receiver>>(body.Recipients);
                 }
                 catch (JsonException)
                 {
