@@ -62,6 +62,17 @@ namespace WOK.Models
         }
 
         /// <summary>
+        /// At start a signed-in user's pings and wall are loaded.
+        /// </summary>
+        void OnGameStarted()
+        {
+            if (PlayerPrefs.HasKey(Constant.AccessToken))
+            {
+                LoadAllBricksData(null, error => Debug.Log(error));
+            }
+        }
+
+        /// <summary>
         /// The signed-in user's data: their pings and the first wall page.
         /// </summary>
         public void LoadAllBricksData(Action OnSuccess, Action<string> OnFailed)
