@@ -28,6 +28,7 @@ namespace WOK.Server
             app.MapCheckoutPages(store);
             app.MapGroup("/api/v2").MapReminders(store);
             app.MapGroup("/api/v2").MapNotifications(store);
+            app.MapGroup("/api/v2").MapBricks(store);
             return app;
         }
     }

@@ -19,9 +19,6 @@ namespace WOK.Server
         public readonly Dictionary<string, Checkout> Checkouts = new Dictionary<string, Checkout>();
         /// <summary>Where each user buys a plan, by user id: 2 once a web checkout was opened.</summary>
         public readonly Dictionary<string, int> Providers = new Dictionary<string, int>();
-
-        public IResult Signed(HttpContext context, Func<User, IResult> then) =>
-            Authorize(context, out var failure) is User user ? then(user) : failure;
     }
 
     public static class PurchaseEndpoints

@@ -61,6 +61,18 @@ namespace WOK.Server
             }
         }
 
+        /// <summary>Runs a handler for the signed-in user under the lock.</summary>
+        public IResult Signed(HttpContext c, Func<User, IResult> handler)
+        {
+            var user = Authorize(c, out var failure);
+            if (user == null) return failure;
+            lock (Lock)
+            {
+                Prepare(user);
+                return handler(user);
+            }
+        }
+
         /// <summary>Makes a six-digit code for a purpose and delivers it to this console.</summary>
         public string SendCode(string to, string purpose)
         {
