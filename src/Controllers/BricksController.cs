@@ -160,11 +160,11 @@ namespace WOK.Controllers
         }
 
         /// <summary>
-        /// Forwards OnSucces under the same name.
+        /// Forwards callback as the model's OnSucces.
         /// </summary>
-        public void InitOpenBrick(string id, System.Action OnSucces)
+        public void InitOpenBrick(string id, System.Action callback)
         {
-            BricksModel.InitOpenBrick(id, OnSucces);
+            BricksModel.InitOpenBrick(id, callback);
         }
 
         public string GetOpenBrickId()

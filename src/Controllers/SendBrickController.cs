@@ -30,15 +30,15 @@ namespace WOK.Controllers
         /// <summary>
         /// Moderation is a separate call from SendBrick; the caller chooses the order.
         /// </summary>
-        public void CheckModerateContent(Action OnSuccess, Action<string> OnFailed)
+        public void CheckModerateContent(Action callback, Action<string> errorCallback)
         {
-            SendBrickModel.CheckModerateContent(OnSuccess, OnFailed);
+            SendBrickModel.CheckModerateContent(callback, errorCallback);
         }
 
-        public void SendBrick(Action<SendPingInfo> OnSuccess, Action<string> OnFailed)
+        public void SendBrick(Action<SendPingInfo> callback, Action<string> errorCallback)
         {
             // Sends the draft built by the setters after InitSendPing.
-            SendBrickModel.SendBrick(OnSuccess, OnFailed);
+            SendBrickModel.SendBrick(callback, errorCallback);
         }
 
         /// <summary>

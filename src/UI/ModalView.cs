@@ -45,7 +45,7 @@ namespace WOK.UI
         }
         
         public void ShowAlert(string title, string message, string[] buttonNames, 
-            AlertButtonTappedDelegate alertButtonDelegate, string imageURL = null, bool showToggle = false, AlertToggleTappedDelegate alertToggleDelegate = null, bool isPositionChange = false )
+            AlertButtonTappedDelegate alertButtonDelegate = null, string imageURL = null, bool showToggle = false, AlertToggleTappedDelegate alertToggleDelegate = null, bool isPositionChange = false )
         {
             // The default leaves 19.6% of width at the left; isPositionChange stretches the panel
             // to the full parent.
@@ -99,7 +99,7 @@ namespace WOK.UI
                 // ButtonTapped reads its label, so button names double as results.
                 Button button = Instantiate(buttonPrototype);
                 button.transform.SetParent(buttonPrototype.transform.parent, false);
-                button.GetComponentInChildren<TMP_Text>().text = buttonNames[i];
+                button.GetComponentInChildren<TMP_Text>(true).text = buttonNames[i];
                 button.gameObject.SetActive(true);
                 buttons.Add(button);
             }
