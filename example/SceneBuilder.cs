@@ -55,6 +55,7 @@ namespace WOK.Example
             {
                 var c = Child(name, parent).AddComponent(type);
                 if (c is MonoBehaviour && type.Assembly == typeof(Constant).Assembly) Fill(c, shared);
+                else CompleteWidget(c, name);
                 return c;
             }
             if (type == typeof(Sprite)) return Placeholder();
@@ -69,6 +70,18 @@ namespace WOK.Example
                 return list;
             }
             return null;
+        }
+
+        /// <summary>The parts a UI widget has in a scene: a button's label, a dropdown's caption,
+        /// a scroll view's content and scrollbars.</summary>
+        static void CompleteWidget(Component widget, string name)
+        {
+            if (widget is UnityEngine.UI.Button)
+                Child("Text", widget.transform).AddComponent<TMPro.TextMeshProUGUI>().text = name;
+            foreach (var p in widget.GetType().GetProperties())
+                if (p.CanWrite && p.GetValue(widget) == null &&
+                    (p.PropertyType == typeof(UnityEngine.UI.Scrollbar) || p.PropertyType == typeof(TMPro.TMP_Text) || p.PropertyType == typeof(RectTransform)))
+                    p.SetValue(widget, Make(p.PropertyType, p.Name, widget.transform, null));
         }
 
         public static GameObject Child(string name, Transform parent)

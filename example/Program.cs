@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
+using TMPro;
+using UIToolkit.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace WOK.Example
+{
+    /// <summary>
+    /// The start: plays Unity's part. Builds the scene, runs the frame loop and reads typed lines
+    /// as the player's input. Usage: Example [--link deep-link-url]
+    /// </summary>
+    public static class Program
+    {
+        const string Help = @"Commands:
+  tap <object> <method> [args...]   call a public method of a named object (callbacks are logged)
+  type <object> <text>              type text into a named input field
+  pick <object> <entry>             pick a dropdown entry (its text or index)
+  toggle <object> [on|off]          set or flip a toggle
+  file <path>                       queue a file for the next picker
+  wait [seconds]                    let the app run (default 1)
+  show                              the visible views and their texts
+  quit
+Objects are named by path: MainView, ModalView/YES (a button by its label), MyProfileView/fullNameInputField.";
+
+        static readonly Stopwatch clock = Stopwatch.StartNew();
+        static double lastFrame;
+
+        public static void Main(string[] args)
+        {
+            int link = Array.IndexOf(args, "--link");
+            Scene.Build(link >= 0 && link + 1 < args.Length ? args[link + 1] : null);
+            Console.WriteLine("WOK started. Type 'help' for the commands.");
+            var input = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) input.Add(line);
+                input.Add("quit");
+            }) { IsBackground = true }.Start();
+
+            Settle(10);
+            while (true)
+            {
+                if (input.TryTake(out var line, 15))
+                {
+                    Console.WriteLine("> " + line);
+                    try
+                    {
+                        if (!Run(line.Trim())) return;
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("! " + (e is TargetInvocationException t ? t.InnerException : e).Message);
+                    }
+                    Settle(10);
+                }
+                Frame();
+            }
+        }
+
+        /// <summary>One frame of the real time passed since the last.</summary>
+        static void Frame()
+        {
+            double now = clock.Elapsed.TotalSeconds;
+            FrameLoop.Frame((float)Math.Min(0.1, Math.Max(0.001, now - lastFrame)));
+            lastFrame = now;
+        }
+
+        /// <summary>Runs frames until the app is quiet (no request under way for a moment).</summary>
+        static void Settle(double maxSeconds)
+        {
+            double end = clock.Elapsed.TotalSeconds + maxSeconds, quietSince = clock.Elapsed.TotalSeconds;
+            while (clock.Elapsed.TotalSeconds < end)
+            {
+                Thread.Sleep(15);
+                Frame();
+                if (FrameLoop.HasPendingWork) quietSince = clock.Elapsed.TotalSeconds;
+                else if (clock.Elapsed.TotalSeconds - quietSince > 0.3) return;
+            }
+        }
+
+        static bool Run(string line)
+        {
+            var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
+            if (words.Count == 0) return true;
+            string rest = words.Count > 2 ? string.Join(" ", words.Skip(2)) : "";
+            switch (words[0])
+            {
+                case "tap": Tap(Resolve(words[1]), words[2], words.Skip(3).ToList()); break;
+                case "type":
+                    var field = Resolve(words[1]).GetComponentInChildren<TMP_InputField>(true);
+                    field.ActivateInputField();
+                    field.text = rest;
+                    field.DeactivateInputField();
+                    break;
+                case "pick":
+                    var dropdown = Resolve(words[1]).GetComponentInChildren<TMP_Dropdown>(true);
+                    int index = dropdown.options.FindIndex(o => string.Equals(o.text, rest, StringComparison.OrdinalIgnoreCase));
+                    dropdown.value = index >= 0 ? index : int.Parse(rest);
+                    break;
+                case "toggle":
+                    var toggle = Resolve(words[1]).GetComponentInChildren<Toggle>(true);
+                    toggle.isOn = rest == "" ? !toggle.isOn : rest == "on";
+                    break;
+                case "file": HostInput.QueueFile(words[1]); break;
+                case "wait":
+                    double until = clock.Elapsed.TotalSeconds + (words.Count > 1 ? double.Parse(words[1]) : 1);
+                    while (clock.Elapsed.TotalSeconds < until) { Thread.Sleep(15); Frame(); }
+                    break;
+                case "show": Show(); break;
+                case "quit": return false;
+                default: Console.WriteLine(Help); break;
+            }
+            return true;
+        }
+
+        /// <summary>An object by path: the first segment anywhere in the scene, the next ones
+        /// among its descendants by name, or a button by its label.</summary>
+        public static GameObject Resolve(string path)
+        {
+            GameObject current = null;
+            foreach (var part in path.Split('/'))
+            {
+                var within = current == null ? Scene.Root : current;
+                current = Descendants(within).FirstOrDefault(g => g.name == part)
+                    ?? Descendants(within).FirstOrDefault(g => g.GetComponent<Button>() != null && g.activeInHierarchy &&
+                        g.GetComponentInChildren<TMP_Text>(true)?.text == part)
+                    ?? throw new ArgumentException("No object " + path);
+            }
+            return current;
+        }
+
+        static IEnumerable<GameObject> Descendants(GameObject root)
+        {
+            var queue = new Queue<Transform>(new[] { root.transform });
+            while (queue.Count > 0)
+            {
+                var t = queue.Dequeue();
+                if (t != root.transform) yield return t.gameObject;
+                foreach (Transform child in t) queue.Enqueue(child);
+            }
+        }
+
+        /// <summary>Calls a public method of a component of the object; its callback parameters
+        /// become delegates that log what they are called with.</summary>
+        static void Tap(GameObject target, string method, List<string> args)
+        {
+            foreach (var component in target.GetComponents<Component>())
+                foreach (var m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == method))
+                {
+                    var ps = m.GetParameters();
+                    var values = ps.Where(p => !typeof(Delegate).IsAssignableFrom(p.ParameterType)).ToList();
+                    if (args.Count > values.Count || args.Count < values.Count(p => !p.HasDefaultValue)) continue;
+                    int next = 0;
+                    var call = ps.Select(p => typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Logger(p.ParameterType, method + "." + p.Name)
+                        : next < args.Count ? Parse(args[next++], p.ParameterType) : p.DefaultValue).ToArray();
+                    var result = m.Invoke(component, call);
+                    if (m.ReturnType != typeof(void)) Console.WriteLine("= " + Describe(result));
+                    return;
+                }
+            throw new ArgumentException($"{target.name} has no method {method} taking {args.Count} value(s)");
+        }
+
+        static object Parse(string text, Type type) =>
+            type == typeof(string) ? text : type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type);
+
+        static Delegate Logger(Type delegateType, string label)
+        {
+            var ps = delegateType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+            var values = Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object))));
+            var log = typeof(Program).GetMethod(nameof(Log), BindingFlags.Static | BindingFlags.NonPublic);
+            return Expression.Lambda(delegateType, Expression.Call(log, Expression.Constant(label), values), ps).Compile();
+        }
+
+        static void Log(string label, object[] values) =>
+            Console.WriteLine($"-> {label}({string.Join(", ", values.Select(Describe))})");
+
+        static string Describe(object value)
+        {
+            switch (value)
+            {
+                case null: return "null";
+                case string s: return "\"" + s + "\"";
+                case System.Collections.IEnumerable list: return "[" + string.Join(", ", list.Cast<object>().Select(Describe)) + "]";
+                case UnityEngine.Object o: return o.ToString();
+            }
+            var type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum || type.Namespace == "UnityEngine") return value.ToString();
+            return type.Name + " " + Newtonsoft.Json.JsonConvert.SerializeObject(value,
+                new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore, Error = (s, e) => e.ErrorContext.Handled = true });
+        }
+
+        /// <summary>The visible views and the texts shown on them.</summary>
+        static void Show()
+        {
+            foreach (var view in Scene.Root.GetComponentsInChildren<UIView>().Where(v => v.IsVisible))
+            {
+                Console.WriteLine("[" + view.name + "]");
+                foreach (var text in view.GetComponentsInChildren<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+                    if (text.GetComponentInParent<UIView>() == view)
+                        Console.WriteLine($"  {text.name}: {text.text}");
+                foreach (var field in view.GetComponentsInChildren<TMP_InputField>().Where(f => f.GetComponentInParent<UIView>() == view))
+                    Console.WriteLine($"  {field.name}: [{field.text}]");
+            }
+        }
+    }
+}

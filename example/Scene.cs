@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UIToolkit.UI;
+using UnityEngine;
+using WOK.Animation;
+
+namespace WOK.Example
+{
+    /// <summary>
+    /// The app's scene, built in code: one object per model, controller and view class (views under
+    /// "App", the AR walls apart and hidden), every serialized field set as the scene sets it, the
+    /// segues pointing at the views of their names (a plain UIView where a view has no class), the
+    /// gift animation prefabs; then activated, so the bootstrap starts the app.
+    /// </summary>
+    public static class Scene
+    {
+        public static GameObject Root { get; private set; }
+        static readonly Dictionary<Type, Component> objects = new Dictionary<Type, Component>();
+        static Transform app;
+
+        public static GameObject Build(string deepLink = null)
+        {
+            if (Root != null) UnityEngine.Object.DestroyImmediate(Root);
+            objects.Clear();
+            Root = new GameObject("Scene");
+            Root.SetActive(false);
+            app = SceneBuilder.Child("App", Root.transform).transform;
+            var walls = new[] { SceneBuilder.Child("AR", Root.transform), SceneBuilder.Child("BusinessAR", Root.transform) };
+            var prefabs = SceneBuilder.Child("Prefabs", Root.transform);
+            foreach (var go in walls.Append(prefabs)) go.SetActive(false);
+
+            foreach (var type in SceneTypes())
+            {
+                var parent = type.Name.StartsWith("BusinessAR") ? walls[1].transform : type.Name.StartsWith("AR") ? walls[0].transform
+                    : typeof(UIView).IsAssignableFrom(type) ? app : Root.transform;
+                objects[type] = SceneBuilder.Child(type.Name, parent).AddComponent(type);
+            }
+
+            Set<AppBootstrap>("segueToFirstView", Segue(Root.transform, "LoginView"));
+            foreach (var owner in objects.Values.ToList())
+            {
+                foreach (var field in SceneBuilder.SerializedFields(owner.GetType()).Where(f => f.FieldType == typeof(UISegue) && f.GetValue(owner) == null))
+                {
+                    var segue = SceneBuilder.Child(field.Name, owner.transform).AddComponent<UISegue>();
+                    segue.targetView = View(field.Name.Substring("segueTo".Length));
+                    field.SetValue(owner, segue);
+                }
+            }
+            Segue(View("LoginView").transform, "MainView");
+            Segue(View("LoginView").transform, "AdditionalProfileView");
+
+            var renderTexture = new RenderTexture(512, 512, 24);
+            Set<Models.GiftAnimationsModel>("AnimationPrefabs", typeof(GiftAnimations).Assembly.GetTypes()
+                .Where(t => t.IsSubclassOf(typeof(GiftAnimations)))
+                .Select(t => SceneBuilder.Prefab(t, t.Name.Replace("Animation", "").ToLowerInvariant(), prefabs.transform, "Background_Mesh"))
+                .ToList());
+            Set<Models.GiftAnimationsModel>("renderTexture", renderTexture);
+            Set<Models.ManageARModel>("appCanvas", app.gameObject);
+            Set<Models.ManageARModel>("arWalls", walls.ToList());
+            Set<Models.DeeplinkModel>("DeepLinkURL", deepLink);
+            if (Find("ARPingDetailsView") is Component arDetails)
+            {
+                Set(Find("ARView"), "ARPingDetailsObject", arDetails.gameObject);
+                arDetails.gameObject.SetActive(false);
+            }
+
+            foreach (var owner in objects.Values.ToList()) SceneBuilder.Fill(owner, Shared);
+
+            if (Find("AnimationView") is Component animationView)
+                ((UnityEngine.UI.RawImage)Get(animationView, "giftRawImage")).texture = renderTexture;
+            foreach (var name in new[] { "ModalView", "OpenPingModalView" })
+                if (Find(name) is Component modal && Get(modal, "buttonPrototype") is UnityEngine.UI.Button prototype)
+                    prototype.onClick.AddPersistentListener(modal, "ButtonTapped", prototype);
+
+            Root.SetActive(true);
+            return Root;
+        }
+
+        /// <summary>The classes the scene holds an object of: APIModel, the bootstrap, the models and
+        /// controllers, and the views (classes of WOK.UI named ...View or ...Controller).</summary>
+        static IEnumerable<Type> SceneTypes() =>
+            typeof(Constant).Assembly.GetTypes().Where(t =>
+                t.IsSubclassOf(typeof(MonoBehaviour)) && !t.IsAbstract && !t.IsGenericType &&
+                (t == typeof(APIModel) || t == typeof(AppBootstrap) || t.Namespace == "WOK.Models" || t.Namespace == "WOK.Controllers" ||
+                 t.Namespace == "WOK.UI" && (t.Name.EndsWith("View") || t.Name.EndsWith("Controller"))));
+
+        static UnityEngine.Object Shared(Type type) => objects.TryGetValue(type, out var c) ? c : null;
+
+        public static Component Find(string typeName) => objects.Values.FirstOrDefault(c => c.GetType().Name == typeName);
+
+        /// <summary>The view of that name; a plain UIView where the view has no class of its own.</summary>
+        static UIView View(string name)
+        {
+            if (Find(name) is UIView view) return view;
+            var plain = app.Find(name);
+            return plain != null ? plain.GetComponent<UIView>() : SceneBuilder.Child(name, app).AddComponent<UIView>();
+        }
+
+        static UISegue Segue(Transform owner, string target)
+        {
+            var segue = SceneBuilder.Child("segueTo" + target, owner).AddComponent<UISegue>();
+            segue.targetView = View(target);
+            return segue;
+        }
+
+        static FieldInfo Field(Type type, string name) =>
+            type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        static object Get(Component owner, string field) => Field(owner.GetType(), field)?.GetValue(owner);
+        static void Set(Component owner, string field, object value) => Field(owner.GetType(), field).SetValue(owner, value);
+        static void Set<T>(string field, object value) where T : Component => Set(objects[typeof(T)], field, value);
+    }
+}
