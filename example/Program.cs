@@ -88,7 +88,7 @@ Objects are named by path: MainView, ModalView/YES (a button by its label), MyPr
             }
         }
 
-        static bool Run(string line)
+        public static bool Run(string line)
         {
             var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
             if (words.Count == 0) return true;
