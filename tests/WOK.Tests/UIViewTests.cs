@@ -91,8 +91,6 @@ namespace WOK.Tests
             TestHost.Wait(() => selected);
 
             var prefab = SceneBuilder.Prefab(typeof(UIBrickDetailsCell), "Untagged", scene.transform);
-            var scroll = prefab.transform.Find("messageScrollRect").GetComponent<ScrollRect>();
-            scroll.verticalScrollbar = SceneBuilder.Child("bar", scroll.transform).AddComponent<Scrollbar>();
             var view = Make<PingDetailsView>(type => type == typeof(BricksController) ? controller : type == typeof(BricksModel) ? model : null);
             var grid = view.GetComponentInChildren<UIBrickDetailsGrid>();
             typeof(FancyGridView<BrickData, BrickDetailsContext>).GetField("cellPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(grid, prefab);
