@@ -29,7 +29,8 @@ namespace WOK.Example
   wait [seconds]                    let the app run (default 1)
   show                              the visible views and their texts
   quit
-Objects are named by path: MainView, ModalView/YES (a button by its label), MyProfileView/fullNameInputField.";
+Objects are named by path: MainView, ModalView/YES (a button by its label), MyProfileView/fullNameInputField,
+MyPingDetailsView/ownedPingList/cellPrototype(Clone)#1 (the second of that name).";
 
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double lastFrame;
@@ -131,9 +132,11 @@ Objects are named by path: MainView, ModalView/YES (a button by its label), MyPr
             foreach (var part in path.Split('/'))
             {
                 var within = current == null ? Scene.Root : current;
-                current = Descendants(within).FirstOrDefault(g => g.name == part)
-                    ?? Descendants(within).FirstOrDefault(g => g.GetComponent<Button>() != null && g.activeInHierarchy &&
-                        g.GetComponentInChildren<TMP_Text>(true)?.text == part)
+                var name = part.Split('#');
+                int nth = name.Length > 1 ? int.Parse(name[1]) : 0;
+                current = Descendants(within).Where(g => g.name == name[0]).Skip(nth).FirstOrDefault()
+                    ?? Descendants(within).Where(g => g.GetComponent<Button>() != null && g.activeInHierarchy &&
+                        g.GetComponentInChildren<TMP_Text>(true)?.text == name[0]).Skip(nth).FirstOrDefault()
                     ?? throw new ArgumentException("No object " + path);
             }
             return current;
@@ -205,11 +208,12 @@ Objects are named by path: MainView, ModalView/YES (a button by its label), MyPr
             foreach (var view in Scene.Root.GetComponentsInChildren<UIView>().Where(v => v.IsVisible))
             {
                 Console.WriteLine("[" + view.name + "]");
-                foreach (var text in view.GetComponentsInChildren<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
-                    if (text.GetComponentInParent<UIView>() == view)
-                        Console.WriteLine($"  {text.name}: {text.text}");
-                foreach (var field in view.GetComponentsInChildren<TMP_InputField>().Where(f => f.GetComponentInParent<UIView>() == view))
-                    Console.WriteLine($"  {field.name}: [{field.text}]");
+                var lines = view.GetComponentsInChildren<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text) && t.GetComponentInParent<UIView>() == view)
+                    .Select(t => $"  {(t.GetComponentInParent<Button>() != null ? "button" : t.transform.parent.name + "/" + t.name)}: {t.text}")
+                    .Concat(view.GetComponentsInChildren<TMP_InputField>().Where(f => f.GetComponentInParent<UIView>() == view)
+                    .Select(f => $"  {f.transform.parent.name}: [{f.text}]"));
+                foreach (var group in lines.GroupBy(l => l))
+                    Console.WriteLine(group.Key + (group.Count() > 1 ? $" (x{group.Count()})" : ""));
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UIToolkit.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using WOK.Animation;
 
 namespace WOK.Example
@@ -66,7 +67,28 @@ namespace WOK.Example
                 arDetails.gameObject.SetActive(false);
             }
 
+            if (Find("BusinessARPingDetailsView") is Component businessDetails) Set(businessDetails, "ARViewObject", walls[1]);
+
             foreach (var owner in objects.Values.ToList()) SceneBuilder.Fill(owner, Shared);
+
+            // List cell prototypes carry the cell class their list's owner reads.
+            foreach (var (view, lists, cell) in new[] {
+                ("MyPingDetailsView", new[] { "ownedPingList", "giftedPingList", "receivedPingList" }, typeof(WOK.UI.UIPingCell)),
+                ("NearbyBusinessesView", new[] { "businessList" }, typeof(WOK.UI.UIBusinessDetailsCell)),
+                ("SendPingView", new[] { "contactsList" }, typeof(WOK.UI.UIContactDetailsCell)) })
+                foreach (var list in lists)
+                    SceneBuilder.Fill(((GameObject)Get((Component)Get(Find(view), list), "cellPrototype")).AddComponent(cell));
+            // The brick details grid's cell prefab, its visibility toggle wired to the cell.
+            foreach (var grid in Root.GetComponentsInChildren<WOK.UI.UIBrickDetailsGrid>(true))
+            {
+                var cellPrefab = SceneBuilder.Prefab(typeof(WOK.UI.UIBrickDetailsCell), "Untagged", prefabs.transform);
+                var toggle = (Toggle)Get(cellPrefab.GetComponent<WOK.UI.UIBrickDetailsCell>(), "isApprovedToggle");
+                toggle.onValueChanged.AddPersistentListener(cellPrefab.GetComponent<WOK.UI.UIBrickDetailsCell>(), "OnSetBrickVisibilityStatus");
+                Field(typeof(UnityEngine.UI.Extensions.FancyGridView<WOK.Data.BrickData, WOK.Data.BrickDetailsContext>), "cellPrefab").SetValue(grid, cellPrefab);
+            }
+            // The alert's "don't show again" toggle sits in a row of its own, which the alert hides.
+            var dontShow = (Toggle)Get(Find("ModalView"), "dontShowToggle");
+            dontShow.transform.SetParent(SceneBuilder.Child("dontShowRow", dontShow.transform.parent).transform, false);
 
             if (Find("AnimationView") is Component animationView)
                 ((UnityEngine.UI.RawImage)Get(animationView, "giftRawImage")).texture = renderTexture;
