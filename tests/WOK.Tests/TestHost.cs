@@ -33,6 +33,9 @@ namespace WOK.Tests
             FrameLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "wok-tests-" + Environment.ProcessId);
         }
 
+        /// <summary>All the console has shown so far (the app's log, the server's codes).</summary>
+        public static string Output => console.ToString();
+
         /// <summary>The last code the server delivered to an address for a purpose.</summary>
         public static string LastCode(string to)
         {
