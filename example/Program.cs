@@ -22,10 +22,12 @@ namespace WOK.Example
     {
         const string Help = @"Commands:
   tap <object> <method> [args...]   call a public method of a named object (callbacks are logged)
+  tap <object> <member> [value]     read (or set) a public field or property, e.g. a scrollbar's value
   type <object> <text>              type text into a named input field
   pick <object> <entry>             pick a dropdown entry (its text or index)
   toggle <object> [on|off]          set or flip a toggle
   file <path>                       queue a file for the next picker
+  push token <token> | push <key>=<value>...   the cloud service hands out a token or a data message
   wait [seconds]                    let the app run (default 1)
   show                              the visible views and their texts
   quit
@@ -113,6 +115,11 @@ MyPingDetailsView/ownedPingList/cellPrototype(Clone)#1 (the second of that name)
                     toggle.isOn = rest == "" ? !toggle.isOn : rest == "on";
                     break;
                 case "file": HostInput.QueueFile(words[1]); break;
+                case "push":
+                    if (words[1] == "token") Firebase.Messaging.FirebaseMessaging.RaiseTokenReceived(words[2]);
+                    else Firebase.Messaging.FirebaseMessaging.RaiseMessageReceived(new Firebase.Messaging.FirebaseMessage
+                        { MessageId = Guid.NewGuid().ToString("N"), Data = words.Skip(1).Select(w => w.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "") });
+                    break;
                 case "wait":
                     double until = clock.Elapsed.TotalSeconds + (words.Count > 1 ? double.Parse(words[1]) : 1);
                     while (clock.Elapsed.TotalSeconds < until) { Thread.Sleep(15); Frame(); }
@@ -168,6 +175,17 @@ MyPingDetailsView/ownedPingList/cellPrototype(Clone)#1 (the second of that name)
                         : next < args.Count ? Parse(args[next++], p.ParameterType) : p.DefaultValue).ToArray();
                     var result = m.Invoke(component, call);
                     if (m.ReturnType != typeof(void)) Console.WriteLine("= " + Describe(result));
+                    return;
+                }
+            // No such method: a public field or property of that name (of a component or the object)
+            // is set to the value given (as a drag sets a scrollbar), then read out.
+            foreach (var owner in target.GetComponents<Component>().Cast<object>().Append(target))
+                if (args.Count <= 1 && owner.GetType().GetMember(method).FirstOrDefault(m => m is FieldInfo || m is PropertyInfo) is MemberInfo member)
+                {
+                    var (field, property) = (member as FieldInfo, member as PropertyInfo);
+                    if (args.Count == 1 && field != null) field.SetValue(owner, Parse(args[0], field.FieldType));
+                    if (args.Count == 1 && property != null) property.SetValue(owner, Parse(args[0], property.PropertyType));
+                    Console.WriteLine("= " + Describe(field != null ? field.GetValue(owner) : property.GetValue(owner)));
                     return;
                 }
             throw new ArgumentException($"{target.name} has no method {method} taking {args.Count} value(s)");

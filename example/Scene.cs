@@ -51,6 +51,13 @@ namespace WOK.Example
             }
             Segue(View("LoginView").transform, "MainView");
             Segue(View("LoginView").transform, "AdditionalProfileView");
+            Segue(View("EventReminderView").transform, "AddReminderView");
+            Segue(View("ReminderAddedPopupView").transform, "EventReminderView");
+            // The MANAGE_NOTIFICATION screen's class is ManagePushNotificationsView; its segues name it ManageNotificationsView.
+            var pushSettings = View("ManageNotificationsView");
+            foreach (var segue in Root.GetComponentsInChildren<UISegue>(true).Where(s => s.targetView == pushSettings))
+                segue.targetView = View("ManagePushNotificationsView");
+            UnityEngine.Object.DestroyImmediate(pushSettings.gameObject);
 
             var renderTexture = new RenderTexture(512, 512, 24);
             Set<Models.GiftAnimationsModel>("AnimationPrefabs", typeof(GiftAnimations).Assembly.GetTypes()
@@ -64,12 +71,22 @@ namespace WOK.Example
             if (Find("ARPingDetailsView") is Component arDetails)
             {
                 Set(Find("ARView"), "ARPingDetailsObject", arDetails.gameObject);
-                arDetails.gameObject.SetActive(false);
+                // Active under the hidden wall: its Start subscribes to the details, then hides it.
+                Set(arDetails, "ARViewObject", Find("ARView").gameObject);
             }
 
             if (Find("BusinessARPingDetailsView") is Component businessDetails) Set(businessDetails, "ARViewObject", walls[1]);
 
             foreach (var owner in objects.Values.ToList()) SceneBuilder.Fill(owner, Shared);
+            // Each keyboard-aware view holds its own panel controller: the view's panel and its input fields.
+            foreach (var view in new[] { Find("MyProfileView"), Find("AdditionalProfileView") })
+            {
+                var panel = SceneBuilder.Child("screenHeightController", view.transform).AddComponent<Controllers.ScreenHeightController>();
+                Set(panel, "parent", view.gameObject.AddComponent<RectTransform>());
+                Set(panel, "inputFields", view.GetComponentsInChildren<TMPro.TMP_InputField>(true).ToList());
+                SceneBuilder.Fill(panel, Shared);
+                Set(view, "screenHeightController", panel);
+            }
 
             // List cell prototypes carry the cell class their list's owner reads.
             foreach (var (view, lists, cell) in new[] {

@@ -10,7 +10,7 @@ namespace WOK.UI
 {
     /// <summary>
     /// Popup to pick a date, a time and a time zone. Confirm answers the caller with the picked
-    /// wall-clock time and the zone id; Cancel closes it unanswered.
+    /// time in the device's local time and the zone id; Cancel closes it unanswered.
     /// </summary>
     public class DateTimePickerPopupView : UIView
     {
@@ -59,16 +59,18 @@ namespace WOK.UI
 
         public void ConfirmButtonTapped()
         {
+            string zoneId = zoneIds[timeZoneDropdown.value];
+            TimeZoneInfo zone = TimeZoneInfo.FindSystemTimeZoneById(zoneId);
             if (!DateTime.TryParseExact(dateInputField.text.Trim() + " " + timeInputField.text.Trim(), Format,
-                CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime picked))
+                CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime picked) || zone.IsInvalidTime(picked))
             {
                 errorText.text = "Enter the date as YYYY-MM-DD and the time as HH:MM.";
                 return;
             }
             Action<DateTime, string> answer = callback;
-            string zoneId = zoneIds[timeZoneDropdown.value];
             Hide();
-            answer?.Invoke(picked, zoneId);
+            // The time picked in the zone, as the device's local time the caller stamps.
+            answer?.Invoke(TimeZoneInfo.ConvertTime(picked, zone, TimeZoneInfo.Local), zoneId);
         }
 
         public void CancelButtonTapped()

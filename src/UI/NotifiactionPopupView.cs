@@ -11,6 +11,8 @@ namespace WOK.UI
     {
         public static NotifiactionPopupView Instance;
 
+        public WOK.Models.PushNotificationModel PushNotificationModel;
+
         [SerializeField] TMP_Text titleText;
         [SerializeField] TMP_Text messageText;
 
@@ -18,6 +20,8 @@ namespace WOK.UI
         {
             base.Awake();
             Instance = this;
+            // A push data message that arrives while the app runs shows here.
+            PushNotificationModel.OnDataMessageReceived += data => ShowNotification(data.TryGetValue("title", out var title) ? title : "", data.TryGetValue("message", out var message) ? message : "");
 
             // Raised above the other views' cameras so the popup draws on top.
             camera.depth = camera.depth + 2f;
