@@ -86,6 +86,19 @@ namespace WOK.Example
                 toggle.onValueChanged.AddPersistentListener(cellPrefab.GetComponent<WOK.UI.UIBrickDetailsCell>(), "OnSetBrickVisibilityStatus");
                 Field(typeof(UnityEngine.UI.Extensions.FancyGridView<WOK.Data.BrickData, WOK.Data.BrickDetailsContext>), "cellPrefab").SetValue(grid, cellPrefab);
             }
+            // The profile's edit buttons make their field editable; its eye button shows the password field.
+            var profile = Find("MyProfileView");
+            foreach (var name in new[] { "fullName", "email", "phoneNumber" })
+                ((Button)Get(profile, name + "EditButton")).onClick.AddPersistentListener((Component)Get((Component)Get(profile, name + "InputField"), "inputField"), "set_interactable", true);
+            var eye = (Component)Get(profile, "PasswordVisibilityToggle");
+            UnityEngine.Object.DestroyImmediate(((Component)Get(eye, "passwordInputField")).gameObject);
+            Set(eye, "passwordInputField", Get((Component)Get(profile, "passwordInputField"), "inputField"));
+            // The profile's code and delete popups lead back to the profile, a deleted account to the login;
+            // the purchase screen (no class) back to the wall.
+            Segue(View("UpdateProfileOtpView").transform, "MyProfileView");
+            Segue(View("DeleteAccountView").transform, "MyProfileView");
+            Segue(View("DeleteAccountView").transform, "LoginView");
+            Segue(View("PurchaseView").transform, "MainView");
             // The alert's "don't show again" toggle sits in a row of its own, which the alert hides.
             var dontShow = (Toggle)Get(Find("ModalView"), "dontShowToggle");
             dontShow.transform.SetParent(SceneBuilder.Child("dontShowRow", dontShow.transform.parent).transform, false);
@@ -115,6 +128,7 @@ namespace WOK.Example
         /// <summary>The view of that name; a plain UIView where the view has no class of its own.</summary>
         static UIView View(string name)
         {
+            if (name == "ManageNotificationsView") name = "ManagePushNotificationsView"; // the menu's name for it
             if (Find(name) is UIView view) return view;
             var plain = app.Find(name);
             return plain != null ? plain.GetComponent<UIView>() : SceneBuilder.Child(name, app).AddComponent<UIView>();

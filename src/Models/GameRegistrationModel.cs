@@ -123,9 +123,14 @@ namespace WOK.Models
             User.OTP = otp;
         }
 
+        /// <summary>The picture chosen becomes the draft's.</summary>
         public void ChooseProfileImage(bool isPictureTakeFromCamera, Action<Sprite> OnChooseProfileImage)
         {
-            PlayerModel.ChooseProfileImage(isPictureTakeFromCamera, OnChooseProfileImage);
+            PlayerModel.ChooseProfileImage(isPictureTakeFromCamera, picture =>
+            {
+                SetProfilePic(picture);
+                OnChooseProfileImage?.Invoke(picture);
+            });
         }
     }
 }

@@ -154,6 +154,7 @@ namespace WOK.Models
 
             APIModel.UpdateProfileSendOTP(requestData, delegate (APIModel.UpdateProfileSendOTPResponse response) {
                 Debug.Log("Response: " + response.Message);
+                User.Password = cachedUser.Password;
                 this.cachedUser = null;
                 GetProfile(OnSuccess, OnFailed);
             },

@@ -18,6 +18,25 @@ namespace WOK.UI
             gameObject.SetActive(true);
         }
 
+        // The bar's buttons relay through BottomMenuController's events.
+        void OnEnable()
+        {
+            BottomMenuController.OnMyProfileButtonTapped += MyProfileButtonTapped;
+            BottomMenuController.OnSendGiftButtonTapped += SendGiftButtonTapped;
+            BottomMenuController.OnMyBricksButtonTapped += MyPingsButtonTapped;
+            BottomMenuController.OnFindBrickButtonTapped += FindPingButtonTapped;
+            BottomMenuController.OnSettingsButtonTapped += SettingsButtonTapped;
+        }
+
+        void OnDisable()
+        {
+            BottomMenuController.OnMyProfileButtonTapped -= MyProfileButtonTapped;
+            BottomMenuController.OnSendGiftButtonTapped -= SendGiftButtonTapped;
+            BottomMenuController.OnMyBricksButtonTapped -= MyPingsButtonTapped;
+            BottomMenuController.OnFindBrickButtonTapped -= FindPingButtonTapped;
+            BottomMenuController.OnSettingsButtonTapped -= SettingsButtonTapped;
+        }
+
         public void HomeButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.WOK);
         public void MyProfileButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.MYPROFILE);
         public void SendGiftButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.SENDGIFT);

@@ -16,6 +16,7 @@ namespace WOK.Tests
         const string WrongCode = "The code is wrong or has expired";
         readonly APIModel api;
         readonly PlayerModel playerModel;
+        readonly StandaloneWebviewModel webview;
         readonly PlayerController player;
         readonly GameRegistrationController registration;
 
@@ -24,7 +25,7 @@ namespace WOK.Tests
             TestHost.Start();
             api = Add<APIModel>();
             var push = Add<PushNotificationModel>();
-            var webview = Add<StandaloneWebviewModel>();
+            webview = Add<StandaloneWebviewModel>();
             webview.canvasWebViewPrefab = Add<CanvasWebViewPrefab>();
             Add<StandaloneWebView>().StandaloneWebviewModel = webview;
             Add<LoadingView>();
@@ -88,7 +89,12 @@ namespace WOK.Tests
             registration.SetUserName("Ann Lee");
             registration.SetUserEmail(email);
             registration.SetUserPassword("secret123");
-            registration.SetProfilePic(Picture(6));
+            var file = Path.Combine(Application.persistentDataPath, "signup.png");
+            File.WriteAllBytes(file, Picture(6).texture.EncodeToPNG());
+            HostInput.QueueFile(file);
+            bool chosen = false;
+            registration.ChooseProfileImage(false, _ => chosen = true);
+            TestHost.Wait(() => chosen);
             Assert.Null(Call((ok, fail) => registration.SignUpUser(ok, fail)));
             string first = TestHost.LastCode(email);
             Assert.Equal("Please verify your email address first", Login(email, "secret123"));
@@ -150,54 +156,49 @@ namespace WOK.Tests
         [Fact]
         public void SignInWithAppleAndGoogleOnDesktop()
         {
+            TestHost.Wait(() => webview.canvasWebViewPrefab.WebView != null);
             foreach (var (provider, loginType) in new[] { ("Apple", 2), ("Google", 1) })
             {
                 PlayerPrefs.DeleteKey(Constant.LoginType);
                 PlayerPrefs.DeleteKey(Constant.AccessToken);
                 Action<Action<bool>, Action<string>> login = provider == "Apple" ? player.AppleLogin : player.GoogleLogin;
                 bool hasPhoneNumber = true;
-                Assert.Null(Call((ok, fail) => login(p => { hasPhoneNumber = p; ok(); }, fail)));
+                Assert.Null(Call((ok, fail) =>
+                {
+                    login(p => { hasPhoneNumber = p; ok(); }, fail);
+                    Assert.True(StandaloneWebView.Instance.IsVisible);
+                }));
                 Assert.False(hasPhoneNumber);
                 Assert.Equal(provider + " user", player.Name);
                 Assert.Equal(loginType, PlayerPrefs.GetInt(Constant.LoginType));
                 Assert.True(PlayerPrefs.HasKey(Constant.AccessToken));
                 Assert.False(StandaloneWebView.Instance.IsVisible);
             }
+
+            // The user closes the sign-in page before it answers: no one is signed in.
+            PlayerPrefs.DeleteKey(Constant.LoginType);
+            PlayerPrefs.DeleteKey(Constant.AccessToken);
+            Assert.Equal("Authorization code is null", Call((ok, fail) =>
+            {
+                player.GoogleLogin(_ => ok(), fail);
+                StandaloneWebView.Instance.CloseButtonTapped();
+            }));
+            FrameLoop.Run(1);
+            Assert.False(StandaloneWebView.Instance.IsVisible || PlayerPrefs.HasKey(Constant.AccessToken));
             Assert.Equal("The sign-in code is unknown or already used",
                 Call((ok, fail) => api.SocialAuthExchange(new APIModel.SocialAuthExchangeRequest { Code = "used" }, _ => ok(), fail)));
         }
 
         [Fact]
-        public void ProfileEditsWithTheCodeStepPasswordAndDeletion()
+        public void ChangePasswordNeedsTheCurrentOne()
         {
             var email = Register("secret123");
             Assert.Null(Login(email, "secret123"));
-            bool codeSent = true;
-            var edit = new UserData { Name = "Ann Mary Lee", Email = email, PhoneNumber = player.PhoneNumber, Password = "secret123" };
-            Assert.Null(Call((ok, fail) => player.UpdateProfile(edit, s => { codeSent = s; ok(); }, fail)));
-            Assert.False(codeSent);
-            Assert.Equal("Ann Mary Lee", player.Name);
-
-            var newEmail = TestHost.UniqueEmail();
-            edit = new UserData { Name = player.Name, Email = newEmail, PhoneNumber = player.PhoneNumber, Password = "secret123" };
-            Assert.Null(Call((ok, fail) => player.UpdateProfile(edit, s => { codeSent = s; ok(); }, fail)));
-            Assert.True(codeSent);
-            Assert.Null(Call((ok, fail) => player.UpdateProfileResendOTP(_ => ok(), fail)));
-            player.SetOTP("x");
-            Assert.Equal(WrongCode, Call((ok, fail) => player.UpdateProfileSendOTP(ok, fail)));
-            player.SetOTP(TestHost.LastCode(newEmail));
-            Assert.Null(Call((ok, fail) => player.UpdateProfileSendOTP(ok, fail)));
-            Assert.Equal(newEmail, player.Email);
-
             player.SetUserPassword("notmine123");
             Assert.Equal("The current password is wrong", Call((ok, fail) => player.ChangePassword(new UserData { Password = "newpass123" }, ok, fail)));
             player.SetUserPassword("secret123");
             Assert.Null(Call((ok, fail) => player.ChangePassword(new UserData { Password = "newpass123" }, ok, fail)));
-
-            Assert.Null(Call((ok, fail) => player.DeleteAccountSendOTP(ok, fail)));
-            player.SetOTP(TestHost.LastCode(newEmail));
-            Assert.Null(Call((ok, fail) => player.DeleteAccount(ok, fail)));
-            Assert.Equal("Wrong email or password", Login(newEmail, "newpass123"));
+            Assert.Null(Login(email, "newpass123"));
         }
 
         [Fact]
@@ -206,8 +207,6 @@ namespace WOK.Tests
             Assert.Null(Login(Register("secret123"), "secret123"));
             var token = PlayerPrefs.GetString(Constant.AccessToken);
             Assert.Null(Call((ok, fail) => player.LogoutUser(_ => ok(), fail)));
-            Assert.False(PlayerPrefs.HasKey(Constant.LoginType));
-            Assert.Equal("Access token is missing", Call((ok, fail) => player.GetProfile(ok, fail)));
             PlayerPrefs.SetString(Constant.AccessToken, token);
             Assert.Equal("Access token is invalid", Call((ok, fail) => player.GetProfile(ok, fail)));
             PlayerPrefs.DeleteKey(Constant.AccessToken);

@@ -1,0 +1,90 @@
+using System.IO;
+using TMPro;
+using UnityEngine;
+using WOK.Example;
+using Xunit;
+using static WOK.Tests.StartHost;
+
+namespace WOK.Tests
+{
+    public class StartAccountTests
+    {
+        static string DoAll(params string[] lines)
+        {
+            string output = "";
+            foreach (var line in lines) output += Do(line);
+            return output;
+        }
+
+        [Fact]
+        public void ProfileEditWithTheCodeStepThenLogoutAndDeletion()
+        {
+            Start();
+            SignIn();
+            string email = TestHost.UniqueEmail(), picture = Path.Combine(Application.persistentDataPath, "me.png");
+            File.WriteAllBytes(picture, new Texture2D(6, 6).EncodeToPNG());
+            DoAll("tap BottomMenuController MyProfileButtonTapped", "file " + picture, "tap MyProfileView ProfileButtonTapped",
+                "type MyProfileView/fullNameInputField \"Ann Lee\"", "type MyProfileView/phoneNumberInputField 7700900123",
+                "pick MyProfileView/countryCodesDropdown \"United Kingdom (+44)\"", "type MyProfileView/emailInputField " + email,
+                "type MyProfileView/passwordInputField newpass123", "tap MyProfileView SaveButtonTappaed");
+            Assert.True(Visible("UpdateProfileOtpView"));
+            Assert.Contains("OnFailed(\"The code is wrong or has expired\")", DoAll("tap PlayerController SetOTP 000000", "tap PlayerController UpdateProfileSendOTP"));
+            Do("tap PlayerController UpdateProfileResendOTP");
+            Assert.Contains("UpdateProfileSendOTP.OnSuccess", DoAll("tap PlayerController SetOTP " + TestHost.LastCode(email), "tap PlayerController UpdateProfileSendOTP"));
+            Do("tap UpdateProfileOtpView/segueToMyProfileView Perform");
+            Assert.Equal(email, Program.Resolve("MyProfileView/emailInputField").GetComponentInChildren<TMP_InputField>().text);
+            Assert.Contains($"\"Name\":\"Ann Lee\",\"Email\":\"{email}\",\"PhoneNumber\":\"+447700900123\",\"Password\":\"newpass123\"", Do("tap PlayerController GetUserData"));
+            Assert.Contains("\"width\":6", Do("tap PlayerController GetUserData"));
+
+            DoAll("tap MyProfileView LogoutButtonTapped", "tap ModalView/YES Press", "tap ModalView/Ok Press");
+            Assert.True(Visible("LoginView"));
+            Assert.Contains("LoginUser.OnSuccess", DoAll("tap PlayerController SetUserEmail " + email, "tap PlayerController SetUserPassword newpass123", "tap PlayerController LoginUser"));
+            DoAll("tap LoginView/segueToMainView Perform", "tap MainView MenuButtonTapped", "tap SliderView MyProfileButtonTapped",
+                "tap MyProfileView DeleteAccountButtonTapped", "tap PlayerController DeleteAccountSendOTP");
+            Do("tap PlayerController SetOTP " + TestHost.LastCode(email));
+            Assert.Contains("DeleteAccount.OnSuccess", Do("tap PlayerController DeleteAccount"));
+            Do("tap DeleteAccountView/segueToLoginView Perform");
+            Assert.True(Visible("LoginView"));
+        }
+
+        [Fact]
+        public void PhoneNumberAddedAfterSocialSignIn()
+        {
+            Start();
+            Assert.Contains("GoogleLogin.OnSuccess(False)", Do("tap PlayerController GoogleLogin"));
+            DoAll("tap LoginView/segueToAdditionalProfileView Perform", "type AdditionalProfileView/phoneNumberInputField 12", "tap AdditionalProfileView SaveButtonTappaed");
+            Assert.Equal(Constant.CHECK_INVALID_PHONENUMBER_FORMAT, Texts("AdditionalProfileView/errorIndicatorText"));
+            DoAll("pick AdditionalProfileView/countryCodesDropdown \"United Kingdom (+44)\"", "type AdditionalProfileView/phoneNumberInputField 7700900123",
+                "tap AdditionalProfileView SaveButtonTappaed");
+            Assert.True(Visible("PurchaseView"));
+            Assert.Contains("\"PhoneNumber\":\"+447700900123\"", Do("tap PlayerController GetUserData"));
+        }
+
+        [Fact]
+        public void MenusNavigateAndNoPingsLeadsToPurchase()
+        {
+            Start();
+            SignIn();
+            Do("tap BottomMenuController MyProfileButtonTapped");
+            Assert.True(Visible("MyProfileView"));
+            DoAll("tap MyProfileView MenuButtonTapped", "tap SliderView ManageNotificationButtonTapped");
+            Assert.True(Visible("ManagePushNotificationsView"));
+            DoAll("tap ManagePushNotificationsView MenuButtonTapped", "tap SliderView HomeButtonTapped");
+            Assert.True(Visible("MainView"));
+
+            // The wallet's pings spent elsewhere, the player asks to send one.
+            var api = (APIModel)Scene.Find("APIModel");
+            for (int i = 0; i < 3; i++)
+            {
+                var request = new APIModel.SendPingRequest { FirstName = "Jo", LastName = "Ng", Email = "jo@example.com", Message = "Hi", CategoryId = "o1", FullImage = new Texture2D(2, 2).EncodeToPNG() };
+                bool sent = false;
+                api.SendPing(request, _ => sent = true, null);
+                TestHost.Wait(() => sent);
+            }
+            DoAll("tap BricksController LoadAllBricksData", "tap MainView/uiBottomMenu SendGiftButtonTapped");
+            Assert.Contains("No Pings", Texts("ModalView"));
+            Do("tap ModalView/YES Press");
+            Assert.True(Visible("PurchaseView"));
+        }
+    }
+}
