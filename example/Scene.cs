@@ -51,6 +51,8 @@ namespace WOK.Example
             }
             Segue(View("LoginView").transform, "MainView");
             Segue(View("LoginView").transform, "AdditionalProfileView");
+            // The search screen has no class: it sets the wall's filter and goes back to the wall.
+            Segue(View("FindBrickView").transform, "MainView");
 
             var renderTexture = new RenderTexture(512, 512, 24);
             Set<Models.GiftAnimationsModel>("AnimationPrefabs", typeof(GiftAnimations).Assembly.GetTypes()
@@ -78,6 +80,13 @@ namespace WOK.Example
                 ("SendPingView", new[] { "contactsList" }, typeof(WOK.UI.UIContactDetailsCell)) })
                 foreach (var list in lists)
                     SceneBuilder.Fill(((GameObject)Get((Component)Get(Find(view), list), "cellPrototype")).AddComponent(cell));
+            // The pings lists sit in the scroll views their dropdown switches between, in its order.
+            var myPings = Find("MyPingDetailsView");
+            var pingViews = (List<ScrollRect>)Get(myPings, "pingsScrollViews");
+            foreach (var extra in pingViews.Skip(3)) UnityEngine.Object.DestroyImmediate(extra.gameObject);
+            pingViews.RemoveRange(3, pingViews.Count - 3);
+            foreach (var (list, i) in new[] { "ownedPingList", "giftedPingList", "receivedPingList" }.Select((l, i) => (l, i)))
+                ((Component)Get(myPings, list)).transform.SetParent(pingViews[i].transform, false);
             // The brick details grid's cell prefab, its visibility toggle wired to the cell.
             foreach (var grid in Root.GetComponentsInChildren<WOK.UI.UIBrickDetailsGrid>(true))
             {

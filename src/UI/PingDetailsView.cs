@@ -38,7 +38,10 @@ namespace WOK.UI
             context.OnCheerClicked = id => React(id, 3);
             context.OnReportClicked = Report;
             context.OnVisibilityToggleChanged = SetVisibility;
-            context.OnViewOnWallClicked = id => BricksController.InitOpenBrick(id, () => segueToMainView.Perform());
+            // The wall found at the brick: its occasion, the brick flying in first.
+            int occasion = (int)BricksModel.FilterType.OCCASION;
+            context.OnViewOnWallClicked = id => BricksController.SetSelectedBrick(id, brick =>
+                BricksController.SetFilter(occasion, brick.Code, () => BricksController.FindBrick(occasion, segueToMainView.Perform)));
         }
 
         public override void ViewWillAppear(UIView sourceView = null)

@@ -359,16 +359,17 @@ namespace WOK.Server
             return api;
         }
 
-        /// <summary>Bricks already on the wall at start-up, from people who are not users here.</summary>
+        /// <summary>Bricks already on the wall at start-up, from people who are not users here: more
+        /// than a page of them; four from businesses.</summary>
         static void SeedWall(this Store store)
         {
             string[] names = { "Ava Stone", "Noah Reed", "Mia Lopez", "Liam Chen", "Zoe Hart", "Omar Khan" };
             string[] messages = { "Thank you for always being there!", "Happy birthday, have a wonderful day!", "Congratulations on the new job!",
                 "Get well soon, we miss you.", "Merry Christmas to the whole team!", "Just because you are great." };
             var ticks = DateTime.UtcNow.AddDays(-1).Ticks;
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < 60; i++)
             {
-                var business = i >= 8 ? store.Businesses[i % 2] : null;
+                var business = i >= 8 && i < 12 ? store.Businesses[i % 2] : null;
                 var occasion = store.Occasions[i % store.Occasions.Count];
                 store.Pings.Add(new Ping
                 {

@@ -21,8 +21,6 @@ namespace WOK.Tests
         readonly SendBrickController send;
         readonly GalleryController gallery;
         readonly ContactsController contacts;
-        readonly DeeplinkModel deeplink;
-        readonly DeeplinkController deeplinkController;
         readonly OrganizationBricksController organizations;
         readonly SendOrganizationBrickController organizationSend;
         Dictionary<string, List<Brick>> mine;
@@ -47,10 +45,6 @@ namespace WOK.Tests
             contacts = Add<ContactsController>();
             contacts.ContactsModel = Add<ContactsModel>();
             contacts.ContactsModel.APIModel = api;
-            deeplink = Add<DeeplinkModel>();
-            deeplink.APIModel = api;
-            deeplinkController = Add<DeeplinkController>();
-            deeplinkController.DeeplinkModel = deeplink;
             var organizationModel = Add<OrganizationBricksModel>();
             (organizationModel.APIModel, organizationModel.OrganizationBrickDispatcher, organizationModel.OrganizationBrickDetailsDispatcher) =
                 (api, Add<OrganizationBrickDispatcher>(), Add<OrganizationBrickDetailsDispatcher>());
@@ -129,7 +123,8 @@ namespace WOK.Tests
             int shownType = -1;
             bricks.OnLoadedWallBricks += (list, type, search, reset, total, hide) => (shown, shownType) = (list, type);
             Assert.Null(Run((ok, fail) => bricksController.GetWallBricks(true, ok, fail)));
-            Assert.NotEmpty(shown);
+            Assert.Equal(50, shown.Count);
+            Assert.Null(Run((ok, fail) => bricksController.GetWallBricks(false, ok, fail)));
             Assert.Equal("Page is completed", Run((ok, fail) => bricksController.GetWallBricks(false, ok, fail)));
 
             bricksController.SetFilter((int)BricksModel.FilterType.NAME, "Ava Stone", null);
@@ -232,27 +227,6 @@ namespace WOK.Tests
             PlayerPrefs.SetString(Constant.AccessToken, receiverToken);
             Assert.Null(Run((ok, fail) => bricksController.UpdateBricksData(ok, fail)));
             Assert.Equal(label.LabelId, Assert.Single(mine["received"]).LabelId);
-        }
-
-        [Fact]
-        public void ADeepLinkAnswersItsPingUntilItsCodeIsRemoved()
-        {
-            var (receiver, receiverToken) = SignIn();
-            SignIn();
-            Compose("", receiver, "0", "See you soon");
-            string code = Get<SendPingInfo>((ok, fail) => send.SendBrick(ok, fail)).Brick.Code;
-
-            PlayerPrefs.SetString(Constant.AccessToken, receiverToken);
-            deeplink.DeepLinkURL = Constant.DeepLinkURL + "?pingcode=" + code + "&from=mail";
-            var brick = Get<BrickData>((ok, fail) => deeplinkController.CheckDeepLink(ok, fail));
-            Assert.Equal(((int)BrickData.BrickStatus.NONE, "See you soon"), (brick.Status, brick.Message));
-            string alertCode = null;
-            Assert.Null(Run((ok, fail) => bricksController.GetPingAlert((on, pingCode) => { alertCode = pingCode; ok(); }, fail)));
-            Assert.Equal(code, alertCode);
-
-            deeplinkController.RemoveDeeplinkParameters("pingcode");
-            Assert.Equal(Constant.DeepLinkURL + "?from=mail", deeplink.DeepLinkURL);
-            Assert.Equal("No ping in the link", Run((ok, fail) => deeplinkController.CheckDeepLink(x => ok(), fail)));
         }
     }
 }

@@ -43,10 +43,10 @@ namespace WOK.Tests
             FrameLoop.RunUntil(() => (quiet = FrameLoop.HasPendingWork ? 0 : quiet + 1) > 10, maxSeconds);
         }
 
-        /// <summary>A new account signed in through the app, its pings loaded, on the wall.</summary>
-        public static string SignIn()
+        /// <summary>A new account (or the one given) signed in through the app, its pings loaded, on the wall.</summary>
+        public static string SignIn(string email = null)
         {
-            string email = TestHost.SignIn();
+            email ??= TestHost.SignIn();
             PlayerPrefs.DeleteKey(Constant.AccessToken);
             Do("tap PlayerController SetUserEmail " + email);
             Do("tap PlayerController SetUserPassword secret123");

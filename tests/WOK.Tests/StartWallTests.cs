@@ -1,0 +1,140 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+using WOK.Example;
+using WOK.UI;
+using Xunit;
+
+namespace WOK.Tests
+{
+    /// <summary>The wall, brick details, opening a received ping, my pings and deep links, as the player drives them.</summary>
+    public class StartWallTests
+    {
+        static string Do(string line) => StartHost.Do(line);
+        static GameObject At(string path) => Program.Resolve(path);
+        static int Shown() => At("MainView/gridView").GetComponent<UIGrid>().Cells.Count(c => c.gameObject.activeSelf);
+
+        /// <summary>The signed-in player sends a ping to an address; answers its code.</summary>
+        static string SendPing(string email)
+        {
+            string picture = Path.Combine(Path.GetTempPath(), "wall-ping.png");
+            File.WriteAllBytes(picture, new Texture2D(8, 8).EncodeToPNG());
+            foreach (var call in new[] { "InitSendPing", "SetFirstName Amy", "SetLastName Ray", "SetEmailAddress " + email,
+                "SetOccasion Birthday", "SetAnimation Hearts", "SetPersonalMessage \"Well done\"" })
+                Do("tap SendBrickController " + call);
+            Do("file " + picture);
+            Do("tap SendBrickController ChoosePingImage Photos");
+            return Regex.Match(Do("tap SendBrickController SendBrick"), "\"Code\":\"(\\d+)\"").Groups[1].Value;
+        }
+
+        [Fact]
+        public void WallPagesOnAndASearchNarrowsItUntilRemoved()
+        {
+            StartHost.Start();
+            StartHost.SignIn();
+            Assert.Equal(50, Shown());
+            Do("tap MainView/scrollRect JumpTo 49");
+            Assert.True(Shown() > 50);
+
+            Do("tap MainView/uiBottomMenu FindPingButtonTapped");
+            Do("tap BricksController SetFilter 1 \"Ava Stone\"");
+            Do("tap BricksController GetWallBricks true");
+            Do("tap FindBrickView/segueToMainView Perform");
+            Assert.True(At("MainView/filterPanel/panel").activeSelf);
+            Assert.InRange(Shown(), 1, 49);
+            Do("tap MainView/filterPanel CancelButtonTapped");
+            Assert.False(At("MainView/filterPanel/panel").activeSelf);
+            Assert.Equal(50, Shown());
+        }
+
+        [Fact]
+        public void BrickDetailsPageOnTakeAReactionAndAReportOnce()
+        {
+            StartHost.Start();
+            StartHost.SignIn();
+            Do("tap MainView/gridView/cellPrototype(Clone)#1/button Press");
+            var likes = At("PingDetailsView/likeCountText").GetComponent<TMPro.TMP_Text>();
+            int before = int.Parse(likes.text);
+            Do("tap PingDetailsView/likeEmojiButton Press");
+            Assert.Equal((before + 1).ToString(), likes.text);
+
+            for (int i = 0; i < 6; i++) Do("tap PingDetailsView NextButtonTapped");
+            Assert.Equal(11, At("PingDetailsView").GetComponentsInChildren<UIBrickDetailsCell>(true).Length);
+            Do("tap PingDetailsView/reportButton#6 Press");
+            Assert.Contains("has been reported", StartHost.Texts("ModalView"));
+            Do("tap ModalView/OK Press");
+            Do("tap PingDetailsView/reportButton#6 Press");
+            Assert.Contains("You have already reported this Ping", StartHost.Texts("ModalView"));
+            Do("tap ModalView/OK Press");
+            Do("tap PingDetailsView/viewOnWallButton#6 Press");
+            Assert.True(StartHost.Visible("MainView") && !StartHost.Visible("AnimationView"));
+        }
+
+        [Fact]
+        public void AReceivedPingOpensOntoTheWallPrivately()
+        {
+            StartHost.Start();
+            string code = SendPing(StartHost.SignIn());
+            Do("tap MainView/uiBottomMenu MyPingsButtonTapped");
+            Do("tap MyPingsView PingsButtonTapped 2");
+            Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone) OpenButtonTapped");
+            Assert.True(StartHost.Visible("AnimationView"));
+            Do("tap AnimationView SkipGiftAnimation");
+            FrameLoop.Run(1f);
+            Assert.Contains("Well done", StartHost.Texts("MainViewPingDetailsView"));
+            Do("tap MainViewPingDetailsView NextButtonTapped");
+            Do("toggle OpenPingModalView/privateToggle on");
+            Do("tap \"OpenPingModalView/Ping to Wall\" Press");
+            FrameLoop.Run(2f);
+            Assert.True(At("MainView").GetComponent<MainView>().wallRaycaster.enabled);
+
+            Do("tap MainView/uiBottomMenu MyPingsButtonTapped");
+            Do("tap MyPingsView PingsButtonTapped 2");
+            Assert.False(At("MyPingDetailsView/receivedPingList/cellPrototype(Clone)/openButton").activeSelf);
+            Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone) ViewButtonTapped");
+            Assert.True(At("PingDetailsView/isApprovedToggle").GetComponent<Toggle>().isOn);
+            Assert.Contains("ping?pingcode=" + code, Do("tap PingDetailsView/shareButton Press"));
+        }
+
+        [Fact]
+        public void MyPingsCountAndListThePings()
+        {
+            StartHost.Start();
+            StartHost.SignIn();
+            string code = SendPing(TestHost.UniqueEmail());
+            Do("tap MainView/uiBottomMenu MyPingsButtonTapped");
+            Assert.Equal(new[] { "2 Pings", "1 Pings", "0 Pings" },
+                new[] { "own", "gifted", "received" }.Select(x => StartHost.Texts($"MyPingsView/{x}PingsCountText")));
+
+            Do("tap MyPingsView PingsButtonTapped 1");
+            Assert.Contains("#" + code, StartHost.Texts("MyPingDetailsView/giftedPingList"));
+            Do("pick MyPingDetailsView/pingsDropdown 0");
+            Assert.Equal(new[] { true, false, false }, new[] { "owned", "gifted", "received" }.Select(x => At($"MyPingDetailsView/{x}PingList").activeInHierarchy));
+            Do("tap MyPingDetailsView/giftedPingList/cellPrototype(Clone) ViewButtonTapped");
+            Assert.Contains("#" + code, StartHost.Texts("PingDetailsView/brickIdText"));
+        }
+
+        [Fact]
+        public void ALinkToANewPingAlertsUntilToldNotToThenOpensIt()
+        {
+            StartHost.Start();
+            string me = StartHost.SignIn(), link = Constant.DeepLinkURL + "?pingcode=" + SendPing(me);
+            StartHost.Start(link);
+            StartHost.SignIn(me);
+            Assert.Contains("You've got a Ping", StartHost.Texts("ModalView"));
+            Do("toggle ModalView/dontShowToggle on");
+            Do("tap \"ModalView/Tap to view!\" Press");
+            Assert.True(StartHost.Visible("MyPingDetailsView"));
+
+            StartHost.Start(link);
+            StartHost.SignIn(me);
+            Assert.False(StartHost.Visible("ModalView"));
+            Assert.True(StartHost.Visible("AnimationView"));
+            Do("tap AnimationView SkipGiftAnimation");
+            FrameLoop.Run(2f);
+            Assert.True(StartHost.Visible("MainViewPingDetailsView"));
+        }
+    }
+}
