@@ -42,7 +42,7 @@ namespace WOK.Example
             Set<AppBootstrap>("segueToFirstView", Segue(Root.transform, "LoginView"));
             foreach (var owner in objects.Values.ToList())
             {
-                foreach (var field in SceneBuilder.SerializedFields(owner.GetType()).Where(f => f.FieldType == typeof(UISegue) && f.GetValue(owner) == null))
+                foreach (var field in SceneBuilder.SerializedFields(owner.GetType()).Where(f => f.FieldType == typeof(UISegue) && f.Name.StartsWith("segueTo") && f.GetValue(owner) == null))
                 {
                     var segue = SceneBuilder.Child(field.Name, owner.transform).AddComponent<UISegue>();
                     segue.targetView = View(field.Name.Substring("segueTo".Length));
