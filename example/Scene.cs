@@ -42,7 +42,7 @@ namespace WOK.Example
             Set<AppBootstrap>("segueToFirstView", Segue(Root.transform, "LoginView"));
             foreach (var owner in objects.Values.ToList())
             {
-                foreach (var field in SceneBuilder.SerializedFields(owner.GetType()).Where(f => f.FieldType == typeof(UISegue) && f.GetValue(owner) == null))
+                foreach (var field in SceneBuilder.SerializedFields(owner.GetType()).Where(f => f.FieldType == typeof(UISegue) && f.Name.StartsWith("segueTo") && f.GetValue(owner) == null))
                 {
                     var segue = SceneBuilder.Child(field.Name, owner.transform).AddComponent<UISegue>();
                     segue.targetView = View(field.Name.Substring("segueTo".Length));
@@ -51,13 +51,11 @@ namespace WOK.Example
             }
             Segue(View("LoginView").transform, "MainView");
             Segue(View("LoginView").transform, "AdditionalProfileView");
+            // The search screen has no class: it sets the wall's filter and goes back to the wall.
+            Segue(View("FindBrickView").transform, "MainView");
+            // The reminders list (no class) opens the add view; the "added" popup leads back to the list.
             Segue(View("EventReminderView").transform, "AddReminderView");
             Segue(View("ReminderAddedPopupView").transform, "EventReminderView");
-            // The MANAGE_NOTIFICATION screen's class is ManagePushNotificationsView; its segues name it ManageNotificationsView.
-            var pushSettings = View("ManageNotificationsView");
-            foreach (var segue in Root.GetComponentsInChildren<UISegue>(true).Where(s => s.targetView == pushSettings))
-                segue.targetView = View("ManagePushNotificationsView");
-            UnityEngine.Object.DestroyImmediate(pushSettings.gameObject);
 
             var renderTexture = new RenderTexture(512, 512, 24);
             Set<Models.GiftAnimationsModel>("AnimationPrefabs", typeof(GiftAnimations).Assembly.GetTypes()
@@ -78,15 +76,6 @@ namespace WOK.Example
             if (Find("BusinessARPingDetailsView") is Component businessDetails) Set(businessDetails, "ARViewObject", walls[1]);
 
             foreach (var owner in objects.Values.ToList()) SceneBuilder.Fill(owner, Shared);
-            // Each keyboard-aware view holds its own panel controller: the view's panel and its input fields.
-            foreach (var view in new[] { Find("MyProfileView"), Find("AdditionalProfileView") })
-            {
-                var panel = SceneBuilder.Child("screenHeightController", view.transform).AddComponent<Controllers.ScreenHeightController>();
-                Set(panel, "parent", view.gameObject.AddComponent<RectTransform>());
-                Set(panel, "inputFields", view.GetComponentsInChildren<TMPro.TMP_InputField>(true).ToList());
-                SceneBuilder.Fill(panel, Shared);
-                Set(view, "screenHeightController", panel);
-            }
 
             // List cell prototypes carry the cell class their list's owner reads.
             foreach (var (view, lists, cell) in new[] {
@@ -95,6 +84,13 @@ namespace WOK.Example
                 ("SendPingView", new[] { "contactsList" }, typeof(WOK.UI.UIContactDetailsCell)) })
                 foreach (var list in lists)
                     SceneBuilder.Fill(((GameObject)Get((Component)Get(Find(view), list), "cellPrototype")).AddComponent(cell));
+            // The pings lists sit in the scroll views their dropdown switches between, in its order.
+            var myPings = Find("MyPingDetailsView");
+            var pingViews = (List<ScrollRect>)Get(myPings, "pingsScrollViews");
+            foreach (var extra in pingViews.Skip(3)) UnityEngine.Object.DestroyImmediate(extra.gameObject);
+            pingViews.RemoveRange(3, pingViews.Count - 3);
+            foreach (var (list, i) in new[] { "ownedPingList", "giftedPingList", "receivedPingList" }.Select((l, i) => (l, i)))
+                ((Component)Get(myPings, list)).transform.SetParent(pingViews[i].transform, false);
             // The brick details grid's cell prefab, its visibility toggle wired to the cell.
             foreach (var grid in Root.GetComponentsInChildren<WOK.UI.UIBrickDetailsGrid>(true))
             {
@@ -102,6 +98,28 @@ namespace WOK.Example
                 var toggle = (Toggle)Get(cellPrefab.GetComponent<WOK.UI.UIBrickDetailsCell>(), "isApprovedToggle");
                 toggle.onValueChanged.AddPersistentListener(cellPrefab.GetComponent<WOK.UI.UIBrickDetailsCell>(), "OnSetBrickVisibilityStatus");
                 Field(typeof(UnityEngine.UI.Extensions.FancyGridView<WOK.Data.BrickData, WOK.Data.BrickDetailsContext>), "cellPrefab").SetValue(grid, cellPrefab);
+            }
+            // The profile's edit buttons make their field editable; its eye button shows the password field.
+            var profile = Find("MyProfileView");
+            foreach (var name in new[] { "fullName", "email", "phoneNumber" })
+                ((Button)Get(profile, name + "EditButton")).onClick.AddPersistentListener((Component)Get((Component)Get(profile, name + "InputField"), "inputField"), "set_interactable", true);
+            var eye = (Component)Get(profile, "PasswordVisibilityToggle");
+            UnityEngine.Object.DestroyImmediate(((Component)Get(eye, "passwordInputField")).gameObject);
+            Set(eye, "passwordInputField", Get((Component)Get(profile, "passwordInputField"), "inputField"));
+            // The profile's code and delete popups lead back to the profile, a deleted account to the login;
+            // the purchase screen (no class) back to the wall.
+            Segue(View("UpdateProfileOtpView").transform, "MyProfileView");
+            Segue(View("DeleteAccountView").transform, "MyProfileView");
+            Segue(View("DeleteAccountView").transform, "LoginView");
+            Segue(View("PurchaseView").transform, "MainView");
+            // Each keyboard-aware view holds its own panel controller: the view's panel and its input fields.
+            foreach (var view in new[] { Find("MyProfileView"), Find("AdditionalProfileView") })
+            {
+                var panel = SceneBuilder.Child("screenHeightController", view.transform).AddComponent<Controllers.ScreenHeightController>();
+                Set(panel, "parent", view.gameObject.AddComponent<RectTransform>());
+                Set(panel, "inputFields", view.GetComponentsInChildren<TMPro.TMP_InputField>(true).ToList());
+                SceneBuilder.Fill(panel, Shared);
+                Set(view, "screenHeightController", panel);
             }
             // The alert's "don't show again" toggle sits in a row of its own, which the alert hides.
             var dontShow = (Toggle)Get(Find("ModalView"), "dontShowToggle");
@@ -132,6 +150,7 @@ namespace WOK.Example
         /// <summary>The view of that name; a plain UIView where the view has no class of its own.</summary>
         static UIView View(string name)
         {
+            if (name == "ManageNotificationsView") name = "ManagePushNotificationsView"; // the menu's name for it
             if (Find(name) is UIView view) return view;
             var plain = app.Find(name);
             return plain != null ? plain.GetComponent<UIView>() : SceneBuilder.Child(name, app).AddComponent<UIView>();
