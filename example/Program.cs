@@ -21,7 +21,8 @@ namespace WOK.Example
     public static class Program
     {
         const string Help = @"Commands:
-  tap <object> <method> [args...]   call a public method of a named object (callbacks are logged)
+  tap <object> <method> [args...]   call a public method of a named object (callbacks are logged;
+                                    method#n: its n-th overload)
   type <object> <text>              type text into a named input field
   pick <object> <entry>             pick a dropdown entry (its text or index)
   toggle <object> [on|off]          set or flip a toggle
@@ -158,7 +159,8 @@ MyPingDetailsView/ownedPingList/cellPrototype(Clone)#1 (the second of that name)
         static void Tap(GameObject target, string method, List<string> args)
         {
             foreach (var component in target.GetComponents<Component>())
-                foreach (var m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == method))
+                foreach (var m in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == method.Split('#')[0])
+                    .Skip(method.Contains('#') ? int.Parse(method.Split('#')[1]) : 0))
                 {
                     var ps = m.GetParameters();
                     var values = ps.Where(p => !typeof(Delegate).IsAssignableFrom(p.ParameterType)).ToList();
@@ -174,7 +176,15 @@ MyPingDetailsView/ownedPingList/cellPrototype(Clone)#1 (the second of that name)
         }
 
         static object Parse(string text, Type type) =>
-            type == typeof(string) ? text : type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type);
+            type == typeof(string) ? text : type.IsEnum ? Enum.Parse(type, text, true) : type == typeof(Texture2D) ? Picture(text) : Convert.ChangeType(text, type);
+
+        /// <summary>A picture argument: the image at a URL, as a list of pictures shows it.</summary>
+        static Texture2D Picture(string url)
+        {
+            var texture = new Texture2D(2, 2);
+            texture.LoadImage(new System.Net.Http.HttpClient().GetByteArrayAsync(url).Result);
+            return texture;
+        }
 
         static Delegate Logger(Type delegateType, string label)
         {

@@ -89,10 +89,20 @@ namespace WOK.Example
             // The alert's "don't show again" toggle sits in a row of its own, which the alert hides.
             var dontShow = (Toggle)Get(Find("ModalView"), "dontShowToggle");
             dontShow.transform.SetParent(SceneBuilder.Child("dontShowRow", dontShow.transform.parent).transform, false);
+            // The contact suggestions scroll inside their own view, which the send form hides; the
+            // sent-ping popup's button ends the send session and goes back to the wall.
+            var send = Find("SendPingView");
+            ((Component)Get(send, "contactsList")).transform.SetParent(((GameObject)Get(send, "contactScrollView")).transform, false);
+            var popup = View("GiftSendConfirmationPopupView").transform;
+            var ok = SceneBuilder.Child("OK", popup).AddComponent<Button>();
+            ok.onClick.AddPersistentListener(objects[typeof(WOK.Controllers.SendBrickController)], "EndSendPing");
+            ok.onClick.AddPersistentListener(Segue(popup, "MainView"), "Perform");
+            // The scan gateway leads on to the nearby businesses.
+            Segue(View("ScanGatewayView").transform, "NearbyBusinessesView");
 
             if (Find("AnimationView") is Component animationView)
                 ((UnityEngine.UI.RawImage)Get(animationView, "giftRawImage")).texture = renderTexture;
-            foreach (var name in new[] { "ModalView", "OpenPingModalView" })
+            foreach (var name in new[] { "ModalView", "OpenPingModalView", "AnimationTestView" })
                 if (Find(name) is Component modal && Get(modal, "buttonPrototype") is UnityEngine.UI.Button prototype)
                     prototype.onClick.AddPersistentListener(modal, "ButtonTapped", prototype);
 

@@ -58,10 +58,11 @@ namespace WOK.Animation
         }
 
         /// <summary>
-        /// Reports a skip (true) without calling StopAllAnimation.
+        /// Stops everything, then reports a skip (true).
         /// </summary>
         public override void SkipAnimation()
         {
+            StopAllAnimation();
             OnCompleted?.Invoke(true);
         }
 

@@ -29,8 +29,12 @@ namespace WOK.Models
             GameObject prefab = AnimationPrefabs.Find(x => x.CompareTag(animationName));
             if (prefab == null)
             {
-                // Nothing to play: the caller goes on as after a skip.
-                Debug.LogError("No gift animation " + animationName);
+                // Nothing to play ("no_animation" is the kind with none): the caller goes on as
+                // after a skip.
+                if (animationName != "no_animation")
+                {
+                    Debug.LogError("No gift animation " + animationName);
+                }
                 OnCompleted?.Invoke(true);
                 return;
             }

@@ -57,6 +57,8 @@ namespace WOK.UI
             likeCountText.text = brick.TotalLikes.ToString();
             smileyCountText.text = brick.TotalCheers.ToString();
             loveCountText.text = brick.TotalLoves.ToString();
+            // No business wall view opens this panel: it shows itself while its wall is up.
+            gameObject.SetActive(ARViewObject.activeSelf);
         }
 
         public void OnLikeButtonClick() => React(1);

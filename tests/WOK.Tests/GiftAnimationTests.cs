@@ -1,67 +1,67 @@
-using System;
+using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using WOK.Animation;
 using WOK.Controllers;
 using WOK.Example;
-using WOK.Models;
 using Xunit;
 
 namespace WOK.Tests
 {
-    public class GiftAnimationTests : IDisposable
+    /// <summary>The scene's gift animations, each kind played through the controller.</summary>
+    public class GiftAnimationTests
     {
+        public static readonly TheoryData<string> Kinds = new TheoryData<string>(
+            "balloon balls birthday champagne christmas fireworks flower halloween heart pawprint stars teddybear thanksgiving".Split(' '));
+
         readonly GiftAnimationsController controller;
-        bool? skipped;
+        readonly List<bool> reports = new List<bool>();
 
         public GiftAnimationTests()
         {
-            var prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            var model = new GameObject("GiftAnimationsModel").AddComponent<GiftAnimationsModel>();
-            model.AnimationPrefabs.Add(SceneBuilder.Prefab(typeof(ChristmasAnimation), "christmas", prefabs.transform, "Background_Mesh"));
-            model.renderTexture = new RenderTexture(64, 64, 24);
-            controller = new GameObject("GiftAnimationsController").AddComponent<GiftAnimationsController>();
-            controller.GiftAnimationsModel = model;
+            StartHost.Start();
+            controller = (GiftAnimationsController)Scene.Find("GiftAnimationsController");
+            // The animation test view's own, started with the scene.
+            controller.DestroyAnimation();
         }
 
-        public void Dispose() => controller.DestroyAnimation();
-
-        [Fact]
-        public void PlayedAnimationCompletesUnskipped()
+        [Theory, MemberData(nameof(Kinds))]
+        public void EachKindPlaysToItsEndWithoutErrors(string kind)
         {
-            controller.ShowAnimation("christmas", true, s => skipped = s);
-            Assert.True(FrameLoop.RunUntil(() => skipped != null, 20f));
-            Assert.False(skipped);
+            int mark = TestHost.Output.Length;
+            controller.ShowAnimation(kind, true, reports.Add);
+            Assert.True(FrameLoop.RunUntil(() => reports.Count > 0, 40f));
+            Assert.Equal(new[] { false }, reports);
+            Assert.DoesNotMatch("Error|Exception", TestHost.Output.Substring(mark));
         }
 
-        [Fact]
-        public void SkippedAnimationCompletesSkipped()
+        [Theory, MemberData(nameof(Kinds))]
+        public void ASkipStopsTheKindAndIsReportedOnce(string kind)
         {
-            controller.ShowAnimation("christmas", true, s => skipped = s);
-            FrameLoop.Run(1f);
+            controller.ShowAnimation(kind, false, reports.Add);
+            FrameLoop.Run(4f);
             controller.SkipGiftAnimation();
-            Assert.True(skipped);
+            FrameLoop.Run(30f);
+            Assert.Equal(new[] { true }, reports);
+            Assert.Equal(0, DOTween.TotalPlayingTweens());
         }
 
         [Fact]
         public void StopAndDestroyLeaveNoTweenRunning()
         {
-            int before = DOTween.TotalPlayingTweens();
-            controller.ShowAnimation("christmas", false, s => skipped = s);
+            controller.ShowAnimation("christmas", false, reports.Add);
             FrameLoop.Run(8f);
-            Assert.True(DOTween.TotalPlayingTweens() > before);
+            Assert.True(DOTween.TotalPlayingTweens() > 0);
 
             controller.StopGiftAnimation();
             FrameLoop.Frame();
-            Assert.Equal(before, DOTween.TotalPlayingTweens());
+            Assert.Equal(0, DOTween.TotalPlayingTweens());
 
-            controller.ShowAnimation("christmas", false, s => skipped = s);
+            controller.ShowAnimation("christmas", false, reports.Add);
             FrameLoop.Run(8f);
             controller.DestroyAnimation();
             FrameLoop.Run(10f);
-            Assert.Equal(before, DOTween.TotalPlayingTweens());
-            Assert.Null(skipped);
+            Assert.Equal(0, DOTween.TotalPlayingTweens());
+            Assert.Empty(reports);
         }
     }
 }
