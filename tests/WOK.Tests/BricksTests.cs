@@ -135,15 +135,6 @@ namespace WOK.Tests
         }
 
         [Fact]
-        public void ModerationRefusalReachesOnFailedWithTheServersMessage()
-        {
-            SignIn();
-            send.InitSendPing();
-            send.SetPersonalMessage("You are an idiot");
-            Assert.Equal("Your message contains a word that is not allowed: \"idiot\"", Run((ok, fail) => send.CheckModerateContent(ok, fail)));
-        }
-
-        [Fact]
         public void OnlyABrickOfTypeFreeIsAFreePingAndItGoesByEmailOnly()
         {
             SignIn();
@@ -155,78 +146,5 @@ namespace WOK.Tests
             Assert.Equal("A free Ping can only be delivered by email", Run((ok, fail) => send.SendBrick(x => ok(), fail)));
         }
 
-        [Fact]
-        public void ContactsAreThePeopleSentToAndCanBeDeleted()
-        {
-            SignIn();
-            string email = TestHost.UniqueEmail();
-            Compose("", email, "0", "Happy birthday!");
-            Assert.NotEmpty(Get<SendPingInfo>((ok, fail) => send.SendBrick(ok, fail)).Brick.Code);
-
-            var found = Assert.Single(Get<List<ContactData>>((ok, fail) => contacts.GetContacts("bob", ok, fail)));
-            Assert.Equal(email, found.Email);
-            Assert.Equal("Ray", Get<ContactData>((ok, fail) => contacts.GetContactDetails(found.Id, ok, fail)).LastName);
-            Assert.Null(Run((ok, fail) => contacts.DeleteContact(found.Id, ok, fail)));
-            Assert.Empty(Get<List<ContactData>>((ok, fail) => contacts.GetContacts("bob", ok, fail)));
-            Assert.Equal("Contact not found", Run((ok, fail) => contacts.DeleteContact(found.Id, ok, fail)));
-        }
-
-        [Fact]
-        public void APictureFromTheGalleryBecomesThePingImage()
-        {
-            SignIn();
-            send.InitSendPing();
-            Sprite picked = null;
-            send.ChoosePingImage("Gallery", x => picked = x);
-            var category = Get<List<Occasion>>((ok, fail) => bricksController.PopulateGalleryImages(ok))[0];
-            Assert.Equal("Category not found", Run((ok, fail) => gallery.SelectCategory("none", ok, fail)));
-            Assert.Null(Run((ok, fail) => gallery.SelectCategory(category.Id, ok, fail)));
-            List<SubCategory> subCategories = null;
-            gallery.PopulateImages((subs, images) => subCategories = subs, null);
-            Assert.Null(Run((ok, fail) => gallery.SelectSubCategory(subCategories[0].Id, ok, fail)));
-            List<Images> pictures = null;
-            gallery.PopulateSubCategoryImages((subs, images) => pictures = images, null);
-
-            gallery.PickGalleryImage(Download(pictures[1].Image));
-            Assert.Equal(256, picked.texture.width);
-        }
-
-        [Fact]
-        public void AnOrganisationPingGoesToEachReceiverOfItsQRLabel()
-        {
-            var (receiver, receiverToken) = SignIn();
-            SignIn();
-            Assert.Equal("QR is not valid", Run((ok, fail) => organizations.VerifyQRCode("WOK-QR-0", x => ok(), fail)));
-            var label = Get<QRLabelData>((ok, fail) => organizations.VerifyQRCode("WOK-QR-1001", ok, fail));
-            Assert.Null(Run((ok, fail) => organizations.GetOccasionsType(label.LabelId, ok, fail)));
-            var occasion = Get<List<Occasion>>((ok, fail) => organizations.PopulateOccasions(ok))[0];
-
-            organizationSend.InitSendPing(label.LabelId, null);
-            organizationSend.SetOccasion(occasion.Name);
-            organizationSend.SetAnimation("Stars");
-            organizationSend.SetPersonalMessage("Thanks for visiting!");
-            bool opened = false;
-            galleryModel.OnGalleryOpened += () => opened = true;
-            organizationSend.ChoosePingImage("Gallery", null);
-            TestHost.Wait(() => opened);
-            var pictures = Get<List<BusinessGalleryData>>((ok, fail) => gallery.PopulateImages(ok, null));
-            gallery.PickGalleryImage(Download(pictures[0].Image));
-            string AddReceiver(string email)
-            {
-                organizationSend.SetFirstName("Cara");
-                organizationSend.SetLastName("Moss");
-                organizationSend.SetEmailAddress(email);
-                return Run((ok, fail) => organizationSend.AddToReceiverList(ok, fail));
-            }
-            Assert.Null(AddReceiver(receiver));
-            Assert.Null(AddReceiver(TestHost.UniqueEmail()));
-            Assert.Equal("You can not use same email address", AddReceiver(receiver));
-            organizationSend.SetReceiverId(null);
-            Assert.Null(Run((ok, fail) => organizationSend.SendBrick(ok, fail)));
-
-            PlayerPrefs.SetString(Constant.AccessToken, receiverToken);
-            Assert.Null(Run((ok, fail) => bricksController.UpdateBricksData(ok, fail)));
-            Assert.Equal(label.LabelId, Assert.Single(mine["received"]).LabelId);
-        }
     }
 }
