@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Text;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using WOK.Controllers;
 using WOK.Data;
@@ -15,14 +12,9 @@ namespace WOK.Tests
     public class BricksTests
     {
         readonly GameObject scene = new GameObject("scene");
-        readonly GalleryModel galleryModel;
         readonly BricksModel bricks;
         readonly BricksController bricksController;
         readonly SendBrickController send;
-        readonly GalleryController gallery;
-        readonly ContactsController contacts;
-        readonly OrganizationBricksController organizations;
-        readonly SendOrganizationBrickController organizationSend;
         Dictionary<string, List<Brick>> mine;
 
         public BricksTests()
@@ -34,27 +26,10 @@ namespace WOK.Tests
             bricks.OnLoadedBricks += x => mine = x;
             bricksController = Add<BricksController>();
             bricksController.BricksModel = bricks;
-            galleryModel = Add<GalleryModel>();
-            galleryModel.APIModel = api;
-            gallery = Add<GalleryController>();
-            gallery.GalleryModel = galleryModel;
             var sendModel = Add<SendBrickModel>();
-            (sendModel.APIModel, sendModel.BricksModel, sendModel.GalleryModel) = (api, bricks, galleryModel);
+            (sendModel.APIModel, sendModel.BricksModel) = (api, bricks);
             send = Add<SendBrickController>();
             (send.SendBrickModel, send.BricksModel) = (sendModel, bricks);
-            contacts = Add<ContactsController>();
-            contacts.ContactsModel = Add<ContactsModel>();
-            contacts.ContactsModel.APIModel = api;
-            var organizationModel = Add<OrganizationBricksModel>();
-            (organizationModel.APIModel, organizationModel.OrganizationBrickDispatcher, organizationModel.OrganizationBrickDetailsDispatcher) =
-                (api, Add<OrganizationBrickDispatcher>(), Add<OrganizationBrickDetailsDispatcher>());
-            organizations = Add<OrganizationBricksController>();
-            organizations.OrganizationBricksModel = organizationModel;
-            var organizationSendModel = Add<SendOrganizationBrickModel>();
-            (organizationSendModel.APIModel, organizationSendModel.OrganizationBricksModel, organizationSendModel.BricksModel, organizationSendModel.GalleryModel) =
-                (api, organizationModel, bricks, galleryModel);
-            organizationSend = Add<SendOrganizationBrickController>();
-            organizationSend.SendOrganizationBrickModel = organizationSendModel;
             ThumbnailsController.Instance = Add<ThumbnailsController>();
             ThumbnailsController.Instance.ThumbnailsCacheModel = Add<ThumbnailsModel>();
             Assert.Null(Run((ok, fail) => bricks.Init(m => ok(), (m, e) => fail(e))));
@@ -72,26 +47,11 @@ namespace WOK.Tests
             return error;
         }
 
-        static T Get<T>(Action<Action<T>, Action<string>> call)
+        /// <summary>A new signed-in user with their pings loaded.</summary>
+        void SignIn()
         {
-            T result = default;
-            Assert.Null(Run((ok, fail) => call(x => { result = x; ok(); }, fail)));
-            return result;
-        }
-
-        /// <summary>A new signed-in user with their pings loaded: the email and the token.</summary>
-        (string, string) SignIn()
-        {
-            string email = TestHost.SignIn(), token = PlayerPrefs.GetString(Constant.AccessToken);
+            TestHost.SignIn();
             Assert.Null(Run((ok, fail) => bricksController.UpdateBricksData(ok, fail)));
-            return (email, token);
-        }
-
-        static Texture2D Download(string url)
-        {
-            var www = new WWW(url);
-            TestHost.Wait(() => www.isDone);
-            return www.texture;
         }
 
         /// <summary>Fills in the ping form for a receiver, with a picture from a file.</summary>
@@ -145,6 +105,5 @@ namespace WOK.Tests
             Assert.True(send.IsFreePing());
             Assert.Equal("A free Ping can only be delivered by email", Run((ok, fail) => send.SendBrick(x => ok(), fail)));
         }
-
     }
 }
