@@ -1,27 +1,9 @@
-using System;
-using UnityEngine;
-using UnityEngine.UI;
-
 namespace WOK.UI
 {
     /// <summary>
-    /// The gift animation's sound switch: OnToggleChanged reports the user's changes, not Init's.
+    /// The gift animation's sound switch: the same switch as the push notifications one.
     /// </summary>
-    public class UIAnimationSoundToggle : MonoBehaviour
+    public class UIAnimationSoundToggle : UINotificationToggle
     {
-        [SerializeField] Toggle toggle;
-
-        public event Action<bool> OnToggleChanged;
-
-        public bool IsOn => toggle.isOn;
-
-        public void Init(bool isOn)
-        {
-            toggle.onValueChanged.RemoveListener(ToggleChanged);
-            toggle.SetIsOnWithoutNotify(isOn);
-            toggle.onValueChanged.AddListener(ToggleChanged);
-        }
-
-        void ToggleChanged(bool isOn) => OnToggleChanged?.Invoke(isOn);
     }
 }
