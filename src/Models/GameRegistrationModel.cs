@@ -17,8 +17,14 @@ namespace WOK.Models
 
         UserData User = new UserData();
 
-        public string Email => User.Email;
-        public string Password => User.Password;
+        public string Email
+        {
+            get { return User.Email; }
+        }
+        public string Password
+        {
+            get { return User.Password; }
+        }
 
         public void Init(Action<IModel> OnInitCompleted, Action<IModel, string> OnInitFailed)
         {

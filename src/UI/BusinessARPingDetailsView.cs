@@ -61,9 +61,20 @@ namespace WOK.UI
             gameObject.SetActive(ARViewObject.activeSelf);
         }
 
-        public void OnLikeButtonClick() => React(1);
-        public void OnLoveButtonClick() => React(2);
-        public void OnCheerButtonClick() => React(3);
+        public void OnLikeButtonClick()
+        {
+            React(1);
+        }
+
+        public void OnLoveButtonClick()
+        {
+            React(2);
+        }
+
+        public void OnCheerButtonClick()
+        {
+            React(3);
+        }
 
         void React(int reaction)
         {

@@ -72,9 +72,15 @@ namespace WOK.UI
             }
         }
 
-        public void NextButtonTapped() => ShowCell(Mathf.RoundToInt(gridView.Position) + 1);
+        public void NextButtonTapped()
+        {
+            ShowCell(Mathf.RoundToInt(gridView.Position) + 1);
+        }
 
-        public void PreviousButtonTapped() => ShowCell(Mathf.RoundToInt(gridView.Position) - 1);
+        public void PreviousButtonTapped()
+        {
+            ShowCell(Mathf.RoundToInt(gridView.Position) - 1);
+        }
 
         void ShowCell(int index)
         {

@@ -46,16 +46,59 @@ namespace WOK.UI
             onMenuTapped?.Invoke(menuType);
         }
 
-        public void HomeButtonTapped() => MenuTapped(MenuType.WOK);
-        public void MyProfileButtonTapped() => MenuTapped(MenuType.MYPROFILE);
-        public void SendGiftButtonTapped() => MenuTapped(MenuType.SENDGIFT);
-        public void MyPingsButtonTapped() => MenuTapped(MenuType.MYPINGS);
-        public void FindPingButtonTapped() => MenuTapped(MenuType.FINDPING);
-        public void SettingsButtonTapped() => MenuTapped(MenuType.SETTINGS);
-        public void EventReminderButtonTapped() => MenuTapped(MenuType.EVENTREMINDER);
-        public void ARExperienceButtonTapped() => MenuTapped(MenuType.AREXPERIANCE);
-        public void NotificationButtonTapped() => MenuTapped(MenuType.NOTIFICATION);
-        public void ManageNotificationButtonTapped() => MenuTapped(MenuType.MANAGE_NOTIFICATION);
-        public void ScanButtonTapped() => MenuTapped(MenuType.SCAN);
+        public void HomeButtonTapped()
+        {
+            MenuTapped(MenuType.WOK);
+        }
+
+        public void MyProfileButtonTapped()
+        {
+            MenuTapped(MenuType.MYPROFILE);
+        }
+
+        public void SendGiftButtonTapped()
+        {
+            MenuTapped(MenuType.SENDGIFT);
+        }
+
+        public void MyPingsButtonTapped()
+        {
+            MenuTapped(MenuType.MYPINGS);
+        }
+
+        public void FindPingButtonTapped()
+        {
+            MenuTapped(MenuType.FINDPING);
+        }
+
+        public void SettingsButtonTapped()
+        {
+            MenuTapped(MenuType.SETTINGS);
+        }
+
+        public void EventReminderButtonTapped()
+        {
+            MenuTapped(MenuType.EVENTREMINDER);
+        }
+
+        public void ARExperienceButtonTapped()
+        {
+            MenuTapped(MenuType.AREXPERIANCE);
+        }
+
+        public void NotificationButtonTapped()
+        {
+            MenuTapped(MenuType.NOTIFICATION);
+        }
+
+        public void ManageNotificationButtonTapped()
+        {
+            MenuTapped(MenuType.MANAGE_NOTIFICATION);
+        }
+
+        public void ScanButtonTapped()
+        {
+            MenuTapped(MenuType.SCAN);
+        }
     }
 }

@@ -37,11 +37,34 @@ namespace WOK.UI
             BottomMenuController.OnSettingsButtonTapped -= SettingsButtonTapped;
         }
 
-        public void HomeButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.WOK);
-        public void MyProfileButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.MYPROFILE);
-        public void SendGiftButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.SENDGIFT);
-        public void MyPingsButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.MYPINGS);
-        public void FindPingButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.FINDPING);
-        public void SettingsButtonTapped() => OnBottomMenuTapped?.Invoke(MenuType.SETTINGS);
+        public void HomeButtonTapped()
+        {
+            OnBottomMenuTapped?.Invoke(MenuType.WOK);
+        }
+
+        public void MyProfileButtonTapped()
+        {
+            OnBottomMenuTapped?.Invoke(MenuType.MYPROFILE);
+        }
+
+        public void SendGiftButtonTapped()
+        {
+            OnBottomMenuTapped?.Invoke(MenuType.SENDGIFT);
+        }
+
+        public void MyPingsButtonTapped()
+        {
+            OnBottomMenuTapped?.Invoke(MenuType.MYPINGS);
+        }
+
+        public void FindPingButtonTapped()
+        {
+            OnBottomMenuTapped?.Invoke(MenuType.FINDPING);
+        }
+
+        public void SettingsButtonTapped()
+        {
+            OnBottomMenuTapped?.Invoke(MenuType.SETTINGS);
+        }
     }
 }

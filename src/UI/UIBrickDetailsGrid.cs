@@ -8,6 +8,9 @@ namespace WOK.UI
     /// </summary>
     public class UIBrickDetailsGrid : FancyGridView<BrickData, BrickDetailsContext>
     {
-        public new BrickDetailsContext Context => base.Context;
+        public new BrickDetailsContext Context
+        {
+            get { return base.Context; }
+        }
     }
 }

@@ -26,6 +26,9 @@ namespace WOK.UI
             distanceText.text = business.Distance.ToString("0.0") + " km";
         }
 
-        public void BusinessButtonTapped() => OnBusinessButtonTapped?.Invoke(business.Id, business.LabelId);
+        public void BusinessButtonTapped()
+        {
+            OnBusinessButtonTapped?.Invoke(business.Id, business.LabelId);
+        }
     }
 }

@@ -25,7 +25,14 @@ namespace WOK.UI
             emailText.text = contact.Email;
         }
 
-        public void ContactButtonTapped() => OnContactButtonTapped?.Invoke(contact.Id);
-        public void DeleteButtonTapped() => OnDeleteButtonTapped?.Invoke(contact.Id);
+        public void ContactButtonTapped()
+        {
+            OnContactButtonTapped?.Invoke(contact.Id);
+        }
+
+        public void DeleteButtonTapped()
+        {
+            OnDeleteButtonTapped?.Invoke(contact.Id);
+        }
     }
 }

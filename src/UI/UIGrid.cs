@@ -22,9 +22,20 @@ namespace WOK.UI
         Action<int, string> onCellAnimationCompleted;
         bool isFiltered;
 
-        public void OnCellClicked(Action<int, string, string> callback) => onCellClicked = callback;
-        public void OnCellAnimationCompleted(Action<int, string> callback) => onCellAnimationCompleted = callback;
-        public void SetFilter(bool isFiltered) => this.isFiltered = isFiltered;
+        public void OnCellClicked(Action<int, string, string> callback)
+        {
+            onCellClicked = callback;
+        }
+
+        public void OnCellAnimationCompleted(Action<int, string> callback)
+        {
+            onCellAnimationCompleted = callback;
+        }
+
+        public void SetFilter(bool isFiltered)
+        {
+            this.isFiltered = isFiltered;
+        }
 
         public void UpdateContents(IList<BrickData> bricks)
         {

@@ -21,14 +21,29 @@ namespace WOK.UI
         State state;
         bool silent;
 
-        public bool IsValidated => state == State.Validated;
-        public bool IsEmptied => string.IsNullOrEmpty(inputField.text);
-        public bool isFocused => inputField.isFocused;
+        public bool IsValidated
+        {
+            get { return state == State.Validated; }
+        }
+        public bool IsEmptied
+        {
+            get { return string.IsNullOrEmpty(inputField.text); }
+        }
+        public bool isFocused
+        {
+            get { return inputField.isFocused; }
+        }
 
-        void Awake() => Link();
+        void Awake()
+        {
+            Link();
+        }
 
         /// <summary>Sets the text and state without raising OnSetInputFieldText.</summary>
-        public void Init(string text, State state) => SetText(text, state, false);
+        public void Init(string text, State state)
+        {
+            SetText(text, state, false);
+        }
 
         /// <summary>leftSideCallToAction: raise OnSetInputFieldText for the new text, as an edit
         /// would. The given state is applied last, so it stands whatever the handlers set.</summary>
@@ -52,13 +67,22 @@ namespace WOK.UI
             OnUpdateState?.Invoke(state);
         }
 
-        public string GetText() => inputField.text;
+        public string GetText()
+        {
+            return inputField.text;
+        }
 
-        public void Reset() => SetText(string.Empty, State.Normal, false);
+        public void Reset()
+        {
+            SetText(string.Empty, State.Normal, false);
+        }
 
         /// <summary>Raises OnSetInputFieldText with the current text, so its handlers validate it
         /// again.</summary>
-        public void OnValueChanged() => OnSetInputFieldText?.Invoke(inputField.text);
+        public void OnValueChanged()
+        {
+            OnSetInputFieldText?.Invoke(inputField.text);
+        }
 
         void Link()
         {
@@ -80,6 +104,9 @@ namespace WOK.UI
             }
         }
 
-        void EditEnded(string text) => OnCompleteInputFieldText?.Invoke();
+        void EditEnded(string text)
+        {
+            OnCompleteInputFieldText?.Invoke();
+        }
     }
 }

@@ -13,7 +13,10 @@ namespace WOK.UI
 
         public event Action<bool> OnToggleChanged;
 
-        public bool IsOn => toggle.isOn;
+        public bool IsOn
+        {
+            get { return toggle.isOn; }
+        }
 
         public void Init(bool isOn)
         {
@@ -22,6 +25,9 @@ namespace WOK.UI
             toggle.onValueChanged.AddListener(ToggleChanged);
         }
 
-        void ToggleChanged(bool isOn) => OnToggleChanged?.Invoke(isOn);
+        void ToggleChanged(bool isOn)
+        {
+            OnToggleChanged?.Invoke(isOn);
+        }
     }
 }

@@ -38,8 +38,19 @@ namespace WOK.UI
             }
         }
 
-        public void SendButtonTapped() => OnSendPing?.Invoke(ping.Id);
-        public void OpenButtonTapped() => OnOpenPing?.Invoke(ping.Id);
-        public void ViewButtonTapped() => OnViewPing?.Invoke(ping.Id, ping.Code, ping.LabelId, ping.OrganizationId);
+        public void SendButtonTapped()
+        {
+            OnSendPing?.Invoke(ping.Id);
+        }
+
+        public void OpenButtonTapped()
+        {
+            OnOpenPing?.Invoke(ping.Id);
+        }
+
+        public void ViewButtonTapped()
+        {
+            OnViewPing?.Invoke(ping.Id, ping.Code, ping.LabelId, ping.OrganizationId);
+        }
     }
 }
