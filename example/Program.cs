@@ -41,7 +41,8 @@ MyPingDetailsView/ownedPingList/cellPrototype(Clone)#1 (the second of that name)
         public static void Main(string[] args)
         {
             int link = Array.IndexOf(args, "--link");
-            Scene.Build(link >= 0 && link + 1 < args.Length ? args[link + 1] : null);
+            if (link >= 0 && link + 1 < args.Length) Application.absoluteURL = args[link + 1];
+            Scene.Build();
             Console.WriteLine("WOK started. Type 'help' for the commands.");
             var input = new BlockingCollection<string>();
             new Thread(() =>

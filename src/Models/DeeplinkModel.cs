@@ -6,16 +6,17 @@ using WOK.Data;
 namespace WOK.Models
 {
     /// <summary>
-    /// The link the app was opened with (Application.absoluteURL in the player, e.g.
-    /// ".../ping?pingcode=123456"); here the start sets DeepLinkURL. Its "pingcode" names a ping.
+    /// The link the app was opened with (Application.absoluteURL, e.g. ".../ping?pingcode=123456"),
+    /// read when the model starts. Its "pingcode" names a ping.
     /// </summary>
     public class DeeplinkModel : MonoBehaviour, IModel
     {
         public APIModel APIModel;
-        public string DeepLinkURL;
+        string deepLinkURL;
 
         public void Init(Action<IModel> OnInitCompleted, Action<IModel, string> OnInitFailed)
         {
+            deepLinkURL = Application.absoluteURL;
             OnInitCompleted?.Invoke(this);
         }
 
@@ -43,18 +44,18 @@ namespace WOK.Models
         /// </summary>
         public void RemoveDeeplinkParameters(string parameter)
         {
-            if (!Uri.TryCreate(DeepLinkURL, UriKind.Absolute, out Uri uri))
+            if (!Uri.TryCreate(deepLinkURL, UriKind.Absolute, out Uri uri))
             {
                 return;
             }
             var query = HttpUtility.ParseQueryString(uri.Query);
             query.Remove(parameter);
-            DeepLinkURL = uri.GetLeftPart(UriPartial.Path) + (query.Count > 0 ? "?" + query : "");
+            deepLinkURL = uri.GetLeftPart(UriPartial.Path) + (query.Count > 0 ? "?" + query : "");
         }
 
         string GetParameter(string name)
         {
-            return Uri.TryCreate(DeepLinkURL, UriKind.Absolute, out Uri uri) ? HttpUtility.ParseQueryString(uri.Query)[name] : null;
+            return Uri.TryCreate(deepLinkURL, UriKind.Absolute, out Uri uri) ? HttpUtility.ParseQueryString(uri.Query)[name] : null;
         }
     }
 }

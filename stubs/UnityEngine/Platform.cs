@@ -24,6 +24,8 @@ namespace UnityEngine
         public static bool isMobilePlatform => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version => "1.0.0";
+        /// <summary>The link the player was opened with; the host sets it (empty when none).</summary>
+        public static string absoluteURL { get; set; } = "";
         public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath { get { Directory.CreateDirectory(s_PersistentDataPath); return s_PersistentDataPath; } }
         public static string temporaryCachePath => Path.GetTempPath();

@@ -23,7 +23,8 @@ namespace WOK.Tests
                 Object.DestroyImmediate(root.gameObject);
             }
             PlayerPrefs.DeleteAll();
-            Scene.Build(deepLink);
+            Application.absoluteURL = deepLink ?? "";
+            Scene.Build();
             Settle();
         }
 
