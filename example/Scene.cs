@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UIToolkit.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,12 +20,35 @@ namespace WOK.Example
     {
         public static GameObject Root { get; private set; }
         static readonly Dictionary<Type, Component> objects = new Dictionary<Type, Component>();
+        static readonly List<Component> menuScreens = new List<Component>();
         static Transform app;
 
-        public static GameObject Build(string deepLink = null)
+        /// <summary>A handler named for its control: saveButton's SaveButtonTappaed, OnLikeButtonClick,
+        /// sendToMySelfToggle's SendToMySelfToggleTapped.</summary>
+        static readonly Regex Handler = new Regex("^(On)?(?<control>\\w+(Button|Toggle))(Tapped|Tappaed|Click)$");
+
+        /// <summary>The controls whose names differ from their handlers' (by "View.Handler" or
+        /// "Handler"); null for a handler that no control calls.</summary>
+        static readonly Dictionary<string, string> Controls = new Dictionary<string, string>
+        {
+            ["OnLikeButtonClick"] = "likeEmojiButton",
+            ["OnCheerButtonClick"] = "cheerEmojiButton",
+            ["OnLoveButtonClick"] = "loveEmojiButton",
+            ["OnSetBrickVisibilityStatus"] = "isApprovedToggle",
+            ["ProfileButtonTapped"] = "profilePicButton",
+            ["OpenDateAndTimePicker"] = "scheduleDateTimeButton",
+            ["SkipGiftAnimation"] = "buttonSkip",
+            ["SendPingView.SendPingButtonTapped"] = "sendButton",
+            ["SendPingView.SendToOtherToggleTapped"] = "giftToSomeOneToggle",
+            // The form calls it itself, once the player confirms a ping with no animation.
+            ["SendPingView.SendButtonTapped"] = null,
+        };
+
+        public static GameObject Build()
         {
             if (Root != null) UnityEngine.Object.DestroyImmediate(Root);
             objects.Clear();
+            menuScreens.Clear();
             Root = new GameObject("Scene");
             Root.SetActive(false);
             app = SceneBuilder.Child("App", Root.transform).transform;
@@ -39,8 +63,12 @@ namespace WOK.Example
                 objects[type] = SceneBuilder.Child(type.Name, parent).AddComponent(type);
             }
 
+            // The menu screens that have no class of their own are plain menu screens.
+            foreach (var name in new[] { "SettingsView", "EventReminderView", "NotificationsView", "FindBrickView", "PurchaseView", "ScanGatewayView", "OrganizationMainView" })
+                menuScreens.Add(SceneBuilder.Child(name, app).AddComponent<WOK.UI.BaseView>());
+
             Set<AppBootstrap>("segueToFirstView", Segue(Root.transform, "LoginView"));
-            foreach (var owner in objects.Values.ToList())
+            foreach (var owner in objects.Values.Concat(menuScreens).ToList())
             {
                 foreach (var field in SceneBuilder.SerializedFields(owner.GetType()).Where(f => f.FieldType == typeof(UISegue) && f.Name.StartsWith("segueTo") && f.GetValue(owner) == null))
                 {
@@ -65,7 +93,6 @@ namespace WOK.Example
             Set<Models.GiftAnimationsModel>("renderTexture", renderTexture);
             Set<Models.ManageARModel>("appCanvas", app.gameObject);
             Set<Models.ManageARModel>("arWalls", walls.ToList());
-            Set<Models.DeeplinkModel>("DeepLinkURL", deepLink);
             if (Find("ARPingDetailsView") is Component arDetails)
             {
                 Set(Find("ARView"), "ARPingDetailsObject", arDetails.gameObject);
@@ -75,7 +102,7 @@ namespace WOK.Example
 
             if (Find("BusinessARPingDetailsView") is Component businessDetails) Set(businessDetails, "ARViewObject", walls[1]);
 
-            foreach (var owner in objects.Values.ToList()) SceneBuilder.Fill(owner, Shared);
+            foreach (var owner in objects.Values.Concat(menuScreens).ToList()) SceneBuilder.Fill(owner, Shared);
 
             // List cell prototypes carry the cell class their list's owner reads.
             foreach (var (view, lists, cell) in new[] {
@@ -95,8 +122,6 @@ namespace WOK.Example
             foreach (var grid in Root.GetComponentsInChildren<WOK.UI.UIBrickDetailsGrid>(true))
             {
                 var cellPrefab = SceneBuilder.Prefab(typeof(WOK.UI.UIBrickDetailsCell), "Untagged", prefabs.transform);
-                var toggle = (Toggle)Get(cellPrefab.GetComponent<WOK.UI.UIBrickDetailsCell>(), "isApprovedToggle");
-                toggle.onValueChanged.AddPersistentListener(cellPrefab.GetComponent<WOK.UI.UIBrickDetailsCell>(), "OnSetBrickVisibilityStatus");
                 Field(typeof(UnityEngine.UI.Extensions.FancyGridView<WOK.Data.BrickData, WOK.Data.BrickDetailsContext>), "cellPrefab").SetValue(grid, cellPrefab);
             }
             // The profile's edit buttons make their field editable; its eye button shows the password field.
@@ -127,6 +152,8 @@ namespace WOK.Example
             // The contact suggestions scroll inside their own view, which the send form hides; the
             // sent-ping popup's button ends the send session and goes back to the wall.
             var send = Find("SendPingView");
+            // No picture is chosen until the player picks one, as the form's Reset leaves it.
+            ((Component)Get(send, "pingImage")).gameObject.SetActive(false);
             ((Component)Get(send, "contactsList")).transform.SetParent(((GameObject)Get(send, "contactScrollView")).transform, false);
             var popup = View("GiftSendConfirmationPopupView").transform;
             var ok = SceneBuilder.Child("OK", popup).AddComponent<Button>();
@@ -141,8 +168,35 @@ namespace WOK.Example
                 if (Find(name) is Component modal && Get(modal, "buttonPrototype") is UnityEngine.UI.Button prototype)
                     prototype.onClick.AddPersistentListener(modal, "ButtonTapped", prototype);
 
+            // My pings' three counts open their lists.
+            var myPingsView = Find("MyPingsView");
+            foreach (var (name, index) in new[] { "ownPingsButton", "giftedPingsButton", "receivedPingsButton" }.Select((n, i) => (n, i)))
+                ((Button)SceneBuilder.Make(typeof(Button), name, myPingsView.transform)).onClick.AddPersistentListener(myPingsView, "PingsButtonTapped", index);
+            // The bottom bars' taps come through BottomMenuController's buttons.
+            foreach (var ui in Root.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.GetType().Namespace == "WOK.UI" && !(c is WOK.UI.UIBottomMenu)).ToList())
+                WireControls(ui);
+
             Root.SetActive(true);
             return Root;
+        }
+
+        /// <summary>Wires each button and toggle of a UI object to the handler it is named for (On
+        /// Click, On Value Changed), as the scene does; a control the object holds no field for is
+        /// a button of that name under it.</summary>
+        static void WireControls(Component owner)
+        {
+            foreach (var method in owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.GetParameters().Length == 0))
+            {
+                var match = Handler.Match(method.Name);
+                if (!Controls.TryGetValue(owner.GetType().Name + "." + method.Name, out var control) && !Controls.TryGetValue(method.Name, out control))
+                    control = match.Success ? Regex.Replace(match.Groups["control"].Value, "^[A-Z]+(?=[A-Z][a-z])|^[A-Z]", m => m.Value.ToLowerInvariant()) : null;
+                if (control == null) continue;
+                var field = owner.GetType().GetField(control, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
+                var value = field?.GetValue(owner);
+                if (value is GameObject go) value = go.GetComponent<Button>() ?? go.AddComponent<Button>();
+                if (value is Toggle toggle) toggle.onValueChanged.AddPersistentListener(owner, method.Name);
+                else ((Button)(value ?? SceneBuilder.Make(typeof(Button), control, owner.transform))).onClick.AddPersistentListener(owner, method.Name);
+            }
         }
 
         /// <summary>The classes the scene holds an object of: APIModel, the bootstrap, the models and

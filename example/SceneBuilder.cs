@@ -41,7 +41,7 @@ namespace WOK.Example
             }
         }
 
-        static object Make(Type type, string name, Transform parent, Func<Type, UnityEngine.Object> shared)
+        public static object Make(Type type, string name, Transform parent, Func<Type, UnityEngine.Object> shared = null)
         {
             var fromScene = shared?.Invoke(type);
             if (fromScene != null) return fromScene;
