@@ -8,7 +8,7 @@ namespace WOK.Server
     public class Ping
     {
         public string Id = Guid.NewGuid().ToString("N");
-        public string OwnerId, Type = "PAID", Code;
+        public string OwnerId, Type = "FREE", Code;
         public bool Sent, Delivered;
         public string SenderId, SenderName, ReceiverId, ReceiverEmail, ReceiverName, ReceiverPhone, Delivery, Link;
         public string OccasionId, AnimationId, Message, Image, Thumbnail, BusinessId, LabelId;
@@ -27,7 +27,7 @@ namespace WOK.Server
 
     public partial class Store
     {
-        /// <summary>Pings every new user starts with: one FREE (email only) and the rest PAID.</summary>
+        /// <summary>Pings every new user starts with, all FREE (email only): only a purchase gives PAID ones.</summary>
         public const int StartPings = 3;
         /// <summary>A ping reported this often leaves the wall.</summary>
         public const int ReportLimit = 3;
@@ -35,25 +35,16 @@ namespace WOK.Server
 
         public readonly List<Ping> Pings = new();
         public readonly List<Contact> Contacts = new();
-        /// <summary>Users whose subscription sends without owned pings.</summary>
-        public readonly HashSet<string> UnlimitedUsers = new();
         readonly HashSet<string> wallets = new();
         public readonly HashSet<string> AlertsOff = new();
         int nextCode = 100000;
 
         public string NewCode() => (++nextCode).ToString();
 
-
-        /// <summary>Adds unsent pings to a user's wallet (what a purchase does).</summary>
-        public void GivePings(User user, int count, string type = "PAID")
-        {
-            lock (Lock) for (int i = 0; i < count; i++) Pings.Add(new Ping { OwnerId = user.Id, Type = type });
-        }
-
         /// <summary>Before each request: the new user's wallet, invited pings claimed by email, due pings delivered.</summary>
         public void Prepare(User user)
         {
-            if (wallets.Add(user.Id)) { GivePings(user, 1, "FREE"); GivePings(user, StartPings - 1); }
+            if (wallets.Add(user.Id)) for (int i = 0; i < StartPings; i++) Pings.Add(new Ping { OwnerId = user.Id });
             foreach (var p in Pings.Where(p => p.Sent && p.ReceiverId == null && Same(p.ReceiverEmail, user.Email))) p.ReceiverId = user.Id;
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             foreach (var p in Pings.Where(p => p.Sent && !p.Delivered && p.DeliverAt <= now).ToList()) Deliver(p);
@@ -284,7 +275,7 @@ namespace WOK.Server
                     GiftedPings = store.Gifted(u).Count(),
                     ReceivedPings = store.Received(u).Count(),
                 },
-                IsUnlimited = store.UnlimitedUsers.Contains(u.Id),
+                IsUnlimited = false,
             })));
 
             api.MapGet("/bricks/mine", (HttpContext c) => store.Signed(c, u => Reply.Ok(new
@@ -334,7 +325,6 @@ namespace WOK.Server
                 var owned = store.Pings.Where(p => p.OwnerId == u.Id && !p.Sent);
                 var ping = string.IsNullOrEmpty(b.Id) ? owned.FirstOrDefault() : owned.FirstOrDefault(p => p.Id == b.Id);
                 if (ping == null && !string.IsNullOrEmpty(b.Id)) return Reply.Fail("This Ping is not yours to send");
-                if (ping == null && store.UnlimitedUsers.Contains(u.Id)) store.Pings.Add(ping = new Ping { OwnerId = u.Id });
                 if (ping == null) return Reply.Fail("You have no Pings left");
                 if (ping.Type == "FREE" && delivery == "1") return Reply.Fail("A free Ping can only be delivered by email");
 
