@@ -21,7 +21,7 @@ namespace WOK.Server
                 o.SerializerOptions.NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowReadingFromString;
             });
             var app = builder.Build();
-            var store = new Store(builder.Configuration);
+            var store = new Store();
             app.MapGroup("/api/v2").MapAccount(store);
             app.MapSignInReturn();
             app.MapGroup("/api/v2").MapPurchases(store);

@@ -22,27 +22,21 @@ namespace WOK.Server
 
     public partial class Store
     {
-        readonly TimeSpan tokenLifetime;
         public readonly object Lock = new object();
         public readonly List<User> Users = new List<User>();
-        readonly ConcurrentDictionary<string, (string userId, DateTime expires)> tokens = new ConcurrentDictionary<string, (string, DateTime)>();
+        readonly ConcurrentDictionary<string, string> tokens = new ConcurrentDictionary<string, string>();
         readonly ConcurrentDictionary<string, string> codes = new ConcurrentDictionary<string, string>();
-
-        public Store(IConfiguration config)
-        {
-            tokenLifetime = TimeSpan.FromSeconds(double.TryParse(config["token-lifetime"], out var s) ? s : 86400);
-        }
 
         public string IssueToken(User user)
         {
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
-            tokens[token] = (user.Id, DateTime.UtcNow + tokenLifetime);
+            tokens[token] = user.Id;
             return token;
         }
 
         public void RevokeTokens(User user)
         {
-            foreach (var t in tokens.Where(t => t.Value.userId == user.Id).ToList()) tokens.TryRemove(t.Key, out _);
+            foreach (var t in tokens.Where(t => t.Value == user.Id).ToList()) tokens.TryRemove(t.Key, out _);
         }
 
         /// <summary>The signed-in user of a request, or the failure to answer with.</summary>
@@ -51,11 +45,10 @@ namespace WOK.Server
             failure = null;
             var header = context.Request.Headers.Authorization.ToString();
             if (!header.StartsWith("Bearer ")) { failure = Reply.Fail("Access token is missing", 401); return null; }
-            if (!tokens.TryGetValue(header.Substring(7), out var entry)) { failure = Reply.Fail("Access token is invalid", 401); return null; }
-            if (entry.expires < DateTime.UtcNow) { failure = Reply.Fail("Access token has expired", 401); return null; }
+            if (!tokens.TryGetValue(header.Substring(7), out var userId)) { failure = Reply.Fail("Access token is invalid", 401); return null; }
             lock (Lock)
             {
-                var user = Users.FirstOrDefault(u => u.Id == entry.userId);
+                var user = Users.FirstOrDefault(u => u.Id == userId);
                 if (user == null) failure = Reply.Fail("Access token is invalid", 401);
                 return user;
             }

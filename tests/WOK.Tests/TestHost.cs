@@ -26,7 +26,7 @@ namespace WOK.Tests
             if (server != null) return;
             int port = 5200 + Environment.ProcessId % 700;
             Environment.SetEnvironmentVariable("WOK_BASE_URL", $"http://127.0.0.1:{port}/");
-            server = WOK.Server.Program.Build(new[] { "--urls", $"http://127.0.0.1:{port}", "--token-lifetime", "3600" });
+            server = WOK.Server.Program.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
             server.StartAsync().Wait();
             var original = Console.Out;
             Console.SetOut(new Tee(original, console));
