@@ -222,7 +222,6 @@ namespace WOK.Server
                 if (!request.HasFormContentType) return Reply.Fail("Please send the picture as a form");
                 var file = (await request.ReadFormAsync()).Files.GetFile("file");
                 if (file == null || file.Length < 4) return Reply.Fail("No picture was sent");
-                if (file.Length > 5 << 20) return Reply.Fail("The picture is larger than 5 MB", 413);
                 using var stream = new MemoryStream();
                 await file.CopyToAsync(stream);
                 var bytes = stream.ToArray();

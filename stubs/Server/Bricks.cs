@@ -150,23 +150,16 @@ namespace WOK.Server
             IResult Paged(IEnumerable<object> page, int pageNo, int limit, int total, object extra = null) =>
                 Reply.Ok(extra ?? new { Bricks = page }, pagination: Reply.Page(pageNo, limit, total));
 
-            IResult BadPage(int page, int limit) =>
-                page < 1 ? Reply.Fail("Page starts at 1") : limit < 1 || limit > 100 ? Reply.Fail("Limit must be 1 to 100") : null;
-
             Ping Find(User u, string id) => store.Pings.FirstOrDefault(p => p.Id == id && store.CanSee(p, u));
 
-            api.MapGet("/bricks/wall", (HttpContext c, int Page = 1, int Limit = 50, string SortBy = null, string SortOrder = null) => store.Signed(c, u =>
+            api.MapGet("/bricks/wall", (HttpContext c, int Page = 1, int Limit = 50) => store.Signed(c, u =>
             {
-                if (BadPage(Page, Limit) is IResult bad) return bad;
-                if (!string.IsNullOrEmpty(SortBy) && SortBy != "created_at") return Reply.Fail("Unknown sort field");
                 var wall = store.Wall(u).ToList();
-                if (SortOrder == "asc") wall.Reverse();
                 return Paged(wall.Skip((Page - 1) * Limit).Take(Limit).Select(p => store.View(p, u, c)), Page, Limit, wall.Count);
             }));
 
             api.MapGet("/bricks/search", (HttpContext c, int Type, string Search, int Page = 1, int Limit = 50, string LastBrickCodes = null) => store.Signed(c, u =>
             {
-                if (BadPage(Page, Limit) is IResult bad) return bad;
                 if (string.IsNullOrWhiteSpace(Search)) return Reply.Fail("Search text is required");
                 var wall = store.Wall(u).ToList();
                 Ping target = null;
@@ -206,7 +199,6 @@ namespace WOK.Server
 
             api.MapGet("/bricks/details-v2", (HttpContext c, string Code, string ComeFrom, int Page = 1, int Limit = 5) => store.Signed(c, u =>
             {
-                if (BadPage(Page, Limit) is IResult bad) return bad;
                 if (string.IsNullOrEmpty(Code)) return Reply.Fail("Code is required");
                 var list = (ComeFrom switch
                 {
