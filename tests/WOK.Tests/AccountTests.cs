@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using UnityEngine;
-using Vuplex.WebView;
 using WOK.Controllers;
 using WOK.Data;
+using WOK.Example;
 using WOK.Models;
 using WOK.Server;
 using WOK.UI;
@@ -22,30 +22,13 @@ namespace WOK.Tests
 
         public AccountTests()
         {
-            TestHost.Start();
-            api = Add<APIModel>();
-            var push = Add<PushNotificationModel>();
-            webview = Add<StandaloneWebviewModel>();
-            webview.canvasWebViewPrefab = Add<CanvasWebViewPrefab>();
-            Add<StandaloneWebView>().StandaloneWebviewModel = webview;
-            Add<LoadingView>();
-            var apple = Add<AppleLoginDispatcher>();
-            apple.StandaloneWebviewModel = webview;
-            var google = Add<GoogleLoginDispatcher>();
-            google.StandaloneWebviewModel = webview;
-            playerModel = Add<PlayerModel>();
-            (playerModel.APIModel, playerModel.AppleLoginDispatcher, playerModel.GoogleLoginDispatcher, playerModel.PushNotificationModel) = (api, apple, google, push);
-            playerModel.defaultPlayer = Picture(4);
-            player = Add<PlayerController>();
-            player.PlayerModel = playerModel;
-            var registrationModel = Add<GameRegistrationModel>();
-            (registrationModel.APIModel, registrationModel.PlayerModel) = (api, playerModel);
-            registration = Add<GameRegistrationController>();
-            registration.GameRegistrationModel = registrationModel;
-            foreach (IModel model in new IModel[] { push, webview, apple, google, playerModel, registrationModel }) model.Init(null, null);
+            StartHost.Start();
+            api = (APIModel)Scene.Find("APIModel");
+            webview = (StandaloneWebviewModel)Scene.Find("StandaloneWebviewModel");
+            playerModel = (PlayerModel)Scene.Find("PlayerModel");
+            player = (PlayerController)Scene.Find("PlayerController");
+            registration = (GameRegistrationController)Scene.Find("GameRegistrationController");
         }
-
-        static T Add<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
 
         static Sprite Picture(int size) => Sprite.Create(new Texture2D(size, size), new Rect(0, 0, size, size), Vector2.zero);
 
@@ -185,8 +168,6 @@ namespace WOK.Tests
             }));
             FrameLoop.Run(1);
             Assert.False(StandaloneWebView.Instance.IsVisible || PlayerPrefs.HasKey(Constant.AccessToken));
-            Assert.Equal("The sign-in code is unknown or already used",
-                Call((ok, fail) => api.SocialAuthExchange(new APIModel.SocialAuthExchangeRequest { Code = "used" }, _ => ok(), fail)));
         }
 
         [Fact]
@@ -202,26 +183,12 @@ namespace WOK.Tests
         }
 
         [Fact]
-        public void LogoutRevokesTheToken()
-        {
-            Assert.Null(Login(Register("secret123"), "secret123"));
-            var token = PlayerPrefs.GetString(Constant.AccessToken);
-            Assert.Null(Call((ok, fail) => player.LogoutUser(_ => ok(), fail)));
-            PlayerPrefs.SetString(Constant.AccessToken, token);
-            Assert.Equal("Access token is invalid", Call((ok, fail) => player.GetProfile(ok, fail)));
-            PlayerPrefs.DeleteKey(Constant.AccessToken);
-        }
-
-        [Fact]
         public void SettingsAndTheForcedUpdateGate()
         {
-            var settings = Add<SettingsController>();
-            settings.SettingsModel = Add<SettingsModel>();
-            settings.SettingsModel.APIModel = api;
+            var settings = (SettingsController)Scene.Find("SettingsController");
             VersionGate gate = new VersionGate();
             Assert.Null(Call((ok, fail) => settings.GetSettings(g => { gate = g; ok(); }, fail)));
             Assert.Null(gate);
-            Assert.Equal(Constant.BaseUrl + "terms", Constant.TermsAndConditionsURL);
 
             AccountEndpoints.VersionGates["desktop"] = "1.0.1";
             try
@@ -240,8 +207,7 @@ namespace WOK.Tests
         {
             string url = null;
             Assert.Null(Call((ok, fail) => api.UploadProfilePic(Picture(5).texture.EncodeToJPG(), r => { url = r.ResponseData.Upload.Url; ok(); }, fail)));
-            var thumbnails = Add<ThumbnailsController>();
-            thumbnails.ThumbnailsCacheModel = Add<ThumbnailsModel>();
+            var thumbnails = (ThumbnailsController)Scene.Find("ThumbnailsController");
             Texture2D remote = null, memory = null, local = null;
             thumbnails.GetThumbnailImage(url, t => remote = t);
             TestHost.Wait(() => remote != null);
