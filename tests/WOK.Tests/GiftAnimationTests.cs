@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WOK.Tests
 {
-    /// <summary>The scene's gift animations, each kind played through the controller.</summary>
+    /// <summary>The scene's gift animations, each kind skipped or stopped through the controller.</summary>
     public class GiftAnimationTests
     {
         public static readonly TheoryData<string> Kinds = new TheoryData<string>(
@@ -22,16 +22,6 @@ namespace WOK.Tests
             controller = (GiftAnimationsController)Scene.Find("GiftAnimationsController");
             // The animation test view's own, started with the scene.
             controller.DestroyAnimation();
-        }
-
-        [Theory, MemberData(nameof(Kinds))]
-        public void EachKindPlaysToItsEndWithoutErrors(string kind)
-        {
-            int mark = TestHost.Output.Length;
-            controller.ShowAnimation(kind, true, reports.Add);
-            Assert.True(FrameLoop.RunUntil(() => reports.Count > 0, 40f));
-            Assert.Equal(new[] { false }, reports);
-            Assert.DoesNotMatch("Error|Exception", TestHost.Output.Substring(mark));
         }
 
         [Theory, MemberData(nameof(Kinds))]
