@@ -29,12 +29,12 @@ namespace WOK.Tests
             Assert.True(StartHost.Visible("StandaloneWebView"));
             Assert.Contains("20 Pings: $14.99", Do("tap StandaloneWebviewModel/canvasWebViewPrefab WebView"));
             Assert.Contains("= \"\"", Do("tap PurchaseController BusinessCode"));
-            Do("tap StandaloneWebView CloseButtonTapped");
+            Do("tap StandaloneWebView/closeButton Press");
             Assert.False(StartHost.Visible("StandaloneWebView"));
 
             Do("tap PurchaseController SetSubscriptionPackage wok.plan.monthly", "tap PurchaseController BuySubscription true");
             Assert.Contains("Monthly plan", Do("tap StandaloneWebviewModel/canvasWebViewPrefab WebView"));
-            Do("tap StandaloneWebView CloseButtonTapped", "tap PurchaseController GetSubscriptionStatus");
+            Do("tap StandaloneWebView/closeButton Press", "tap PurchaseController GetSubscriptionStatus");
             Assert.Contains("\"Provider\":2,\"Status\":\"unsubscribed\",\"IsSubscribed\":false,\"IsTrialEligible\":true", Do("tap PurchaseController GetSubscriptionStatusData"));
             // Provider 2: each call goes to the server, which holds no paid plan for this user.
             Assert.Contains("OnFailed(\"You have no subscription to change\")", Do("tap PurchaseController ChangeSubscription"));

@@ -23,10 +23,10 @@ namespace WOK.Tests
             SignIn();
             string email = TestHost.UniqueEmail(), picture = Path.Combine(Application.persistentDataPath, "me.png");
             File.WriteAllBytes(picture, new Texture2D(6, 6).EncodeToPNG());
-            DoAll("tap BottomMenuController MyProfileButtonTapped", "file " + picture, "tap MyProfileView ProfileButtonTapped",
+            DoAll("tap BottomMenuController/myProfileButton Press", "file " + picture, "tap MyProfileView/profilePicButton Press",
                 "type MyProfileView/fullNameInputField \"Ann Lee\"", "type MyProfileView/phoneNumberInputField 7700900123",
                 "pick MyProfileView/countryCodesDropdown \"United Kingdom (+44)\"", "type MyProfileView/emailInputField " + email,
-                "type MyProfileView/passwordInputField newpass123", "tap MyProfileView SaveButtonTappaed");
+                "type MyProfileView/passwordInputField newpass123", "tap MyProfileView/saveButton Press");
             Assert.True(Visible("UpdateProfileOtpView"));
             Assert.Contains("OnFailed(\"The code is wrong or has expired\")", DoAll("tap PlayerController SetOTP 000000", "tap PlayerController UpdateProfileSendOTP"));
             Do("tap PlayerController UpdateProfileResendOTP");
@@ -36,11 +36,11 @@ namespace WOK.Tests
             Assert.Contains($"\"Name\":\"Ann Lee\",\"Email\":\"{email}\",\"PhoneNumber\":\"+447700900123\",\"Password\":\"newpass123\"", Do("tap PlayerController GetUserData"));
             Assert.Contains("\"width\":6", Do("tap PlayerController GetUserData"));
 
-            DoAll("tap MyProfileView LogoutButtonTapped", "tap ModalView/YES Press", "tap ModalView/Ok Press");
+            DoAll("tap MyProfileView/logoutButton Press", "tap ModalView/YES Press", "tap ModalView/Ok Press");
             Assert.True(Visible("LoginView"));
             Assert.Contains("LoginUser.OnSuccess", DoAll("tap PlayerController SetUserEmail " + email, "tap PlayerController SetUserPassword newpass123", "tap PlayerController LoginUser"));
-            DoAll("tap LoginView/segueToMainView Perform", "tap MainView MenuButtonTapped", "tap SliderView MyProfileButtonTapped",
-                "tap MyProfileView DeleteAccountButtonTapped", "tap PlayerController DeleteAccountSendOTP");
+            DoAll("tap LoginView/segueToMainView Perform", "tap MainView/menuButton Press", "tap SliderView/myProfileButton Press",
+                "tap MyProfileView/deleteAccountButton Press", "tap PlayerController DeleteAccountSendOTP");
             Do("tap PlayerController SetOTP " + TestHost.LastCode(email));
             Assert.Contains("DeleteAccount.OnSuccess", Do("tap PlayerController DeleteAccount"));
             Do("tap DeleteAccountView/segueToLoginView Perform");
@@ -52,10 +52,12 @@ namespace WOK.Tests
         {
             Start();
             Assert.Contains("GoogleLogin.OnSuccess(False)", Do("tap PlayerController GoogleLogin"));
-            DoAll("tap LoginView/segueToAdditionalProfileView Perform", "type AdditionalProfileView/phoneNumberInputField 12", "tap AdditionalProfileView SaveButtonTappaed");
-            Assert.Equal(Constant.CHECK_INVALID_PHONENUMBER_FORMAT, Texts("AdditionalProfileView/errorIndicatorText"));
+            DoAll("tap LoginView/segueToAdditionalProfileView Perform", "type AdditionalProfileView/phoneNumberInputField 12", "tap AdditionalProfileView/saveButton Press");
+            // Save stays disabled until the number is valid.
+            Assert.False(Program.Resolve("AdditionalProfileView/saveButton").GetComponent<UnityEngine.UI.Button>().interactable);
+            Assert.True(Visible("AdditionalProfileView"));
             DoAll("pick AdditionalProfileView/countryCodesDropdown \"United Kingdom (+44)\"", "type AdditionalProfileView/phoneNumberInputField 7700900123",
-                "tap AdditionalProfileView SaveButtonTappaed");
+                "tap AdditionalProfileView/saveButton Press");
             Assert.True(Visible("PurchaseView"));
             Assert.Contains("\"PhoneNumber\":\"+447700900123\"", Do("tap PlayerController GetUserData"));
         }
@@ -65,12 +67,26 @@ namespace WOK.Tests
         {
             Start();
             SignIn();
-            Do("tap BottomMenuController MyProfileButtonTapped");
+            Do("tap BottomMenuController/myProfileButton Press");
             Assert.True(Visible("MyProfileView"));
-            DoAll("tap MyProfileView MenuButtonTapped", "tap SliderView ManageNotificationButtonTapped");
+            DoAll("tap MyProfileView/menuButton Press", "tap SliderView/manageNotificationButton Press");
             Assert.True(Visible("ManagePushNotificationsView"));
-            DoAll("tap ManagePushNotificationsView MenuButtonTapped", "tap SliderView HomeButtonTapped");
+            DoAll("tap ManagePushNotificationsView/menuButton Press", "tap SliderView/homeButton Press");
             Assert.True(Visible("MainView"));
+            // A screen with no class of its own is left by a menu move too.
+            DoAll("tap MainView/menuButton Press", "tap SliderView/notificationButton Press", "tap NotificationsView/menuButton Press", "tap SliderView/myPingsButton Press");
+            Assert.True(Visible("MyPingsView") && !Visible("NotificationsView"));
+
+            // A menu move ends the ping being composed: Send on another owned ping takes that one.
+            var field = typeof(WOK.Models.SendBrickModel).GetField("SendBrickData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            string Draft() => ((WOK.Data.Brick)field.GetValue(Scene.Find("SendBrickModel"))).Id;
+            Do("tap BottomMenuController/sendGiftButton Press");
+            string first = Draft();
+            DoAll("tap SendPingView/menuButton Press", "tap SliderView/myPingsButton Press", "tap MyPingsView/ownPingsButton Press",
+                "tap MyPingDetailsView/ownedPingList/cellPrototype(Clone)#1/sendButton Press");
+            Assert.True(Visible("SendPingView"));
+            Assert.NotEqual(first, Draft());
+            Do("tap SendPingView/backButton Press");
 
             // The wallet's pings spent elsewhere, the player asks to send one.
             var api = (APIModel)Scene.Find("APIModel");
@@ -81,7 +97,7 @@ namespace WOK.Tests
                 api.SendPing(request, _ => sent = true, null);
                 TestHost.Wait(() => sent);
             }
-            DoAll("tap BricksController LoadAllBricksData", "tap MainView/uiBottomMenu SendGiftButtonTapped");
+            DoAll("tap BricksController LoadAllBricksData", "tap BottomMenuController/sendGiftButton Press");
             Assert.Contains("No Pings", Texts("ModalView"));
             Do("tap ModalView/YES Press");
             Assert.True(Visible("PurchaseView"));

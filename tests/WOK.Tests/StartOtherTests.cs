@@ -19,14 +19,14 @@ namespace WOK.Tests
 
         static string Do(params string[] lines) => string.Concat(lines.Select(StartHost.Do));
 
-        static string PickDate(string date) => Do("tap AddReminderView OpenDateAndTimePicker", "type DateTimePickerPopupView/dateInputField " + date,
+        static string PickDate(string date) => Do("tap AddReminderView/scheduleDateTimeButton Press", "type DateTimePickerPopupView/dateInputField " + date,
             "type DateTimePickerPopupView/timeInputField 09:30", "pick DateTimePickerPopupView/timeZoneDropdown Europe/Paris",
-            "tap DateTimePickerPopupView ConfirmButtonTapped", "tap AddReminderView SetReminderButtonTapped");
+            "tap DateTimePickerPopupView/confirmButton Press", "tap AddReminderView/SetReminderButton Press");
 
         [Fact]
         public void AddsEditsAndDeletesAReminder()
         {
-            Do("tap MainView MenuButtonTapped", "tap SliderView EventReminderButtonTapped", "tap ReminderController InitSetReminder",
+            Do("tap MainView/menuButton Press", "tap SliderView/eventReminderButton Press", "tap ReminderController InitSetReminder",
                 "tap EventReminderView/segueToAddReminderView Perform", "type AddReminderView/titleInputField \"Call Sam\"",
                 "type AddReminderView/noteInputField \"About the trip\"");
             PickDate("2020-05-04");
@@ -41,7 +41,7 @@ namespace WOK.Tests
 
             Do("tap ReminderController InitSetReminder " + added.Id, "tap EventReminderView/segueToAddReminderView Perform");
             Assert.Equal("Edit Reminder", StartHost.Texts("AddReminderView/titleText"));
-            Do("type AddReminderView/titleInputField \"Call Sam back\"", "tap AddReminderView SetReminderButtonTapped",
+            Do("type AddReminderView/titleInputField \"Call Sam back\"", "tap AddReminderView/SetReminderButton Press",
                 "tap ReminderAddedPopupView/segueToEventReminderView Perform", "tap ReminderController GetReminders");
             Assert.Equal((added.Id, "Call Sam back"), (model.Reminders.Single().Id, model.Reminders.Single().Label));
             Do("tap ReminderController DeleteReminder " + added.Id);
@@ -56,7 +56,7 @@ namespace WOK.Tests
                 "tap ReminderController SetReminderNote \"All of them\"",
                 $"tap ReminderController SetRemiderTimer {DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 2} Europe/Paris", "tap ReminderController AddReminder");
             Thread.Sleep(2100);
-            Do("tap MainView MenuButtonTapped", "tap SliderView NotificationButtonTapped", "tap NotificationController GetNotifications");
+            Do("tap MainView/menuButton Press", "tap SliderView/notificationButton Press", "tap NotificationController GetNotifications");
             var model = (NotificationModel)Scene.Find("NotificationModel");
             var notification = Assert.Single(model.Notifications);
             Assert.Equal("Reminder: Water the plants", notification.Title);
@@ -66,11 +66,11 @@ namespace WOK.Tests
             Do("tap NotificationController DeleteNotification " + notification.Id, "tap NotificationController GetNotifications");
             Assert.Empty(model.Notifications);
 
-            Do("tap SliderView ManageNotificationButtonTapped", "toggle ManagePushNotificationsView/notificationToggle off");
+            Do("tap SliderView/manageNotificationButton Press", "toggle ManagePushNotificationsView/notificationToggle off");
             Assert.Contains("= 0", Do("tap PlayerController NotificationState"));
 
             Do("push \"title=You've got a Ping\" \"message=Sam sent you a Ping\"");
-            Assert.Equal("You've got a Ping\nSam sent you a Ping", StartHost.Texts("NotifiactionPopupView"));
+            Assert.Equal("You've got a Ping\nSam sent you a Ping\ncloseButton", StartHost.Texts("NotifiactionPopupView"));
             FrameLoop.Run(5.5f);
             Assert.False(StartHost.Visible("NotifiactionPopupView"));
 
@@ -82,14 +82,17 @@ namespace WOK.Tests
         [Fact]
         public void OpensAPingOnTheARWallAndLeavesIt()
         {
-            Do("tap MainView ARButtonTapped", "tap ARView/gridView/cellPrototype(Clone)/button Press");
+            Do("tap MainView/arButton Press", "tap ARView/gridView/cellPrototype(Clone)/button Press");
             Assert.False(Program.Resolve("App").activeSelf);
             Assert.False(Program.Resolve("ARView").activeSelf);
             Assert.StartsWith("<b><size=36>Message :</size></b> ", StartHost.Texts("ARPingDetailsView/messageText"));
-            Do("tap ARSceneView BackButtonTapped");
+            int likes = int.Parse(StartHost.Texts("ARPingDetailsView/likeCountText"));
+            Do("tap ARPingDetailsView/likeEmojiButton Press");
+            Assert.Equal((likes + 1).ToString(), StartHost.Texts("ARPingDetailsView/likeCountText"));
+            Do("tap ARSceneView/backButton Press");
             Assert.True(Program.Resolve("ARView").activeSelf);
             Assert.False(Program.Resolve("ARPingDetailsView").activeSelf);
-            Do("tap ARSceneView BackButtonTapped");
+            Do("tap ARSceneView/backButton Press");
             Assert.True(Program.Resolve("App").activeSelf);
             Assert.False(Program.Resolve("AR").activeSelf);
         }
@@ -109,7 +112,7 @@ namespace WOK.Tests
             FrameLoop.Run(1f);
             Assert.Equal(0f, panel.anchoredPosition.y);
 
-            Do("tap MainView MenuButtonTapped", "tap SliderView MyProfileButtonTapped");
+            Do("tap MainView/menuButton Press", "tap SliderView/myProfileButton Press");
             Assert.Null(camera.targetTexture);
         }
     }

@@ -25,13 +25,15 @@ namespace WOK.Tests
         {
             StartHost.Start();
             StartHost.SignIn();
-            Run("tap MainView/uiBottomMenu SendGiftButtonTapped", "type SendPingView/firstNameInputField Bob", "type SendPingView/lastNameInputField Ray",
+            Run("tap BottomMenuController/sendGiftButton Press", "type SendPingView/firstNameInputField Bob", "type SendPingView/lastNameInputField Ray",
                 "type SendPingView/emailInputField bob.ray@example.com", "type SendPingView/phoneNumberInputField 5551234567",
                 "type SendPingView/personalMessageInputField \"You are an idiot\"", "toggle SendPingView/SendPingConfirmationToggle on",
-                "pick SendPingView/animationDropdown Hearts", "file " + Picture(), "tap SendPingView ChoosePingImageButtonTapped", "tap ModalView/Photos Press",
-                "tap SendPingView PreviewButtonTapped");
+                "pick SendPingView/animationDropdown Hearts");
+            // Everything but the picture: the form does not preview yet.
+            Assert.False(Program.Resolve("SendPingView/previewButton").GetComponent<UnityEngine.UI.Button>().interactable);
+            Run("file " + Picture(), "tap SendPingView/choosePingImageButton Press", "tap ModalView/Photos Press", "tap SendPingView/previewButton Press");
             Assert.Contains("not allowed: \"idiot\"", StartHost.Texts("ModalView"));
-            Run("tap ModalView/OK Press", "type SendPingView/personalMessageInputField \"Happy birthday!\"", "tap SendPingView PreviewButtonTapped");
+            Run("tap ModalView/OK Press", "type SendPingView/personalMessageInputField \"Happy birthday!\"", "tap SendPingView/previewButton Press");
             Assert.True(FrameLoop.RunUntil(() => StartHost.Visible("ModalView"), 30f));
             Assert.Contains("Your Ping has been sent", Run("tap ModalView/YES Press"));
             Run("tap GiftSendConfirmationPopupView/OK Press");
@@ -39,28 +41,28 @@ namespace WOK.Tests
 
             // The receiver is suggested as a contact; picked, it fills the form for a scheduled ping
             // with a gallery picture and no animation.
-            Run("tap MainView/uiBottomMenu SendGiftButtonTapped", "type SendPingView/firstNameInputField Bo");
+            Run("tap BottomMenuController/sendGiftButton Press", "type SendPingView/firstNameInputField Bo");
             Assert.Contains("Bob Ray", StartHost.Texts("SendPingView/contactScrollView"));
-            Run("tap SendPingView/contactsList/cellPrototype(Clone) ContactButtonTapped");
+            Run("tap SendPingView/contactsList/cellPrototype(Clone)/contactButton Press");
             Assert.Equal("bob.ray@example.com", Program.Resolve("SendPingView/emailInputField").GetComponentInChildren<TMP_InputField>().text);
             Assert.Equal("", StartHost.Texts("SendPingView/contactScrollView"));
             Run("type SendPingView/personalMessageInputField \"See you soon\"", "toggle SendPingView/SendPingConfirmationToggle on",
-                "tap SendPingView ChoosePingImageButtonTapped", "tap ModalView/Gallery Press", "tap GalleryController SelectCategory o1");
+                "tap SendPingView/choosePingImageButton Press", "tap ModalView/Gallery Press", "tap GalleryController SelectCategory o1");
             string picture = Regex.Match(StartHost.Do("tap GalleryController PopulateImages"), "Images {\"Id\":\"\\w+\",\"Image\":\"([^\"]+)\"").Groups[1].Value;
-            Run("tap GalleryController PickGalleryImage " + picture, "toggle SendPingView/scheduleToggle on", "tap SendPingView ScheduleToggleTapped",
-                "tap SendPingView OpenDateAndTimePicker", "type DateTimePickerPopupView/dateInputField 2040-01-15", "tap DateTimePickerPopupView ConfirmButtonTapped",
-                "tap SendPingView PreviewButtonTapped");
+            Run("tap GalleryController PickGalleryImage " + picture, "toggle SendPingView/scheduleToggle on",
+                "tap SendPingView/scheduleDateTimeButton Press", "type DateTimePickerPopupView/dateInputField 2040-01-15", "tap DateTimePickerPopupView/confirmButton Press",
+                "tap SendPingView/previewButton Press");
             Assert.Contains("Your Ping is scheduled", Run("tap ModalView/YES Press", "tap GiftSendConfirmationPopupView/OK Press"));
 
             // A contact deleted is no longer suggested.
-            Run("tap MainView/uiBottomMenu SendGiftButtonTapped", "type SendPingView/firstNameInputField B",
-                "tap SendPingView/contactsList/cellPrototype(Clone) DeleteButtonTapped", "type SendPingView/firstNameInputField Bo");
+            Run("tap BottomMenuController/sendGiftButton Press", "type SendPingView/firstNameInputField B",
+                "tap SendPingView/contactsList/cellPrototype(Clone)/deleteButton Press", "type SendPingView/firstNameInputField Bo");
             Assert.Equal("", StartHost.Texts("SendPingView/contactScrollView"));
 
             // Sent to myself, the ping opens on the wall.
-            Run("toggle SendPingView/sendToMySelfToggle on", "tap SendPingView SendToMySelfToggleTapped", "type SendPingView/personalMessageInputField \"Note to self\"",
-                "toggle SendPingView/SendPingConfirmationToggle on", "file " + Picture(), "tap SendPingView ChoosePingImageButtonTapped", "tap ModalView/Photos Press",
-                "tap SendPingView SendPingButtonTapped");
+            Run("toggle SendPingView/sendToMySelfToggle on", "type SendPingView/personalMessageInputField \"Note to self\"",
+                "toggle SendPingView/SendPingConfirmationToggle on", "file " + Picture(), "tap SendPingView/choosePingImageButton Press", "tap ModalView/Photos Press",
+                "tap SendPingView/sendButton Press");
             Assert.Contains("Note to self", StartHost.Texts("MainViewPingDetailsView"));
         }
 
@@ -80,7 +82,7 @@ namespace WOK.Tests
             Assert.True(FrameLoop.RunUntil(() => TestHost.Output.IndexOf("completeAnimationDelegate", mark) > 0, 30f));
             Run("tap AnimationView ShowAnimation teddybear", "toggle AnimationView/soundToggle off");
             Assert.True(Program.Resolve("GiftAnimationsModel/TeddybearAnimation(Clone)/animationAudioSource").GetComponent<AudioSource>().mute);
-            Assert.Contains("completeAnimationDelegate", StartHost.Do("tap AnimationView SkipGiftAnimation"));
+            Assert.Contains("completeAnimationDelegate", StartHost.Do("tap AnimationView/buttonSkip Press"));
             // "no_animation" has nothing to play: it hands over at once.
             string none = StartHost.Do("tap AnimationView ShowAnimation no_animation");
             Assert.Contains("completeAnimationDelegate", none);
@@ -94,9 +96,9 @@ namespace WOK.Tests
         {
             StartHost.Start();
             string me = StartHost.SignIn();
-            Run("tap MainView MenuButtonTapped", "tap SliderView ScanButtonTapped", "tap ScanGatewayView/segueToNearbyBusinessesView Perform");
+            Run("tap MainView/menuButton Press", "tap SliderView/scanButton Press", "tap ScanGatewayView/segueToNearbyBusinessesView Perform");
             Assert.Contains("Sunrise Cafe", StartHost.Texts("NearbyBusinessesView/businessList"));
-            Run("tap NearbyBusinessesView/businessList/cellPrototype(Clone) BusinessButtonTapped");
+            Run("tap NearbyBusinessesView/businessList/cellPrototype(Clone)/businessButton Press");
             Assert.True(StartHost.Visible("OrganizationMainView"));
             Assert.Contains("Birthday", StartHost.Do("tap OrganizationBricksController PopulateOccasions"));
             Assert.Contains("QR is not valid", StartHost.Do("tap OrganizationBricksController VerifyQRCode WOK-QR-0"));
@@ -114,19 +116,19 @@ namespace WOK.Tests
 
             // Received, it opens with the business's wall to page through; on the business AR wall
             // a brick of it shows on the details panel, takes a reaction and a report.
-            Run("tap BricksController LoadAllBricksData", "tap SliderView MyPingsButtonTapped", "tap MyPingsView PingsButtonTapped 2",
-                "tap MyPingDetailsView/receivedPingList/cellPrototype(Clone) ViewButtonTapped");
+            Run("tap BricksController LoadAllBricksData", "tap SliderView/myPingsButton Press", "tap MyPingsView/receivedPingsButton Press",
+                "tap MyPingDetailsView/receivedPingList/cellPrototype(Clone)/viewButton Press");
             Assert.True(StartHost.Visible("OrganizationPingDetailsView"));
             string pages = StartHost.Do("tap OrganizationBricksController PopulatePingDetails");
             Assert.Contains("Thanks for visiting!", pages);
             var wallBrick = Regex.Matches(pages, "{\"Id\":\"(\\w+)\",\"Code\":\"(\\d+)\"").Last().Groups;
             string select = $"tap OrganizationBricksController InitSelectBrick {wallBrick[1]} {wallBrick[2]}";
-            Run("tap ManageARModel EnableAR BusinessAR", select, "tap BusinessARPingDetailsView OnLikeButtonClick");
+            Run("tap ManageARModel EnableAR BusinessAR", select, "tap BusinessARPingDetailsView/likeEmojiButton Press");
             Assert.Contains("#" + wallBrick[2], StartHost.Texts("BusinessARPingDetailsView"));
             Assert.Contains("You have already reported", Run("tap OrganizationBricksController ReportBrick", "tap OrganizationBricksController ReportBrick"));
             StartHost.Do(select);
             Assert.Equal("1", Program.Resolve("BusinessARPingDetailsView/likeCountText").GetComponent<TMP_Text>().text);
-            Run("tap BusinessARPingDetailsView BackButtonTapped", "tap ManageARModel DisableAR");
+            Run("tap BusinessARPingDetailsView/backButton Press", "tap ManageARModel DisableAR");
             Assert.False(Program.Resolve("BusinessARPingDetailsView").activeSelf);
         }
     }

@@ -38,13 +38,13 @@ namespace WOK.Tests
             Do("tap MainView/scrollRect JumpTo 49");
             Assert.True(Shown() > 50);
 
-            Do("tap MainView/uiBottomMenu FindPingButtonTapped");
+            Do("tap BottomMenuController/findBrickButton Press");
             Do("tap BricksController SetFilter 1 \"Ava Stone\"");
             Do("tap BricksController GetWallBricks true");
             Do("tap FindBrickView/segueToMainView Perform");
             Assert.True(At("MainView/filterPanel/panel").activeSelf);
             Assert.InRange(Shown(), 1, 49);
-            Do("tap MainView/filterPanel CancelButtonTapped");
+            Do("tap MainView/filterPanel/cancelButton Press");
             Assert.False(At("MainView/filterPanel/panel").activeSelf);
             Assert.Equal(50, Shown());
         }
@@ -60,7 +60,7 @@ namespace WOK.Tests
             Do("tap PingDetailsView/likeEmojiButton Press");
             Assert.Equal((before + 1).ToString(), likes.text);
 
-            for (int i = 0; i < 6; i++) Do("tap PingDetailsView NextButtonTapped");
+            for (int i = 0; i < 6; i++) Do("tap PingDetailsView/nextButton Press");
             Assert.Equal(11, At("PingDetailsView").GetComponentsInChildren<UIBrickDetailsCell>(true).Length);
             Do("tap PingDetailsView/reportButton#6 Press");
             Assert.Contains("has been reported", StartHost.Texts("ModalView"));
@@ -77,23 +77,23 @@ namespace WOK.Tests
         {
             StartHost.Start();
             string code = SendPing(StartHost.SignIn());
-            Do("tap MainView/uiBottomMenu MyPingsButtonTapped");
-            Do("tap MyPingsView PingsButtonTapped 2");
-            Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone) OpenButtonTapped");
+            Do("tap BottomMenuController/myBricksButton Press");
+            Do("tap MyPingsView/receivedPingsButton Press");
+            Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone)/openButton Press");
             Assert.True(StartHost.Visible("AnimationView"));
-            Do("tap AnimationView SkipGiftAnimation");
+            Do("tap AnimationView/buttonSkip Press");
             FrameLoop.Run(1f);
             Assert.Contains("Well done", StartHost.Texts("MainViewPingDetailsView"));
-            Do("tap MainViewPingDetailsView NextButtonTapped");
+            Do("tap MainViewPingDetailsView/nextButton Press");
             Do("toggle OpenPingModalView/privateToggle on");
             Do("tap \"OpenPingModalView/Ping to Wall\" Press");
             FrameLoop.Run(2f);
             Assert.True(At("MainView").GetComponent<MainView>().wallRaycaster.enabled);
 
-            Do("tap MainView/uiBottomMenu MyPingsButtonTapped");
-            Do("tap MyPingsView PingsButtonTapped 2");
+            Do("tap BottomMenuController/myBricksButton Press");
+            Do("tap MyPingsView/receivedPingsButton Press");
             Assert.False(At("MyPingDetailsView/receivedPingList/cellPrototype(Clone)/openButton").activeSelf);
-            Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone) ViewButtonTapped");
+            Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone)/viewButton Press");
             Assert.True(At("PingDetailsView/isApprovedToggle").GetComponent<Toggle>().isOn);
             Assert.Contains("ping?pingcode=" + code, Do("tap PingDetailsView/shareButton Press"));
         }
@@ -104,15 +104,16 @@ namespace WOK.Tests
             StartHost.Start();
             StartHost.SignIn();
             string code = SendPing(TestHost.UniqueEmail());
-            Do("tap MainView/uiBottomMenu MyPingsButtonTapped");
+            Do("tap BottomMenuController/myBricksButton Press");
             Assert.Equal(new[] { "2 Pings", "1 Pings", "0 Pings" },
                 new[] { "own", "gifted", "received" }.Select(x => StartHost.Texts($"MyPingsView/{x}PingsCountText")));
 
-            Do("tap MyPingsView PingsButtonTapped 1");
+            Do("tap MyPingsView/giftedPingsButton Press");
             Assert.Contains("#" + code, StartHost.Texts("MyPingDetailsView/giftedPingList"));
             Do("pick MyPingDetailsView/pingsDropdown 0");
             Assert.Equal(new[] { true, false, false }, new[] { "owned", "gifted", "received" }.Select(x => At($"MyPingDetailsView/{x}PingList").activeInHierarchy));
-            Do("tap MyPingDetailsView/giftedPingList/cellPrototype(Clone) ViewButtonTapped");
+            Do("pick MyPingDetailsView/pingsDropdown 1");
+            Do("tap MyPingDetailsView/giftedPingList/cellPrototype(Clone)/viewButton Press");
             Assert.Contains("#" + code, StartHost.Texts("PingDetailsView/brickIdText"));
         }
 
@@ -132,7 +133,7 @@ namespace WOK.Tests
             StartHost.SignIn(me);
             Assert.False(StartHost.Visible("ModalView"));
             Assert.True(StartHost.Visible("AnimationView"));
-            Do("tap AnimationView SkipGiftAnimation");
+            Do("tap AnimationView/buttonSkip Press");
             FrameLoop.Run(2f);
             Assert.True(StartHost.Visible("MainViewPingDetailsView"));
         }
