@@ -63,7 +63,7 @@ namespace WOK.Example
                 objects[type] = SceneBuilder.Child(type.Name, parent).AddComponent(type);
             }
 
-            // The menu screens that have no class of their own are plain menu screens.
+            // The menu screens that have no class of their own are plain BaseViews: a menu move leaves them.
             foreach (var name in new[] { "SettingsView", "EventReminderView", "NotificationsView", "FindBrickView", "PurchaseView", "ScanGatewayView", "OrganizationMainView" })
                 menuScreens.Add(SceneBuilder.Child(name, app).AddComponent<WOK.UI.BaseView>());
 
