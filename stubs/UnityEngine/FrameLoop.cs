@@ -102,9 +102,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour target, string method) =>
             s_Invokes.RemoveAll(e => e.target == (object)target && (method == null || e.method == method));
 
-        internal static bool IsInvoking(MonoBehaviour target, string method) =>
-            s_Invokes.Any(e => e.target == (object)target && (method == null || e.method == method));
-
         static void RunInvokes()
         {
             foreach (var e in s_Invokes.Where(e => e.at <= Time.time + 1e-4f).ToArray())
@@ -128,19 +125,12 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
-        public static float timeSinceLevelLoad => time;
-        static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            unscaledTime += dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
@@ -154,8 +144,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -164,40 +152,16 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float m_Until;
-        public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < m_Until;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() { isDone = true; }
     }
 
     /// <summary>A running coroutine: a stack of enumerators and what the top one waits for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator root;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         object m_Waiting;
         float m_WaitUntil;
@@ -207,7 +171,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            root = routine;
             m_Stack.Push(routine);
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's graphics, audio and animation components. Texture2D holds real pixels
-// (decoded and encoded with StbImageSharp / StbImageWriteSharp); nothing is drawn: cameras,
-// renderers, particles, animators and audio sources keep their state only.
+// (decoded and encoded with StbImageSharp / StbImageWriteSharp); nothing is drawn: cameras and
+// renderers keep their state only; particles, animators and audio sources do nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,33 +9,22 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
     {
         Color32[] m_Pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
             m_Pixels = new Color32[width * height];
         }
-
-        public TextureFormat format { get; private set; }
-        public bool isReadable => true;
 
         /// <summary>Decodes PNG or JPG bytes; rows are kept bottom-up, as Unity keeps them.</summary>
         public bool LoadImage(byte[] data, bool markNonReadable = false)
@@ -82,9 +71,6 @@ namespace UnityEngine
             return ms.ToArray();
         }
 
-        public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixel(int x, int y, Color color) => m_Pixels[y * width + x] = color;
-        public Color[] GetPixels() => GetPixels(0, 0, width, height);
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             var result = new Color[blockWidth * blockHeight];
@@ -100,18 +86,13 @@ namespace UnityEngine
                 for (int i = 0; i < blockWidth; i++)
                     m_Pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
         }
-        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
-        public void SetPixels32(Color32[] colors) => m_Pixels = (Color32[])colors.Clone();
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-        public bool Reinitialize(int w, int h) { width = w; height = h; m_Pixels = new Color32[w * h]; return true; }
     }
 
     public class RenderTexture : Texture
     {
         static readonly List<RenderTexture> s_Pool = new List<RenderTexture>();
         public int depth { get; set; }
-        public bool IsCreated() => true;
-        public bool Create() => true;
 
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
 
@@ -126,101 +107,53 @@ namespace UnityEngine
         {
             if (temp != null && !s_Pool.Contains(temp)) s_Pool.Add(temp);
         }
-
-        public void Release() { }
     }
 
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name };
+            new Sprite { texture = texture, name = texture?.name };
     }
 
-    public class Material : Object
+    public class SpriteRenderer : Component
     {
         public Color color { get; set; } = Color.white;
     }
-
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-        public Material material { get; set; } = new Material();
-    }
-
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-    }
-
-    public class MeshRenderer : Renderer { }
 
     public class Camera : Behaviour
     {
         public RenderTexture targetTexture { get; set; }
         public float depth { get; set; }
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
-        public Color backgroundColor { get; set; }
-        public static Camera main => FindFirstObjectByType<Camera>();
     }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public float scaleFactor { get; set; } = 1f;
-        public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
         public static void ForceUpdateCanvases() { }
     }
 
-    /// <summary>Keeps the parameters its controller would read; no clips play.</summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
-        public void SetTrigger(string name) => m_Parameters[name] = true;
-        public void ResetTrigger(string name) => m_Parameters[name] = false;
-        public void SetBool(string name, bool value) => m_Parameters[name] = value;
-        public bool GetBool(string name) => m_Parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetFloat(string name, float value) => m_Parameters[name] = value;
-        public void SetInteger(string name, int value) => m_Parameters[name] = value;
-        public void Play(string stateName) { }
-        public float speed { get; set; } = 1f;
+        public void SetTrigger(string name) { }
+        public void SetBool(string name, bool value) { }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
-        public void Play(bool withChildren = true) { isPlaying = true; }
-        public void Stop(bool withChildren = true) { isPlaying = false; }
-        public void Clear(bool withChildren = true) { particleCount = 0; }
+        public void Play(bool withChildren = true) { }
+        public void Stop(bool withChildren = true) { }
+        public void Clear(bool withChildren = true) { }
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; set; }
-    }
+    public class AudioClip : Object { }
 
-    /// <summary>There is no audio device: playing only records what would be heard.</summary>
+    /// <summary>There is no audio device: nothing is played.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public bool mute { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
-        public void PlayOneShot(AudioClip clip) { isPlaying = clip != null; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
+        public void PlayOneShot(AudioClip clip) { }
+        public void Stop() { }
     }
 }

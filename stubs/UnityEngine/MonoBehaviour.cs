@@ -12,8 +12,6 @@ namespace UnityEngine
     {
         internal LifecycleState m_State = new LifecycleState();
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -28,17 +26,7 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            var m = Lifecycle.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-            return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
-        }
-
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in m_State.coroutines.ToArray()) if (co.root == routine) co.Stop();
-        }
         public void StopAllCoroutines()
         {
             foreach (var co in m_State.coroutines.ToArray()) co.Stop();
@@ -48,10 +36,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => FrameLoop.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => FrameLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => FrameLoop.IsInvoking(this, methodName);
-        public bool IsInvoking() => FrameLoop.IsInvoking(this, null);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     internal class LifecycleState

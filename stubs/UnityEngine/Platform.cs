@@ -11,8 +11,7 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum RuntimePlatform { LinuxPlayer = 13, WindowsPlayer = 2, OSXPlayer = 1, Android = 11, IPhonePlayer = 8 }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
@@ -20,36 +19,22 @@ namespace UnityEngine
             Environment.GetEnvironmentVariable("WOK_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "WOK");
 
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static string version => "1.0.0";
-        public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath { get { Directory.CreateDirectory(s_PersistentDataPath); return s_PersistentDataPath; } }
-        public static string temporaryCachePath => Path.GetTempPath();
-
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-        internal static void Log(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
 
         /// <summary>The player hands URLs to the system; here they are logged.</summary>
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-        public static void Quit() => Debug.Log("Application.Quit");
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static float dpi => 96f;
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier { get; } = Convert.ToHexString(
             SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName))).ToLowerInvariant();
-        public static string deviceModel => "Desktop";
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
     public static class PlayerPrefs
@@ -75,12 +60,9 @@ namespace UnityEngine
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && (v is double || v is float) ? Convert.ToSingle(v) : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
@@ -95,19 +77,12 @@ namespace UnityEngine
             string text = message?.ToString() ?? "Null";
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
             lock (s_Lock) Console.WriteLine(prefix + text);
-            Application.Log(text, type == LogType.Exception || type == LogType.Error ? Environment.StackTrace : "", type);
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
     }
 
     /// <summary>No asset bundles ship with the scripts: every load finds nothing, as Unity does
@@ -116,14 +91,11 @@ namespace UnityEngine
     {
         public static Object Load(string path) => null;
         public static T Load<T>(string path) where T : Object => null;
-        public static Object Load(string path, Type systemTypeInstance) => null;
     }
 
     public static class JsonUtility
     {
         public static string ToJson(object obj) => JsonConvert.SerializeObject(obj);
-        public static string ToJson(object obj, bool prettyPrint) => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None);
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json);
     }
 
     public static class GUIUtility
@@ -142,11 +114,5 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+    public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } }
 }

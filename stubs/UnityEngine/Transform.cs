@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -16,12 +14,8 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
-        public Transform root => m_Parent == null ? this : m_Parent.root;
-        public int childCount => m_Children.Count;
-        public Transform GetChild(int index) => m_Children[index];
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, m_Parent)) return;
@@ -47,17 +41,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null) return;
-            m_Parent.m_Children.Remove(this);
-            m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         public Vector3 position
         {
@@ -85,18 +68,6 @@ namespace UnityEngine
         }
 
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -104,10 +75,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-
-        public void Translate(Vector3 translation) => localPosition += translation;
-
-        public void LookAt(Transform target) { }
 
         internal virtual void CopyFrom(Transform other)
         {
@@ -149,13 +116,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var s = sizeDelta;
-            if (axis == Axis.Horizontal) s.x = size; else s.y = size;
-            sizeDelta = s;
-        }
-
         public void GetWorldCorners(Vector3[] corners)
         {
             var r = rect;
@@ -164,8 +124,6 @@ namespace UnityEngine
             corners[2] = position + new Vector3(r.xMax, r.yMax);
             corners[3] = position + new Vector3(r.xMax, r.yMin);
         }
-
-        public enum Axis { Horizontal, Vertical }
 
         internal override void CopyFrom(Transform other)
         {

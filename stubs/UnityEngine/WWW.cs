@@ -14,12 +14,8 @@ namespace UnityEngine
             m_Request = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET, new DownloadHandlerBuffer(), null);
             m_Request.SendWebRequest();
         }
-        public bool isDone => m_Request.isDone;
         public override bool keepWaiting => !m_Request.isDone;
-        public string error => m_Request.error;
         public byte[] bytes => m_Request.downloadHandler.data;
-        public string text => m_Request.downloadHandler.text;
-        public string url => m_Request.url;
         public Texture2D texture
         {
             get
@@ -38,12 +34,6 @@ namespace UnityEngine
         readonly MemoryStream m_Body = new MemoryStream();
 
         void Write(string s) { var b = Encoding.UTF8.GetBytes(s); m_Body.Write(b, 0, b.Length); }
-
-        public void AddField(string fieldName, string value)
-        {
-            Write($"--{m_Boundary}\r\nContent-Disposition: form-data; name=\"{fieldName}\"\r\n\r\n{value}\r\n");
-        }
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = "file.dat", string mimeType = "application/octet-stream")
         {
