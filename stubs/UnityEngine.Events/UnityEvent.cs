@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
     {
@@ -32,17 +31,12 @@ namespace UnityEngine.Events
                 m.Invoke(target, m.GetParameters().Length == 0 ? null : args);
             }
         }
-
-        public abstract int GetListenerCount();
     }
 
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> m_Listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => m_Listeners.Add(call);
-        public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
-        public void RemoveAllListeners() => m_Listeners.Clear();
-        public override int GetListenerCount() => m_Listeners.Count;
         public void Invoke()
         {
             InvokePersistent(null, false);
@@ -56,7 +50,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => m_Listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => m_Listeners.Remove(call);
         public void RemoveAllListeners() => m_Listeners.Clear();
-        public override int GetListenerCount() => m_Listeners.Count;
         public void Invoke(T0 arg0)
         {
             InvokePersistent(arg0, true);

@@ -8,7 +8,6 @@ namespace UnityEngine.UI.Extensions
 {
     public abstract class FancyGridViewCell<TItem, TContext> : MonoBehaviour where TContext : class, new()
     {
-        public int Index { get; internal set; } = -1;
         public TContext Context { get; internal set; }
 
         /// <summary>Called once, after the cell is made and given its Context.</summary>
@@ -53,7 +52,6 @@ namespace UnityEngine.UI.Extensions
                 var cell = Instantiate(cellPrefab, container, false).GetComponent<FancyGridViewCell<TItem, TContext>>();
                 if (cell == null) throw new InvalidOperationException($"{cellPrefab.name} has no {typeof(FancyGridViewCell<TItem, TContext>).Name}");
                 cell.Context = Context;
-                cell.Index = cells.Count;
                 cell.Initialize();
                 cell.SetVisible(false);
                 cells.Add(cell);
@@ -92,11 +90,7 @@ namespace UnityEngine.UI.Extensions
                 float normalized = 0.5f + (i - position) * cellInterval;
                 bool visible = i < items.Count && normalized > 0f && normalized < 1f;
                 cell.SetVisible(visible);
-                if (rebind && i < items.Count)
-                {
-                    cell.Index = i;
-                    cell.UpdateContent(items[i]);
-                }
+                if (rebind && i < items.Count) cell.UpdateContent(items[i]);
                 if (visible) cell.UpdatePosition(normalized, (normalized - 0.5f) * width);
             }
         }

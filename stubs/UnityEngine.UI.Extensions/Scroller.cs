@@ -1,6 +1,6 @@
 // Stand-in for the UI Extensions' Scroller: a scroll position in items (0 to count - 1), moved by
-// jumps or timed scrolls on the frame loop and mirrored on its scrollbar (0 to 1) both ways, so
-// the scrollbar's onValueChanged reports 1 when the last item is reached.
+// jumps and mirrored on its scrollbar (0 to 1) both ways, so the scrollbar's onValueChanged
+// reports 1 when the last item is reached.
 using System;
 
 namespace UnityEngine.UI.Extensions
@@ -11,8 +11,6 @@ namespace UnityEngine.UI.Extensions
         [SerializeField] Scrollbar scrollbar;
         int totalCount;
         float position;
-        Action<float> onValueChanged;
-        Action stopScroll;
         bool mirroring;
 
         public Scrollbar Scrollbar
@@ -23,37 +21,19 @@ namespace UnityEngine.UI.Extensions
 
         public float Position => position;
 
-        /// <summary>Sets the one callback told of every position change.</summary>
-        public void OnValueChanged(Action<float> callback) => onValueChanged = callback;
-
         public void SetTotalCount(int count)
         {
             totalCount = Mathf.Max(count, 0);
             UpdatePosition(position);
         }
 
-        public void JumpTo(float target)
-        {
-            stopScroll?.Invoke();
-            UpdatePosition(target);
-        }
-
-        public void ScrollTo(float target, float duration)
-        {
-            if (duration <= 0f) JumpTo(target);
-            else
-            {
-                stopScroll?.Invoke();
-                stopScroll = ScrollAnimation.Run(this, position, target, duration, UpdatePosition);
-            }
-        }
+        public void JumpTo(float target) => UpdatePosition(target);
 
         void UpdatePosition(float value) => UpdatePosition(value, false);
 
         void UpdatePosition(float value, bool fromScrollbar)
         {
             value = Mathf.Clamp(value, 0f, Mathf.Max(totalCount - 1, 0));
-            bool moved = value != position;
             position = value;
             if (scrollbar != null && !fromScrollbar)
             {
@@ -61,13 +41,11 @@ namespace UnityEngine.UI.Extensions
                 try { scrollbar.value = position / Mathf.Max(totalCount - 1, 1); }
                 finally { mirroring = false; }
             }
-            if (moved) onValueChanged?.Invoke(position);
         }
 
         void OnScrollbarChanged(float value)
         {
             if (mirroring) return;
-            stopScroll?.Invoke();
             UpdatePosition(value * Mathf.Max(totalCount - 1, 0), true);
         }
 

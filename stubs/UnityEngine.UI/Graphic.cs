@@ -6,10 +6,8 @@ namespace UnityEngine.UI
     public abstract class Graphic : MonoBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
     }
 
     public abstract class MaskableGraphic : Graphic { }

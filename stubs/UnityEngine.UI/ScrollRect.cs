@@ -1,5 +1,6 @@
 // Stand-in for Unity UI's ScrollRect: the normalized scroll position as plain state, kept in step
-// with its scrollbars both ways while enabled; onValueChanged fires when the position changes.
+// with its vertical scrollbar both ways while enabled; onValueChanged fires when the position
+// changes.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -10,18 +11,12 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] RectTransform m_Content;
-        [SerializeField] Scrollbar m_HorizontalScrollbar;
         [SerializeField] Scrollbar m_VerticalScrollbar;
         Vector2 m_Position = new Vector2(0f, 1f);
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
-        public Scrollbar horizontalScrollbar
-        {
-            get => m_HorizontalScrollbar;
-            set { Unlink(); m_HorizontalScrollbar = value; if (isActiveAndEnabled) Link(); }
-        }
         public Scrollbar verticalScrollbar
         {
             get => m_VerticalScrollbar;
@@ -34,10 +29,8 @@ namespace UnityEngine.UI
             get => m_Position;
             set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); }
         }
-        public float horizontalNormalizedPosition { get => m_Position.x; set => SetNormalizedPosition(value, 0); }
         public float verticalNormalizedPosition { get => m_Position.y; set => SetNormalizedPosition(value, 1); }
 
-        void SetHorizontal(float value) => SetNormalizedPosition(value, 0);
         void SetVertical(float value) => SetNormalizedPosition(value, 1);
 
         void SetNormalizedPosition(float value, int axis)
@@ -45,8 +38,7 @@ namespace UnityEngine.UI
             value = Mathf.Clamp01(value);
             if ((axis == 0 ? m_Position.x : m_Position.y) == value) return;
             if (axis == 0) m_Position.x = value; else m_Position.y = value;
-            var bar = axis == 0 ? m_HorizontalScrollbar : m_VerticalScrollbar;
-            if (bar != null) bar.value = value;
+            if (axis == 1 && m_VerticalScrollbar != null) m_VerticalScrollbar.value = value;
             onValueChanged.Invoke(m_Position);
         }
 
@@ -56,11 +48,6 @@ namespace UnityEngine.UI
         void Link()
         {
             Unlink();
-            if (m_HorizontalScrollbar != null)
-            {
-                m_HorizontalScrollbar.SetValueWithoutNotify(m_Position.x);
-                m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontal);
-            }
             if (m_VerticalScrollbar != null)
             {
                 m_VerticalScrollbar.SetValueWithoutNotify(m_Position.y);
@@ -70,7 +57,6 @@ namespace UnityEngine.UI
 
         void Unlink()
         {
-            if (m_HorizontalScrollbar != null) m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontal);
             if (m_VerticalScrollbar != null) m_VerticalScrollbar.onValueChanged.RemoveListener(SetVertical);
         }
     }
