@@ -17,21 +17,20 @@ namespace AppleAuth
 
     public struct AppleAuthLoginArgs
     {
-        public readonly LoginOptions Options;
-        public AppleAuthLoginArgs(LoginOptions options) { Options = options; }
+        public AppleAuthLoginArgs(LoginOptions options) { }
     }
 }
 
 namespace AppleAuth.Enums
 {
     [Flags]
-    public enum LoginOptions { None = 0, IncludeFullName = 1, IncludeEmail = 2 }
+    public enum LoginOptions { IncludeFullName = 1, IncludeEmail = 2 }
 
     public enum CredentialState { Revoked, Authorized, NotFound }
 
-    public enum PersonNameFormatterStyle { Default, Short, Medium, Long, Abbreviated }
+    public enum PersonNameFormatterStyle { Long }
 
-    public enum AuthorizationErrorCode { Unknown = 1000, Canceled = 1001, InvalidResponse = 1002, NotHandled = 1003, Failed = 1004 }
+    public enum AuthorizationErrorCode { }
 }
 
 namespace AppleAuth.Interfaces

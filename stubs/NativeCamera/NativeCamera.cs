@@ -12,7 +12,7 @@ namespace NativeCameraNamespace
 
 public static class NativeCamera
 {
-    public enum PreferredCamera { Default, Rear, Front }
+    public enum PreferredCamera { Front }
 
     /// <summary>Answers on the next frame with the queued path, or null when none is queued.</summary>
     public static void TakePicture(Action<string> callback, int maxSize, bool saveAsJPEG, PreferredCamera preferredCamera)

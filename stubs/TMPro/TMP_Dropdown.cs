@@ -13,11 +13,9 @@ namespace TMPro
         public class OptionData
         {
             public string text { get; set; }
-            public Sprite image { get; set; }
-            public Color color { get; set; } = Color.white;
 
             public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image, Color color) { this.text = text; this.image = image; this.color = color; }
+            public OptionData(string text, Sprite image, Color color) { this.text = text; }
         }
 
         public class DropdownEvent : UnityEvent<int> { }

@@ -15,7 +15,6 @@ namespace TMPro
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public FontStyles fontStyle { get => m_fontStyle; set => m_fontStyle = value; }
-        public void SetText(string sourceText) => text = sourceText;
     }
 
     public class TextMeshProUGUI : TMP_Text { }
