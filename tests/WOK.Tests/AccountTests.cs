@@ -164,7 +164,7 @@ namespace WOK.Tests
             Assert.Equal("Authorization code is null", Call((ok, fail) =>
             {
                 player.GoogleLogin(_ => ok(), fail);
-                StandaloneWebView.Instance.CloseButtonTapped();
+                WOK.Example.Program.Resolve("StandaloneWebView/closeButton").GetComponent<UnityEngine.UI.Button>().Press();
             }));
             FrameLoop.Run(1);
             Assert.False(StandaloneWebView.Instance.IsVisible || PlayerPrefs.HasKey(Constant.AccessToken));
