@@ -63,8 +63,8 @@ namespace WOK.Example
                 objects[type] = SceneBuilder.Child(type.Name, parent).AddComponent(type);
             }
 
-            // The menu screens that have no class of their own are plain BaseViews: a menu move leaves them.
-            foreach (var name in new[] { "SettingsView", "EventReminderView", "NotificationsView", "FindBrickView", "PurchaseView", "ScanGatewayView", "OrganizationMainView" })
+            // The screens with no class of their own and no menu entry are plain BaseViews: a menu move leaves them.
+            foreach (var name in new[] { "PurchaseView", "OrganizationMainView" })
                 menuScreens.Add(SceneBuilder.Child(name, app).AddComponent<WOK.UI.BaseView>());
 
             Set<AppBootstrap>("segueToFirstView", Segue(Root.transform, "LoginView"));
@@ -79,9 +79,9 @@ namespace WOK.Example
             }
             Segue(View("LoginView").transform, "MainView");
             Segue(View("LoginView").transform, "AdditionalProfileView");
-            // The search screen has no class: it sets the wall's filter and goes back to the wall.
+            // The search screen sets the wall's filter and goes back to the wall.
             Segue(View("FindBrickView").transform, "MainView");
-            // The reminders list (no class) opens the add view; the "added" popup leads back to the list.
+            // The reminders list opens the add view; the "added" popup leads back to the list.
             Segue(View("EventReminderView").transform, "AddReminderView");
             Segue(View("ReminderAddedPopupView").transform, "EventReminderView");
 
@@ -172,9 +172,11 @@ namespace WOK.Example
             var myPingsView = Find("MyPingsView");
             foreach (var (name, index) in new[] { "ownPingsButton", "giftedPingsButton", "receivedPingsButton" }.Select((n, i) => (n, i)))
                 ((Button)SceneBuilder.Make(typeof(Button), name, myPingsView.transform)).onClick.AddPersistentListener(myPingsView, "PingsButtonTapped", index);
-            // The bottom bars' taps come through BottomMenuController's buttons.
+            // The bottom bars' taps come through BottomMenuController's buttons; Home, which it does not relay, is each bar's own.
             foreach (var ui in Root.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.GetType().Namespace == "WOK.UI" && !(c is WOK.UI.UIBottomMenu)).ToList())
                 WireControls(ui);
+            foreach (var bar in Root.GetComponentsInChildren<WOK.UI.UIBottomMenu>(true))
+                ((Button)SceneBuilder.Make(typeof(Button), "homeButton", bar.transform)).onClick.AddPersistentListener(bar, "HomeButtonTapped");
 
             Root.SetActive(true);
             return Root;

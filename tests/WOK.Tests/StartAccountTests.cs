@@ -73,9 +73,13 @@ namespace WOK.Tests
             Assert.True(Visible("ManagePushNotificationsView"));
             DoAll("tap ManagePushNotificationsView/menuButton Press", "tap SliderView/homeButton Press");
             Assert.True(Visible("MainView"));
-            // A screen with no class of its own is left by a menu move too.
-            DoAll("tap MainView/menuButton Press", "tap SliderView/notificationButton Press", "tap NotificationsView/menuButton Press", "tap SliderView/myPingsButton Press");
+            // Home leads back to the wall from the side menu and from the bottom bar.
+            DoAll("tap MainView/notificationButton Press", "tap NotificationsView/menuButton Press", "tap SliderView/homeButton Press");
+            Assert.True(Visible("MainView") && !Visible("NotificationsView"));
+            DoAll("tap MainView/notificationButton Press", "tap NotificationsView/menuButton Press", "tap SliderView/myPingsButton Press");
             Assert.True(Visible("MyPingsView") && !Visible("NotificationsView"));
+            Do("tap MyPingsView/uiBottomMenu/homeButton Press");
+            Assert.True(Visible("MainView") && !Visible("MyPingsView"));
 
             // A menu move ends the ping being composed: Send on another owned ping takes that one.
             var field = typeof(WOK.Models.SendBrickModel).GetField("SendBrickData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
