@@ -83,7 +83,6 @@ namespace WOK.Models
 
                 PlayerPrefs.SetInt(Constant.LoginType, 0);
                 PlayerPrefs.SetString(Constant.Email, User.Email);
-                PlayerPrefs.SetString(Constant.Password, User.Password);
                 PlayerPrefs.SetString(Constant.Name, User.Name);
                 bool hasPhoneNumber = !string.IsNullOrEmpty(User.PhoneNumber);
                 OnSuccess?.Invoke(hasPhoneNumber);
@@ -209,7 +208,6 @@ namespace WOK.Models
                 }
 
                 PlayerPrefs.SetString(Constant.Email, User.Email);
-                PlayerPrefs.SetString(Constant.Password, User.Password);
 
                 OnUserDataUpdated?.Invoke();
                 OnSuccess?.Invoke();
@@ -398,7 +396,7 @@ namespace WOK.Models
 
         private IEnumerator OutputRoutine(string url)
         {
-            var loader = new WWW(url);
+            using var loader = new WWW(url);
             yield return loader;
             CropAvatar(loader.texture);
         }

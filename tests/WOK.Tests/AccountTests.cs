@@ -131,7 +131,7 @@ namespace WOK.Tests
             Assert.True(hasPhoneNumber);
             Assert.Equal(0, PlayerPrefs.GetInt(Constant.LoginType, -1));
             Assert.Equal(email, PlayerPrefs.GetString(Constant.Email));
-            Assert.Equal("secret123", PlayerPrefs.GetString(Constant.Password));
+            Assert.False(PlayerPrefs.HasKey(Constant.Password));
             Assert.Equal("Ann Lee", PlayerPrefs.GetString(Constant.Name));
             Assert.True(PlayerPrefs.HasKey(Constant.AccessToken));
         }
