@@ -31,8 +31,7 @@ namespace WOK.Models
         }
 
         /// <summary>
-        /// Adds the single brick for the id to the list. On error it only logs, and OnFailed is
-        /// never called.
+        /// Adds the single brick for the id to the list. On error it logs and calls OnFailed.
         /// </summary>
         public void GetFirstPingDetails(APIModel APIModel, Action OnSuccess, Action<string> OnFailed)
         {
@@ -47,6 +46,7 @@ namespace WOK.Models
             }, (error) =>
             {
                 Debug.LogError(error);
+                OnFailed?.Invoke(error);
             });
         }
 

@@ -70,6 +70,7 @@ namespace WOK.Tests
             Do("tap ModalView/OK Press");
             Do("tap PingDetailsView/viewOnWallButton#6 Press");
             Assert.True(StartHost.Visible("MainView") && !StartHost.Visible("AnimationView"));
+            Assert.Contains("InitSelectBrick.OnFailed(\"Ping not found\")", Do("tap BricksController InitSelectBrick nope 1 wall"));
         }
 
         [Fact]
