@@ -273,7 +273,7 @@ namespace WOK.Models
         }
         IEnumerator OutputRoutine(string url)
         {
-            var loader = new WWW(url);
+            using var loader = new WWW(url);
             yield return loader;
             CropAvatar(loader.texture);
         }

@@ -211,6 +211,13 @@ namespace WOK.Models
                 CropAvatar(Resources.Load<Texture2D>("debugAvatar"));
                 return;
             }
+
+            var extensions = new[] { new SFB.ExtensionFilter("Image Files", "png", "jpg", "jpeg") };
+            var paths = SFB.StandaloneFileBrowser.OpenFilePanel("Title", "", extensions, false);
+            if (paths.Length > 0)
+            {
+                StartCoroutine(OutputRoutine(new System.Uri(paths[0]).AbsoluteUri));
+            }
         }
         private void TakePictureFromCamera()
         {
@@ -245,7 +252,7 @@ namespace WOK.Models
         }
         IEnumerator OutputRoutine(string url)
         {
-            var loader = new WWW(url);
+            using var loader = new WWW(url);
             yield return loader;
             CropAvatar(loader.texture);
         }

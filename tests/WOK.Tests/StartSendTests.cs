@@ -105,7 +105,8 @@ namespace WOK.Tests
             Assert.Contains("\"LabelId\":\"l1\"", StartHost.Do("tap OrganizationBricksController VerifyQRCode WOK-QR-1001"));
 
             Run("tap SendOrganizationBrickController InitSendPing l1", "tap SendOrganizationBrickController SetOccasion Birthday",
-                "tap SendOrganizationBrickController SetPersonalMessage \"Thanks for visiting!\"", "tap SendOrganizationBrickController ChoosePingImage Gallery");
+                "tap SendOrganizationBrickController SetPersonalMessage \"Thanks for visiting!\"", "file " + Picture());
+            Assert.Contains("OnChoosePingImage", Run("tap SendOrganizationBrickController ChoosePingImage Photos", "tap SendOrganizationBrickController ChoosePingImage Gallery"));
             string picture = Regex.Match(StartHost.Do("tap GalleryController PopulateImages#1"), "\"Image\":\"([^\"]+)\"").Groups[1].Value;
             StartHost.Do("tap GalleryController PickGalleryImage " + picture);
             string added = string.Concat(new[] { me, TestHost.UniqueEmail(), me }.Select(email => Run("tap SendOrganizationBrickController SetFirstName Cara",
