@@ -199,7 +199,7 @@ namespace WOK.Models
 
         /// <summary>
         /// Desktop flow: opens the backend's Apple auth page and hands back the "code" query
-        /// parameter from the final URL. It does nothing when the stored login type is already 2.
+        /// parameter from the final URL. It fails when the stored login type is already 2.
         /// </summary>
         public void AppleLoginOnDesktop(Action<string> OnSuccess, Action<string> OnFailed)
         {
@@ -242,12 +242,17 @@ namespace WOK.Models
                         }
                         else
                         {
-                            // Without a web view the system browser opens instead, and no callback
-                            // is ever invoked on this path.
+                            // Without a web view the system browser opens instead, and no code
+                            // comes back on this path.
                             Application.OpenURL(url);
+                            OnFailed?.Invoke("Apple login opened in the browser");
                         }
                         
                     }
+                }
+                else
+                {
+                    OnFailed?.Invoke("Apple login is already active");
                 }
             }
             else

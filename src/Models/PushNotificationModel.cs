@@ -81,9 +81,13 @@ namespace WOK.Models
                 return;
             }
 
-            // The task result is not inspected, so OnSuccess runs even if the subscription failed.
             FirebaseMessaging.SubscribeAsync(topic).ContinueWithOnMainThread(task =>
             {
+                if (task.IsFaulted || task.IsCanceled)
+                {
+                    OnFailed?.Invoke(task.IsCanceled ? "Subscribe Topic canceled : " + topic : task.Exception.GetBaseException().Message);
+                    return;
+                }
                 Debug.Log("Subscribe Topic : " + topic);
                 OnSuccess?.Invoke();
             });
@@ -98,6 +102,11 @@ namespace WOK.Models
 
             FirebaseMessaging.UnsubscribeAsync(topic).ContinueWithOnMainThread(task =>
             {
+                if (task.IsFaulted || task.IsCanceled)
+                {
+                    OnFailed?.Invoke(task.IsCanceled ? "Unsubscribe Topic canceled : " + topic : task.Exception.GetBaseException().Message);
+                    return;
+                }
                 Debug.Log("Unsubscribe Topic : " + topic);
                 OnSuccess?.Invoke();
             });

@@ -133,10 +133,10 @@ namespace WOK.Models
             reminder = new ReminderData();
             if (!string.IsNullOrEmpty(id))
             {
-                // Editing works on the cached instance itself, so changes show in Reminders before
-                // they are saved. An id that is not in the cache leaves the draft null and the
-                // next line throws.
-                reminder = Reminders.Find(x => x.Id == id);
+                // Editing works on a copy of the cached reminder, so changes stay out of Reminders
+                // until they are saved. An id that is not in the cache throws here.
+                ReminderData cached = Reminders.Find(x => x.Id == id);
+                reminder = new ReminderData { Id = cached.Id, Label = cached.Label, Note = cached.Note, NotifyTime = cached.NotifyTime, TimeZone = cached.TimeZone };
                 reminder.IsEdited = true;
             }
             OnSetReminderInitialized?.Invoke();
