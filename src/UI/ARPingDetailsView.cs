@@ -64,24 +64,29 @@ namespace WOK.UI
             // Only the first entry is shown; an empty list throws here.
             brick = pingsDetails[0];
 
-            // The result is written into the brick data and not into occasionPic, so if it arrives
-            // after line 275 the picture shows on the next display.
+            // The result is written into the brick data and into occasionPic, also when it arrives
+            // after the texts below are set.
             ThumbnailsController.Instance.GetThumbnailImage(brick.IconUrl, (image) => {
                 if (image != null)
                 {
                     Sprite newSprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0, 0));
                     brick.OccasionImage = newSprite;
+                    occasionPic.sprite = newSprite;
                 }
             });
 
             brickIdText.text = "<color=#CA387D>Ping </color><color=#717171>#" + brick.Code + "</color>";
             sendByNameText.text = brick.SenderName;
             sendToNameText.text = brick.ReceiverName;
-            // With either id missing, the "sent to" row keeps whatever visibility it had before.
+            // With either id missing, the "sent to" row shows.
             if (!string.IsNullOrEmpty(brick.SenderId) && !string.IsNullOrEmpty(brick.ReceiverId))
             {
                 bool isSameUser = brick.SenderId.Equals(brick.ReceiverId);
                 sendToObject.SetActive(!isSameUser);
+            }
+            else
+            {
+                sendToObject.SetActive(true);
             }
 
             ocassionText.text = brick.Occasion;

@@ -52,21 +52,26 @@ namespace WOK.UI
         public void DisplayItem(BrickData itemData, AlertButtonTappedDelegate alertButtonDelegate)
         {
             this.alertButtonDelegate = alertButtonDelegate;
-            // Assigns the occasion sprite asynchronously; occasionPic is set below from the
-            // previous value, so a slow download shows only on a later display.
+            // Assigns the occasion sprite asynchronously, to the item and to occasionPic, so a slow
+            // download still shows.
             ThumbnailsController.Instance.GetThumbnailImage(itemData.IconUrl, delegate (Texture2D image) {
+                if (image == null) { return; }
                 Sprite sprite = Sprite.Create(image, new Rect(0f, 0f, image.width, image.height), Vector2.zero);
                 itemData.OccasionImage = sprite;
+                occasionPic.sprite = sprite;
             });
             brickIdText.text = $"<color=#CA387D>Ping </color><color=#717171>#{itemData.Code}</color>";
             sendByNameText.text = itemData.SenderName;
             sendToNameText.text = itemData.ReceiverName;
-            // The recipient row is only changed when both ids are present; otherwise it keeps its
-            // last state.
+            // The recipient row is hidden for a ping to oneself; with either id missing it shows.
             if (!string.IsNullOrEmpty(itemData.SenderId) && !string.IsNullOrEmpty(itemData.ReceiverId))
             {
                 bool isSelf = itemData.SenderId.Equals(itemData.ReceiverId);
                 sendToObject.SetActive(!isSelf);
+            }
+            else
+            {
+                sendToObject.SetActive(true);
             }
             ocassionText.text = itemData.Occasion;
             messageText.text = "<b><size=36>Message :</size></b> " + itemData.Message;
@@ -104,9 +109,10 @@ namespace WOK.UI
                         Hide();
                     }, delegate (string error) {
                         LoadingView.Instance.Hide();
-                        // The view is hidden on failure too; the error is only logged.
+                        // The view is hidden on failure too, and the error shows.
                         Hide();
                         Debug.Log(error);
+                        ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                     });
                 }
             });

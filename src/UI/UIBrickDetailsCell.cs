@@ -73,9 +73,9 @@ namespace WOK.UI
 
         void DisplayItem()
         {
-            // The loaded icon is stored on itemData.OccasionImage but not assigned to occasionPic
-            // here. It shows up only when DisplayItem runs again for this item and line 95 reads
-            // it.
+            // The loaded icon is stored on the item it was asked for, and shown while the cell
+            // still shows that item.
+            BrickData item = itemData;
             ThumbnailsController.Instance.GetThumbnailImage(itemData.IconUrl, (image) =>
             {
                 if (image == null)
@@ -83,18 +83,22 @@ namespace WOK.UI
                     return;
                 }
                 Sprite profilePic = Sprite.Create(image, new Rect(0.0f, 0.0f, image.width, image.height), Vector2.zero);
-                itemData.OccasionImage = profilePic;
+                item.OccasionImage = profilePic;
+                if (itemData == item) { occasionPic.sprite = profilePic; }
             });
             brickIdText.text = "<color=#CA387D>Ping </color><color=#717171>#" + itemData.Code + "</color>";
             sendByNameText.text = itemData.SenderName;
             sendToNameText.text = itemData.ReceiverName;
-            // The receiver row is hidden only when both ids are present and equal. If either id is
-            // empty, sendToObject keeps whatever state it had from the item this cell showed
-            // before.
+            // The receiver row is hidden only when both ids are present and equal; if either id is
+            // empty, it shows.
             if (!string.IsNullOrEmpty(itemData.SenderId) && !string.IsNullOrEmpty(itemData.ReceiverId))
             {
                 bool isSameUserId = itemData.SenderId.Equals(itemData.ReceiverId);
                 sendToObject.SetActive(!isSameUserId);
+            }
+            else
+            {
+                sendToObject.SetActive(true);
             }
             ocassionText.text = itemData.Occasion;
             messageText.text = "<b><size=20>Message :</size></b> " + itemData.Message;
@@ -105,10 +109,10 @@ namespace WOK.UI
             isApprovedToggle.isOn = itemData.IsPrivate;
             isApprovedToggle.gameObject.SetActive(itemData.IsOwner);
             shareButton.gameObject.SetActive(itemData.IsOwner);
-            // The callback captures this cell, not the item. If the cell is recycled before the
-            // load finishes, a late result can overwrite the picture of the newer item.
+            // A late result for an item the cell no longer shows is dropped.
             ThumbnailsController.Instance.GetThumbnailImage(itemData.Image, (image) =>
             {
+                if (itemData != item) { return; }
                 if (image != null)
                 {
                     Sprite profilePic = Sprite.Create(image, new Rect(0.0f, 0.0f, image.width, image.height), Vector2.zero);
