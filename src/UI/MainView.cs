@@ -121,6 +121,11 @@ namespace WOK.UI
                         });
                     }, delegate (string error) {
                         LoadingView.Instance.Hide();
+                        // The wall takes input again, as after Cancel, and the error shows.
+                        AnimationView.Instance.Hide(1);
+                        wallRaycaster.enabled = true;
+                        if (viewInARButton != null) { viewInARButton.SetActive(true); }
+                        ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                     });
                 }
                 else if (!string.IsNullOrEmpty(animation))
@@ -135,6 +140,10 @@ namespace WOK.UI
                             });
                         }, delegate (string error) {
                             LoadingView.Instance.Hide();
+                            AnimationView.Instance.Hide(1);
+                            wallRaycaster.enabled = true;
+                            if (viewInARButton != null) { viewInARButton.SetActive(true); }
+                            ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                         });
                     });
                 }

@@ -82,6 +82,19 @@ namespace WOK.Tests
             Do("tap MyPingsView/receivedPingsButton Press");
             Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone)/openButton Press");
             Assert.True(StartHost.Visible("AnimationView"));
+            // The session runs out while the ping loads: the wall takes input again and says why;
+            // the ping can be opened again.
+            string token = PlayerPrefs.GetString(Constant.AccessToken);
+            PlayerPrefs.SetString(Constant.AccessToken, "expired");
+            Do("tap AnimationView/buttonSkip Press");
+            FrameLoop.Run(1f);
+            Assert.True(At("MainView").GetComponent<MainView>().wallRaycaster.enabled && !StartHost.Visible("AnimationView"));
+            Assert.Contains("Access token is invalid", StartHost.Texts("ModalView"));
+            PlayerPrefs.SetString(Constant.AccessToken, token);
+            Do("tap ModalView/OK Press");
+            Do("tap BottomMenuController/myBricksButton Press");
+            Do("tap MyPingsView/receivedPingsButton Press");
+            Do("tap MyPingDetailsView/receivedPingList/cellPrototype(Clone)/openButton Press");
             Do("tap AnimationView/buttonSkip Press");
             FrameLoop.Run(1f);
             Assert.Contains("Well done", StartHost.Texts("MainViewPingDetailsView"));
