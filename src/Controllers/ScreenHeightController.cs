@@ -67,6 +67,9 @@ namespace WOK.Controllers
         private void OnKeyboardShow(int height)
         {
             var input = GetInput;
+            // No listed field is focused: there is nothing of this panel to keep in view.
+            if (input == null)
+                return;
 
             // If the same field reports a new keyboard height, snap back first so the new offset
             // is worked out from rest.
@@ -85,7 +88,6 @@ namespace WOK.Controllers
             if (scroll != null)
                 MobileInputModel.ScrollToInputCenter(scroll, input.GetComponent<RectTransform>());
 
-            // Throws if no listed field is focused, since input would be null.
             AdjustViewportForKeyboard(input, height);
         }
 

@@ -111,6 +111,9 @@ namespace WOK.Tests
             Do("tap AdditionalProfileView/phoneNumberInputField/inputField DeactivateInputField", "tap MobileInputModel KeyboardHidden");
             FrameLoop.Run(1f);
             Assert.Equal(0f, panel.anchoredPosition.y);
+            // A keyboard with no field of the panel focused leaves the panel where it is.
+            Assert.DoesNotContain("Exception", Do("tap MobileInputModel KeyboardShown 900"));
+            Assert.Equal(0f, panel.anchoredPosition.y);
 
             Do("tap MainView/menuButton Press", "tap SliderView/myProfileButton Press");
             Assert.Null(camera.targetTexture);
