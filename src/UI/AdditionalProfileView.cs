@@ -94,11 +94,13 @@ namespace WOK.UI
                 options.Add(new TMP_Dropdown.OptionData(countryCode.Name + " (" + countryCode.DialingCode + ")"));
             }
             countryCodesDropdown.options = options;
+            // The new options show the full label in the caption; it goes back to the bare code.
+            SetCountryCode();
         }
 
         /// <summary>
-        /// Stores the dialing-code caption joined to the typed digits. An empty number is an error
-        /// only when the login type is 0.
+        /// Stores the dialing-code caption joined to the typed digits, or no number when there are
+        /// none. An empty number is an error only when the login type is 0.
         /// </summary>
         private void SetPhoneNumber(string text)
         {
@@ -123,7 +125,7 @@ namespace WOK.UI
             }
             // Stored even when the number is blank or invalid; the save button and
             // IsUserDataValidated gate the send.
-            cachedUser.PhoneNumber = countryCodesDropdown.captionText.text + text;
+            cachedUser.PhoneNumber = string.IsNullOrEmpty(text) ? string.Empty : countryCodesDropdown.captionText.text + text;
             OnCachedDataUpdated();
         }
 
@@ -175,8 +177,8 @@ namespace WOK.UI
 
         void OnCachedDataUpdated()
         {
-            // Save stays disabled until the phone field is non-empty and validated.
-            bool isAvailable = !phoneNumberInputField.IsEmptied && phoneNumberInputField.IsValidated;  
+            // Save needs a validated phone number; for a login type other than 0 an empty one will do.
+            bool isAvailable = phoneNumberInputField.IsEmptied ? PlayerPrefs.GetInt(Constant.LoginType) != 0 : phoneNumberInputField.IsValidated;
             saveButton.interactable = isAvailable;     
         }
 

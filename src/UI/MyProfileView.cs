@@ -160,6 +160,8 @@ namespace WOK.UI
                 options.Add(new TMP_Dropdown.OptionData(countryCode.Name + " (" + countryCode.DialingCode + ")"));
             }
             countryCodesDropdown.options = options;
+            // The new options show the full label in the caption; it goes back to the bare code.
+            SetCountryCode();
         }
 
         private void UpdatePhoneNumberState(UIInputField.State state)
@@ -236,8 +238,9 @@ namespace WOK.UI
                 phoneNumberInputField.SetState(UIInputField.State.Normal);
             }
 
-            // Stored as caption plus digits, e.g. caption "+44" and "7700" gives "+447700".
-            cachedUser.PhoneNumber = countryCodesDropdown.captionText.text+text;
+            // Stored as caption plus digits, e.g. caption "+44" and "7700" gives "+447700"; no
+            // digits store no number.
+            cachedUser.PhoneNumber = string.IsNullOrEmpty(text) ? string.Empty : countryCodesDropdown.captionText.text+text;
             OnCachedDataUpdated();
         }
 
@@ -488,6 +491,7 @@ namespace WOK.UI
                         {
                             LoadingView.Instance.Hide();
                             Debug.LogError("*" + error);
+                            LogErrorMessage("*" + error);
                         });
                     }
                 }

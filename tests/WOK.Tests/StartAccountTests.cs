@@ -52,7 +52,10 @@ namespace WOK.Tests
         {
             Start();
             Assert.Contains("GoogleLogin.OnSuccess(False)", Do("tap PlayerController GoogleLogin"));
-            DoAll("tap LoginView/segueToAdditionalProfileView Perform", "type AdditionalProfileView/phoneNumberInputField 12", "tap AdditionalProfileView/saveButton Press");
+            Do("tap LoginView/segueToAdditionalProfileView Perform");
+            // A social account may go on with no number.
+            Assert.True(Program.Resolve("AdditionalProfileView/saveButton").GetComponent<UnityEngine.UI.Button>().interactable);
+            DoAll("type AdditionalProfileView/phoneNumberInputField 12", "tap AdditionalProfileView/saveButton Press");
             // Save stays disabled until the number is valid.
             Assert.False(Program.Resolve("AdditionalProfileView/saveButton").GetComponent<UnityEngine.UI.Button>().interactable);
             Assert.True(Visible("AdditionalProfileView"));
