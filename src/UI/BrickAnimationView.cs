@@ -100,12 +100,13 @@ namespace WOK.UI
             {
                 LoadingView.Instance.Hide();
 
-                // The confirmation popup opens only on success; an error just hides the loader.
+                // The confirmation popup opens only on success; an error shows instead.
                 segueToGiftSendConfirmationPopupView.Perform();
             },
             (string error) =>
             {
                 LoadingView.Instance.Hide();
+                ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
             });
         }
 

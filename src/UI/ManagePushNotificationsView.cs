@@ -52,6 +52,9 @@ namespace WOK.UI
             }, delegate (string error) {
                 LoadingView.Instance.Hide();
                 Debug.Log("*" + error);
+                // The switch goes back to the state the server still has, and the error shows.
+                notificationToggle.Init(!isActive);
+                ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
             });
         }
         

@@ -113,10 +113,10 @@ namespace WOK.UI
             ViewWillDissappear();
             SetVisible(false);
             ViewDisappeared();
-            // The callback runs after hiding but before alertButtonDelegate is cleared; an alert
-            // shown from it replaces the delegate, which this line then nulls.
-            if (OnAnimationFinished != null) { OnAnimationFinished(); }
+            // The delegate is cleared before the callback runs, so an alert shown from it keeps its
+            // own delegate.
             alertButtonDelegate = null;
+            if (OnAnimationFinished != null) { OnAnimationFinished(); }
         }
 
         private void Clean()
@@ -131,8 +131,10 @@ namespace WOK.UI
         public void ButtonTapped(Button button)
         {
             string buttonText = button.GetComponentInChildren<TMP_Text>().text;
-            // The text is read before Hide so the callback gets the label even as the view closes.
-            Hide(delegate { if (alertButtonDelegate != null) { alertButtonDelegate(buttonText); } });
+            // The text and the delegate are read before Hide so the callback gets them even as the
+            // view closes.
+            AlertButtonTappedDelegate tappedDelegate = alertButtonDelegate;
+            Hide(delegate { if (tappedDelegate != null) { tappedDelegate(buttonText); } });
         }
     }
 }

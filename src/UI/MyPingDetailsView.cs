@@ -223,6 +223,7 @@ namespace WOK.UI
 
                 }, (string error) =>
                 {
+                    ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                 });
             }
             else
@@ -236,6 +237,7 @@ namespace WOK.UI
                         segueToOrganizationPingDetailsView.Perform();
                     }, (string error) =>
                     {
+                        ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                     });
 
                 });
@@ -253,6 +255,7 @@ namespace WOK.UI
 
                 }, (string error) =>
                 {
+                    ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                 });
             }
             else
@@ -264,6 +267,7 @@ namespace WOK.UI
                         segueToOrganizationPingDetailsView.Perform();
                     }, (string error) =>
                     {
+                        ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                     });
 
                 });

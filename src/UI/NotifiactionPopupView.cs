@@ -39,7 +39,8 @@ namespace WOK.UI
             ViewWillAppear();
             SetVisible(true);
             ViewAppeared();
-            // Tapping close first cancels this timer through Hide.
+            // Tapping close cancels this timer through Hide; a newer notification restarts it.
+            CancelInvoke(nameof(CloseButtonTapped));
             Invoke(nameof(CloseButtonTapped), 5f);
         }
 

@@ -572,6 +572,7 @@ namespace WOK.UI
                             errorCallback: (error) =>
                             {
                                 LoadingView.Instance.Hide();
+                                ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                             }
                         );
 
@@ -805,6 +806,7 @@ namespace WOK.UI
                         errorCallback: (error) =>
                         {
                             LoadingView.Instance.Hide();
+                            ModalView.Instance.ShowAlert("Error", error, new string[] { "OK" });
                         }
                     );
 
