@@ -32,8 +32,8 @@ namespace WOK.Animation {
         private Vector3 giftBoxStartPos;
         private Vector3 giftStartPos;
         /// <summary>
-        /// Entries are added on every run and never removed or killed here, so the balloon spin
-        /// loops keep running after a stop and the list grows with each replay.
+        /// The endless balloon spin loops of the current run; StopAllAnimation kills them and
+        /// empties the list.
         /// </summary>
         public List<Tween> balloonObjectTween = new List<Tween>();
         #endregion
@@ -102,6 +102,8 @@ namespace WOK.Animation {
 
             balloonParticles.Stop();
             balloonParticles.Clear();
+            balloonObjectTween.ForEach(x => x.Kill());
+            balloonObjectTween.Clear();
         }
         #endregion
 
@@ -110,6 +112,7 @@ namespace WOK.Animation {
         /// This function is responsible to display the animation.
         /// </summary>
         private void DisplayAnimation() {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             balloonObject.transform.localPosition = giftStartPos;
             boxAnimator.SetTrigger("resetBox");

@@ -101,6 +101,7 @@ namespace WOK.Animation {
         /// This function is responsible to display the animation.
         /// </summary>
         private void DisplayAnimation() {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             boxAnimator.SetTrigger("resetBox");
             giftboxSequence?.Kill();
@@ -136,7 +137,8 @@ namespace WOK.Animation {
                 fadeTween = youAreBestGlowSprite.DOFade(0.5f, 1.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine).SetDelay(1.5f);
             });
 
-            // The pulse keeps looping after completion; it only ends through Skip or Stop.
+            // The pulse keeps looping after completion; it only ends through Skip, Stop or a
+            // restart.
             giftboxSequence.AppendInterval(5f);
             giftboxSequence.AppendCallback(() => {
                 CompleteAnimation();

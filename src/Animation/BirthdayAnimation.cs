@@ -117,6 +117,7 @@ namespace WOK.Animation {
         /// This function is responsible to display the animation.
         /// </summary>
         private void DisplayAnimation() {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             giftObject.transform.localPosition = giftStartPos;
             boxAnimator.SetTrigger("resetBox");

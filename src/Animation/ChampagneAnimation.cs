@@ -116,6 +116,7 @@ namespace WOK.Animation
         {
             // Returns the box to its captured start and kills any earlier run, so that replays do
             // not stack up.
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             boxAnimator.SetTrigger("resetBox");
 

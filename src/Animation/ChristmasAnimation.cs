@@ -76,8 +76,8 @@ namespace WOK.Animation
         }
 
         /// <summary>
-        /// Shared by Skip and Stop. It kills the sequences and looping tweens and stops the orbit
-        /// coroutine, but leaves positions and scales where they were.
+        /// Shared by Skip, Stop and each start. It kills the sequences and looping tweens and
+        /// stops the orbit coroutine, but leaves positions and scales where they were.
         /// </summary>
         void StopAllAnimation()
         {
@@ -110,6 +110,7 @@ namespace WOK.Animation
 
         void DisplayAnimation()
         {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
 
             // Resets the box animator and restarts from scratch, so calling StartAnimation twice

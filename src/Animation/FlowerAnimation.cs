@@ -73,13 +73,16 @@ namespace WOK.Animation
         }
 
         /// <summary>
-        /// This does not stop the orbit coroutine, the around sequence, or the text tweens; only
-        /// the listed tweens and particles are halted.
+        /// This does not stop the text tweens or the spheres' scale tweens, which end on their own
+        /// within 2 s; the sequences, the orbit coroutine and the particles are halted.
         /// </summary>
         void StopAllAnimation()
         {
             if (giftboxSequence != null)
                 giftboxSequence.Kill(false);
+            if (flowerAroundSequence != null)
+                flowerAroundSequence.Kill(false);
+            StopAllCoroutines();
 
             animationAudioSource.Stop();
 
@@ -99,6 +102,7 @@ namespace WOK.Animation
 
         void DisplayAnimation()
         {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             flowerObject.transform.localPosition = giftStartPos;
 

@@ -131,6 +131,7 @@ namespace WOK.Animation
 
         void DisplayAnimation()
         {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             // Resets the box animator before the new sequence so a replay opens from the closed
             // pose.
@@ -210,8 +211,8 @@ namespace WOK.Animation
 
         void AroundObjectSequence()
         {
-            // Built without the null check used for giftboxSequence; a second call before Stop
-            // leaves the old sequence running.
+            // Built without the null check used for giftboxSequence; the StopAllAnimation at the
+            // start of DisplayAnimation has already killed the old one.
             halloweenAroundSequence = DOTween.Sequence();
             halloweenAroundSequence.AppendInterval(.5f);
 
@@ -249,7 +250,7 @@ namespace WOK.Animation
             halloweenAroundSequence.AppendCallback(() =>
             {
                 // Completion fires 3 s after the looping pulse starts; the loops keep running
-                // until StopAnimation or SkipAnimation.
+                // until StopAnimation, SkipAnimation or the next StartAnimation.
                 CompleteAnimation();
             });
         }

@@ -99,16 +99,16 @@ namespace WOK.Animation
             heartRotateTween.Kill();
             heartScaleTween.Kill();
 
-            // Killing does not clear heartsObjectTween, so the list gains one entry per heart on
-            // every run.
             for (int i = 0; i < heartsObjectTween.Count; i++)
             {
                 heartsObjectTween[i].Kill();
             }
+            heartsObjectTween.Clear();
         }
 
         void DisplayAnimation()
         {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             // The heart's scale is not restored here, so a replay after completion starts from the
             // last pulse scale.

@@ -89,6 +89,7 @@ namespace WOK.Animation
 
         private void DisplayAnimation()
         {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             pawObject.transform.localPosition = giftStartPos;
             // The box is reset before the sequence is rebuilt, so a replay starts closed at its

@@ -101,6 +101,7 @@ namespace WOK.Animation
 
         void DisplayAnimation()
         {
+            StopAllAnimation();
             // Resets position and box state so a replay starts from the same frame as the first
             // run.
             giftBox.transform.localPosition = giftBoxStartPos;

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using UnityEngine;
+using WOK.Animation;
 using WOK.Controllers;
 using WOK.Example;
 using Xunit;
@@ -8,7 +11,7 @@ using Xunit;
 namespace WOK.Tests
 {
     /// <summary>The scene's gift animations, each kind skipped or stopped through the controller.</summary>
-    public class GiftAnimationTests
+    public class GiftAnimationTests : IDisposable
     {
         public static readonly TheoryData<string> Kinds = new TheoryData<string>(
             "balloon balls birthday champagne christmas fireworks flower halloween heart pawprint stars teddybear thanksgiving".Split(' '));
@@ -23,6 +26,9 @@ namespace WOK.Tests
             // The animation test view's own, started with the scene.
             controller.DestroyAnimation();
         }
+
+        // The next test's scene load destroys objects without stopping what still plays on them.
+        public void Dispose() => controller.DestroyAnimation();
 
         [Theory, MemberData(nameof(Kinds))]
         public void ASkipStopsTheKindAndIsReportedOnce(string kind)
@@ -53,5 +59,39 @@ namespace WOK.Tests
             Assert.Equal(0, DOTween.TotalPlayingTweens());
             Assert.Empty(reports);
         }
+
+        [Theory, MemberData(nameof(Kinds))]
+        public void ALateStopLeavesNothingRunning(string kind)
+        {
+            controller.ShowAnimation(kind, false, reports.Add);
+            FrameLoop.Run(30f);
+            controller.StopGiftAnimation();
+            FrameLoop.Run(3f);
+            var pose = Pose(Animation());
+            FrameLoop.Run(1f);
+            Assert.Equal(0, DOTween.TotalPlayingTweens());
+            Assert.Equal(pose, Pose(Animation()));
+        }
+
+        /// <summary>StartAnimation again on the same instance, once the kind's loops and orbits run.</summary>
+        [Theory]
+        [InlineData("balloon", 30f)]
+        [InlineData("birthday", 30f)]
+        [InlineData("flower", 20f)]
+        [InlineData("stars", 30f)]
+        public void AReplayStopsTheLastRun(string kind, float seconds)
+        {
+            controller.ShowAnimation(kind, false, reports.Add);
+            FrameLoop.Run(seconds);
+            Animation().StartAnimation(null);
+            var pose = Pose(Animation());
+            FrameLoop.Run(0.15f);
+            Assert.Equal(pose, Pose(Animation()));
+        }
+
+        GiftAnimations Animation() => controller.GiftAnimationsModel.GetComponentInChildren<GiftAnimations>();
+
+        static List<(Vector3, Vector3, Quaternion, bool)> Pose(Component animation) =>
+            animation.GetComponentsInChildren<Transform>(true).Select(t => (t.localPosition, t.localScale, t.localRotation, t.gameObject.activeSelf)).ToList();
     }
 }
