@@ -31,6 +31,8 @@ namespace WOK.Animation {
         private Sequence giftboxSequence;
         private Vector3 giftBoxStartPos;
         private Vector3 giftStartPos;
+        private Vector3 giftStartScale, cameraStartPos, txtStartPos, txtStartScale;
+        private bool giftStartActive;
         /// <summary>
         /// The endless balloon spin loops of the current run; StopAllAnimation kills them and
         /// empties the list.
@@ -51,6 +53,11 @@ namespace WOK.Animation {
             // StartAnimation, and a second call would capture positions moved by an earlier run.
             giftBoxStartPos = giftBox.transform.localPosition;
             giftStartPos = balloonObject.transform.localPosition;
+            giftStartScale = balloonObject.transform.localScale;
+            giftStartActive = balloonObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            txtStartPos = balloonTxtObject.transform.localPosition;
+            txtStartScale = balloonTxtObject.transform.localScale;
             camera.targetTexture = renderTexture;
             Transform backgrounds = transform.Find("Background_Mesh");
             // Doubles the background width every time this runs; Background_Mesh must be a direct
@@ -115,6 +122,11 @@ namespace WOK.Animation {
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             balloonObject.transform.localPosition = giftStartPos;
+            balloonObject.transform.localScale = giftStartScale;
+            balloonObject.SetActive(giftStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            balloonTxtObject.transform.localPosition = txtStartPos;
+            balloonTxtObject.transform.localScale = txtStartScale;
             boxAnimator.SetTrigger("resetBox");
             giftboxSequence?.Kill();
             giftboxSequence = DOTween.Sequence();

@@ -24,6 +24,8 @@ namespace WOK.Animation {
         public Ease easyTypeAnim = Ease.Linear;
         private Sequence giftboxSequence;
         private Vector3 giftBoxStartPos;
+        private Vector3 txtStartScale, cameraStartPos;
+        private bool txtStartActive;
         /// <summary>
         /// Looping tweens are created outside the sequence, so killing the sequence alone does not
         /// stop them; StopAllAnimation kills them too.
@@ -43,6 +45,9 @@ namespace WOK.Animation {
         /// <param name="OnInitialized"></param>
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, System.Action OnInitialized) {
             giftBoxStartPos = giftBox.transform.localPosition;
+            txtStartScale = youAreBestTxtObject.transform.localScale;
+            txtStartActive = youAreBestTxtObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
             camera.targetTexture = renderTexture;
             Transform backgrounds = transform.Find("Background_Mesh");
             // Doubles the background width each time this runs; Background_Mesh must be a direct
@@ -103,6 +108,9 @@ namespace WOK.Animation {
         private void DisplayAnimation() {
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
+            youAreBestTxtObject.transform.localScale = txtStartScale;
+            youAreBestTxtObject.SetActive(txtStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
             boxAnimator.SetTrigger("resetBox");
             giftboxSequence?.Kill();
             giftboxSequence = DOTween.Sequence();

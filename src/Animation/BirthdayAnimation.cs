@@ -39,6 +39,11 @@ namespace WOK.Animation {
         private Sequence giftboxAroundSequence;
         private Vector3 giftBoxStartPos;
         private Vector3 giftStartPos;
+        private Vector3 giftStartScale, cameraStartPos, txtStartScale;
+        private Quaternion giftStartRotation;
+        private bool giftStartActive, txtStartActive;
+        private List<Vector3> aroundStartPos;
+        private List<bool> aroundStartActive;
         Tween cakeTween;
         private Tween scaleTween;
         private Tween fadeTween;
@@ -56,6 +61,14 @@ namespace WOK.Animation {
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, System.Action OnInitialized) {
             giftBoxStartPos = giftBox.transform.localPosition;
             giftStartPos = giftObject.transform.localPosition;
+            giftStartScale = giftObject.transform.localScale;
+            giftStartRotation = giftObject.transform.localRotation;
+            giftStartActive = giftObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            txtStartScale = birthdayTxtObject.transform.localScale;
+            txtStartActive = birthdayTxtObject.activeSelf;
+            aroundStartPos = giftAroundObject.ConvertAll(x => x.transform.localPosition);
+            aroundStartActive = giftAroundObject.ConvertAll(x => x.activeSelf);
             camera.targetTexture = renderTexture;
             Transform backgrounds = transform.Find("Background_Mesh");
             // Doubles the background width each time this runs; Background_Mesh must be a direct
@@ -120,6 +133,16 @@ namespace WOK.Animation {
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             giftObject.transform.localPosition = giftStartPos;
+            giftObject.transform.localScale = giftStartScale;
+            giftObject.transform.localRotation = giftStartRotation;
+            giftObject.SetActive(giftStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            birthdayTxtObject.transform.localScale = txtStartScale;
+            birthdayTxtObject.SetActive(txtStartActive);
+            for (int i = 0; i < giftAroundObject.Count; i++) {
+                giftAroundObject[i].transform.localPosition = aroundStartPos[i];
+                giftAroundObject[i].SetActive(aroundStartActive[i]);
+            }
             boxAnimator.SetTrigger("resetBox");
             // Both are killed only when the main sequence exists; a second start before the around
             // sequence is created calls Kill on a null reference.

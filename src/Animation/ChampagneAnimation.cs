@@ -40,6 +40,10 @@ namespace WOK.Animation
         private Sequence bottleSequence;
 
         Vector3 giftBoxStartPos;
+        Vector3 champagneStartPos, champagneStartScale, bottleStartPos, bottleStartScale, capStartPos, tableStartScale;
+        Vector3 fillerOneStartScale, fillerTwoStartScale, txtStartScale, cameraStartPos, backStartPos, frontStartPos;
+        Quaternion bottleStartRotation;
+        Color backStartColor, frontStartColor;
         Tween scaleTween;
         Tween danceBackTween;
         Tween danceFrontTween;
@@ -48,8 +52,23 @@ namespace WOK.Animation
 
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, Action OnInitialized)
         {
-            // Captures the rest position so DisplayAnimation can replay from the same start.
+            // Captures the rest states so DisplayAnimation can replay from the same start.
             giftBoxStartPos = giftBox.transform.localPosition;
+            champagneStartPos = champagneObject.transform.localPosition;
+            champagneStartScale = champagneObject.transform.localScale;
+            bottleStartPos = bottleObject.transform.localPosition;
+            bottleStartScale = bottleObject.transform.localScale;
+            bottleStartRotation = bottleObject.transform.localRotation;
+            capStartPos = bottleCapObject.transform.localPosition;
+            tableStartScale = tableObject.transform.localScale;
+            fillerOneStartScale = fillerObject1.transform.localScale;
+            fillerTwoStartScale = fillerObject2.transform.localScale;
+            txtStartScale = champagneTxtObject.transform.localScale;
+            cameraStartPos = cameraObject.transform.localPosition;
+            backStartPos = celebrationBackImage.transform.localPosition;
+            frontStartPos = celebrationFrontImage.transform.localPosition;
+            backStartColor = celebrationBackImage.color;
+            frontStartColor = celebrationFrontImage.color;
             camera.targetTexture = renderTexture;
 
             Transform _backgroundTransform = transform.Find("Background_Mesh");
@@ -118,6 +137,21 @@ namespace WOK.Animation
             // not stack up.
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
+            champagneObject.transform.localPosition = champagneStartPos;
+            champagneObject.transform.localScale = champagneStartScale;
+            bottleObject.transform.localPosition = bottleStartPos;
+            bottleObject.transform.localScale = bottleStartScale;
+            bottleObject.transform.localRotation = bottleStartRotation;
+            bottleCapObject.transform.localPosition = capStartPos;
+            tableObject.transform.localScale = tableStartScale;
+            fillerObject1.transform.localScale = fillerOneStartScale;
+            fillerObject2.transform.localScale = fillerTwoStartScale;
+            champagneTxtObject.transform.localScale = txtStartScale;
+            cameraObject.transform.localPosition = cameraStartPos;
+            celebrationBackImage.transform.localPosition = backStartPos;
+            celebrationFrontImage.transform.localPosition = frontStartPos;
+            celebrationBackImage.color = backStartColor;
+            celebrationFrontImage.color = frontStartColor;
             boxAnimator.SetTrigger("resetBox");
 
             if (giftboxSequence != null)

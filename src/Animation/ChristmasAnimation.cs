@@ -30,6 +30,11 @@ namespace WOK.Animation
         Sequence giftboxSequence;
         Sequence christmasAroundSequence;
         Vector3 giftBoxStartPos;
+        Vector3 treeStartPos, treeStartScale, cameraStartPos, txtStartScale;
+        Quaternion treeStartRotation;
+        bool treeStartActive;
+        List<Vector3> aroundStartPos;
+        List<bool> aroundStartActive;
 
         Tween christmasTween;
         Tween christmasAroundOneTween;
@@ -44,6 +49,14 @@ namespace WOK.Animation
             // The drop start point is captured once here, so every replay begins from the same
             // height even after an earlier run moved the box.
             giftBoxStartPos = giftBox.transform.localPosition;
+            treeStartPos = christmasObject.transform.localPosition;
+            treeStartScale = christmasObject.transform.localScale;
+            treeStartRotation = christmasObject.transform.localRotation;
+            treeStartActive = christmasObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            txtStartScale = christmasTxtObject.transform.localScale;
+            aroundStartPos = christmasAroundObject.ConvertAll(x => x.transform.localPosition);
+            aroundStartActive = christmasAroundObject.ConvertAll(x => x.activeSelf);
             camera.targetTexture = renderTexture;
             Transform bgTransform = transform.Find("Background_Mesh");
             // Background width is doubled on each call, so a second call to InitAnimation widens
@@ -112,6 +125,17 @@ namespace WOK.Animation
         {
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
+            christmasObject.transform.localPosition = treeStartPos;
+            christmasObject.transform.localScale = treeStartScale;
+            christmasObject.transform.localRotation = treeStartRotation;
+            christmasObject.SetActive(treeStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            christmasTxtObject.transform.localScale = txtStartScale;
+            for (int i = 0; i < christmasAroundObject.Count; i++)
+            {
+                christmasAroundObject[i].transform.localPosition = aroundStartPos[i];
+                christmasAroundObject[i].SetActive(aroundStartActive[i]);
+            }
 
             // Resets the box animator and restarts from scratch, so calling StartAnimation twice
             // does not stack two sequences.

@@ -24,10 +24,12 @@ namespace WOK.Animation
         Sequence giftboxSequence;
 
         Vector3 giftBoxStartPos;
+        Vector3 txtStartPos;
 
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, Action OnInitialized)
         {
             giftBoxStartPos = giftBox.transform.localPosition;
+            txtStartPos = fireworksTxtObject.transform.localPosition;
             // Uses the first child camera instead of the camera field.
             GetComponentInChildren<Camera>().targetTexture = renderTexture;
             Transform bgTransform = transform.Find("Background_Mesh");
@@ -81,6 +83,7 @@ namespace WOK.Animation
         {
             // Restores the drop start so replays behave the same.
             giftBox.transform.localPosition = giftBoxStartPos;
+            fireworksTxtObject.transform.localPosition = txtStartPos;
 
             boxAnimator.SetTrigger("resetBox");
             if (giftboxSequence != null)

@@ -33,6 +33,9 @@ namespace WOK.Animation
         Sequence flowerAroundSequence;
         Vector3 giftBoxStartPos;
         Vector3 giftStartPos;
+        Vector3 giftStartScale, cameraStartPos, txtStartPos, txtStartScale;
+        bool giftStartActive, firefliesStartActive;
+        List<Vector3> sphereStartPos, sphereStartScale;
 
         Tween scaleTween;
         Tween fadeTween;
@@ -43,6 +46,14 @@ namespace WOK.Animation
             // The flower position is stored as well, so replays put it back before the sequence
             // runs.
             giftStartPos = flowerObject.transform.localPosition;
+            giftStartScale = flowerObject.transform.localScale;
+            giftStartActive = flowerObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            txtStartPos = loveTxtObject.transform.localPosition;
+            txtStartScale = loveTxtObject.transform.localScale;
+            firefliesStartActive = firefliesParticle.gameObject.activeSelf;
+            sphereStartPos = sphereBloom.ConvertAll(x => x.transform.localPosition);
+            sphereStartScale = sphereBloom.ConvertAll(x => x.transform.localScale);
             camera.targetTexture = renderTexture;
             Transform bgTransform = transform.Find("Background_Mesh");
             bgTransform.localScale = new Vector3(bgTransform.localScale.x * 2, bgTransform.localScale.y, bgTransform.localScale.z);
@@ -105,6 +116,17 @@ namespace WOK.Animation
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             flowerObject.transform.localPosition = giftStartPos;
+            flowerObject.transform.localScale = giftStartScale;
+            flowerObject.SetActive(giftStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            loveTxtObject.transform.localPosition = txtStartPos;
+            loveTxtObject.transform.localScale = txtStartScale;
+            firefliesParticle.gameObject.SetActive(firefliesStartActive);
+            for (int i = 0; i < sphereBloom.Count; i++)
+            {
+                sphereBloom[i].transform.localPosition = sphereStartPos[i];
+                sphereBloom[i].transform.localScale = sphereStartScale[i];
+            }
 
             boxAnimator.SetTrigger("resetBox");
             if (giftboxSequence != null)

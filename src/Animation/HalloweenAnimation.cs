@@ -41,6 +41,11 @@ namespace WOK.Animation
         Sequence halloweenAroundSequence;
 
         Vector3 giftBoxStartPos;
+        Vector3 halloweenStartPos, halloweenStartScale, cauldinStartPos, cauldinStartScale;
+        Vector3 batStartScale, scrollStartScale, txtStartScale, cameraStartPos;
+        Quaternion halloweenStartRotation, cauldinStartRotation, scrollStartRotation;
+        bool halloweenStartActive, cauldinStartActive, batStartActive, scrollStartActive;
+        List<Vector3> ghostStartPos;
 
         public Ease easyTypeAnim = Ease.Linear;
 
@@ -56,6 +61,22 @@ namespace WOK.Animation
         {
             // Captured here so each run of DisplayAnimation can put the box back where it began.
             giftBoxStartPos = giftBox.transform.localPosition;
+            halloweenStartPos = halloweenObject.transform.localPosition;
+            halloweenStartScale = halloweenObject.transform.localScale;
+            halloweenStartRotation = halloweenObject.transform.localRotation;
+            halloweenStartActive = halloweenObject.activeSelf;
+            cauldinStartPos = cauldinObject.transform.localPosition;
+            cauldinStartScale = cauldinObject.transform.localScale;
+            cauldinStartRotation = cauldinObject.transform.localRotation;
+            cauldinStartActive = cauldinObject.activeSelf;
+            batStartScale = batObject.transform.localScale;
+            batStartActive = batObject.activeSelf;
+            scrollStartScale = scrollObject.transform.localScale;
+            scrollStartRotation = scrollObject.transform.localRotation;
+            scrollStartActive = scrollObject.activeSelf;
+            txtStartScale = happyHalloweenTxtObject.transform.localScale;
+            cameraStartPos = cameraObject.transform.localPosition;
+            ghostStartPos = ghostObjects.ConvertAll(x => x.transform.localPosition);
 
             camera.targetTexture = renderTexture;
 
@@ -133,6 +154,25 @@ namespace WOK.Animation
         {
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
+            halloweenObject.transform.localPosition = halloweenStartPos;
+            halloweenObject.transform.localScale = halloweenStartScale;
+            halloweenObject.transform.localRotation = halloweenStartRotation;
+            halloweenObject.SetActive(halloweenStartActive);
+            cauldinObject.transform.localPosition = cauldinStartPos;
+            cauldinObject.transform.localScale = cauldinStartScale;
+            cauldinObject.transform.localRotation = cauldinStartRotation;
+            cauldinObject.SetActive(cauldinStartActive);
+            batObject.transform.localScale = batStartScale;
+            batObject.SetActive(batStartActive);
+            scrollObject.transform.localScale = scrollStartScale;
+            scrollObject.transform.localRotation = scrollStartRotation;
+            scrollObject.SetActive(scrollStartActive);
+            happyHalloweenTxtObject.transform.localScale = txtStartScale;
+            cameraObject.transform.localPosition = cameraStartPos;
+            for (int i = 0; i < ghostObjects.Count; i++)
+            {
+                ghostObjects[i].transform.localPosition = ghostStartPos[i];
+            }
             // Resets the box animator before the new sequence so a replay opens from the closed
             // pose.
             boxAnimator.SetTrigger("resetBox");

@@ -32,6 +32,11 @@ namespace WOK.Animation
 
         Vector3 giftBoxStartPos;
         Vector3 giftStartPos;
+        Vector3 giftStartScale, cameraStartPos;
+        Quaternion giftStartRotation;
+        bool giftStartActive;
+        List<Vector3> heartsStartPos;
+        List<Quaternion> heartsStartRotation;
 
         public Ease easyTypeAnim = Ease.Linear;
 
@@ -45,6 +50,12 @@ namespace WOK.Animation
             giftBoxStartPos = giftBox.transform.localPosition;
             // Stored so a replay restores the heart position changed by the move to y 1.
             giftStartPos = heartObject.transform.localPosition;
+            giftStartScale = heartObject.transform.localScale;
+            giftStartRotation = heartObject.transform.localRotation;
+            giftStartActive = heartObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            heartsStartPos = heartsObject.ConvertAll(x => x.transform.localPosition);
+            heartsStartRotation = heartsObject.ConvertAll(x => x.transform.localRotation);
 
             camera.targetTexture = renderTexture;
 
@@ -110,9 +121,16 @@ namespace WOK.Animation
         {
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
-            // The heart's scale is not restored here, so a replay after completion starts from the
-            // last pulse scale.
             heartObject.transform.localPosition = giftStartPos;
+            heartObject.transform.localScale = giftStartScale;
+            heartObject.transform.localRotation = giftStartRotation;
+            heartObject.SetActive(giftStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            for (int i = 0; i < heartsObject.Count; i++)
+            {
+                heartsObject[i].transform.localPosition = heartsStartPos[i];
+                heartsObject[i].transform.localRotation = heartsStartRotation[i];
+            }
             boxAnimator.SetTrigger("resetBox");
 
             if (giftboxSequence != null)

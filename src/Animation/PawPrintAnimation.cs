@@ -26,6 +26,9 @@ namespace WOK.Animation
         private Sequence pawPrintSequence;
         private Vector3 giftBoxStartPos;
         private Vector3 giftStartPos;
+        private Vector3 giftStartScale, cameraStartPos, txtStartScale;
+        private Quaternion giftStartRotation;
+        private bool giftStartActive;
         private Tween scaleTween;
         private Tween fadeTween;
 
@@ -35,6 +38,11 @@ namespace WOK.Animation
             // InitAnimation must run before the first StartAnimation.
             giftBoxStartPos = giftBox.transform.localPosition;
             giftStartPos = pawObject.transform.localPosition;
+            giftStartScale = pawObject.transform.localScale;
+            giftStartRotation = pawObject.transform.localRotation;
+            giftStartActive = pawObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            txtStartScale = pawPrintTxtObject.transform.localScale;
             camera.targetTexture = renderTexture;
             Transform background = transform.Find("Background_Mesh");
             // This doubles the background's current width rather than setting a fixed one, so each
@@ -92,6 +100,11 @@ namespace WOK.Animation
             StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             pawObject.transform.localPosition = giftStartPos;
+            pawObject.transform.localScale = giftStartScale;
+            pawObject.transform.localRotation = giftStartRotation;
+            pawObject.SetActive(giftStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            pawPrintTxtObject.transform.localScale = txtStartScale;
             // The box is reset before the sequence is rebuilt, so a replay starts closed at its
             // original position.
             boxAnimator.SetTrigger("resetBox");

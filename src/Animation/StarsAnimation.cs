@@ -26,6 +26,9 @@ namespace WOK.Animation
         /// </summary>
         private Sequence giftboxSequence;
         private Vector3 giftBoxStartPos;
+        private Vector3 starStartPos, starStartScale, txtStartScale, cameraStartPos;
+        private Quaternion starStartRotation;
+        private bool starStartActive, txtStartActive;
         /// <summary>
         /// These loop forever (-1 loops) and are not part of giftboxSequence, so killing the
         /// sequence alone leaves them running.
@@ -35,12 +38,19 @@ namespace WOK.Animation
         public Ease easyTypeAnim = Ease.Linear;
 
         /// <summary>
-        /// Records the box rest position first so DisplayAnimation can put the box back there on
-        /// every replay.
+        /// Records the box rest position and the star, text and camera start states first so
+        /// DisplayAnimation can put them back on every replay.
         /// </summary>
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, System.Action OnInitialized)
         {
             giftBoxStartPos = giftBox.transform.localPosition;
+            starStartPos = starObject.transform.localPosition;
+            starStartScale = starObject.transform.localScale;
+            starStartRotation = starObject.transform.localRotation;
+            starStartActive = starObject.activeSelf;
+            txtStartScale = starTextObject.transform.localScale;
+            txtStartActive = starTextObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
             camera.targetTexture = renderTexture;
             Transform t = transform.Find("Background_Mesh");
             // Doubles the mesh's current x scale.
@@ -102,9 +112,16 @@ namespace WOK.Animation
         void DisplayAnimation()
         {
             StopAllAnimation();
-            // Resets position and box state so a replay starts from the same frame as the first
-            // run.
+            // Resets positions, scales, active states and the box so a replay starts from the same
+            // frame as the first run.
             giftBox.transform.localPosition = giftBoxStartPos;
+            starObject.transform.localPosition = starStartPos;
+            starObject.transform.localScale = starStartScale;
+            starObject.transform.localRotation = starStartRotation;
+            starObject.SetActive(starStartActive);
+            starTextObject.transform.localScale = txtStartScale;
+            starTextObject.SetActive(txtStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
             boxAnimator.SetTrigger("resetBox");
             if (giftboxSequence != null)
                 giftboxSequence.Kill();

@@ -29,15 +29,26 @@ namespace WOK.Animation
         /// same place.
         /// </summary>
         private Vector3 giftStartPos;
+        private Vector3 giftStartScale, txtStartPos, txtStartScale, cameraStartPos;
+        private Quaternion giftStartRotation;
+        private bool giftStartActive, txtStartActive, heartStartActive;
         public Ease easyTypeAnim = Ease.Linear;
 
         /// <summary>
-        /// Captures the box and bear start positions before anything moves them.
+        /// Captures the box, bear, text, heart and camera start states before anything moves them.
         /// </summary>
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, System.Action OnInitialized)
         {
             giftBoxStartPos = giftBox.transform.localPosition;
             giftStartPos = teddyBearObject.transform.localPosition;
+            giftStartScale = teddyBearObject.transform.localScale;
+            giftStartRotation = teddyBearObject.transform.localRotation;
+            giftStartActive = teddyBearObject.activeSelf;
+            txtStartPos = bigHugsTxtObject.transform.localPosition;
+            txtStartScale = bigHugsTxtObject.transform.localScale;
+            txtStartActive = bigHugsTxtObject.activeSelf;
+            heartStartActive = heartObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
             camera.targetTexture = renderTexture;
             Transform t = transform.Find("Background_Mesh");
             // Doubles the mesh's current x scale.
@@ -98,6 +109,14 @@ namespace WOK.Animation
         {
             giftBox.transform.localPosition = giftBoxStartPos;
             teddyBearObject.transform.localPosition = giftStartPos;
+            teddyBearObject.transform.localScale = giftStartScale;
+            teddyBearObject.transform.localRotation = giftStartRotation;
+            teddyBearObject.SetActive(giftStartActive);
+            bigHugsTxtObject.transform.localPosition = txtStartPos;
+            bigHugsTxtObject.transform.localScale = txtStartScale;
+            bigHugsTxtObject.SetActive(txtStartActive);
+            heartObject.SetActive(heartStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
             boxAnimator.SetTrigger("resetBox");
             if (giftboxSequence != null)
                 giftboxSequence.Kill();

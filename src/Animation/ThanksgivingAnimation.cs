@@ -22,11 +22,17 @@ namespace WOK.Animation
 
         private Sequence giftboxSequence;
         private Vector3 giftBoxStartPos;
+        private Vector3 txtStartPos, txtStartScale, cameraStartPos;
+        private bool txtStartActive;
         public Ease easyTypeAnim = Ease.Linear;
 
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, System.Action OnInitialized)
         {
             giftBoxStartPos = giftBox.transform.localPosition;
+            txtStartPos = thanksGivingTxtObject.transform.localPosition;
+            txtStartScale = thanksGivingTxtObject.transform.localScale;
+            txtStartActive = thanksGivingTxtObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
             camera.targetTexture = renderTexture;
             Transform t = transform.Find("Background_Mesh");
             t.localScale = new Vector3(t.localScale.x * 2, t.localScale.y, t.localScale.z);
@@ -78,6 +84,10 @@ namespace WOK.Animation
             // drops.
             DefaultParticles();
             giftBox.transform.localPosition = giftBoxStartPos;
+            thanksGivingTxtObject.transform.localPosition = txtStartPos;
+            thanksGivingTxtObject.transform.localScale = txtStartScale;
+            thanksGivingTxtObject.SetActive(txtStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
             boxAnimator.SetTrigger("resetBox");
             if (giftboxSequence != null)
                 giftboxSequence.Kill();

@@ -73,17 +73,26 @@ namespace WOK.Tests
             Assert.Equal(pose, Pose(Animation()));
         }
 
-        /// <summary>StartAnimation again on the same instance, once the kind's loops and orbits run.</summary>
+        /// <summary>StartAnimation again on the same instance, once the kind's loops and orbits run:
+        /// the part is back as it began and nothing moves before the new timeline does.</summary>
         [Theory]
-        [InlineData("balloon", 30f)]
-        [InlineData("birthday", 30f)]
-        [InlineData("flower", 20f)]
-        [InlineData("stars", 30f)]
-        public void AReplayStopsTheLastRun(string kind, float seconds)
+        [InlineData("balloon", 30f, "balloonObject")]
+        [InlineData("birthday", 30f, "giftObject")]
+        [InlineData("christmas", 30f, "christmasObject")]
+        [InlineData("fireworks", 15f, "fireworksTxtObject")]
+        [InlineData("flower", 20f, "flowerObject")]
+        [InlineData("pawprint", 30f, "pawObject")]
+        [InlineData("stars", 30f, "starObject")]
+        [InlineData("thanksgiving", 12f, "thanksGivingTxtObject")]
+        public void AReplayStartsFromTheStart(string kind, float seconds, string part)
         {
             controller.ShowAnimation(kind, false, reports.Add);
+            FrameLoop.Frame();
+            var partObject = (GameObject)Animation().GetType().GetField(part).GetValue(Animation());
+            var start = Pose(partObject.transform);
             FrameLoop.Run(seconds);
             Animation().StartAnimation(null);
+            Assert.Equal(start, Pose(partObject.transform));
             var pose = Pose(Animation());
             FrameLoop.Run(0.15f);
             Assert.Equal(pose, Pose(Animation()));
@@ -91,7 +100,7 @@ namespace WOK.Tests
 
         GiftAnimations Animation() => controller.GiftAnimationsModel.GetComponentInChildren<GiftAnimations>();
 
-        static List<(Vector3, Vector3, Quaternion, bool)> Pose(Component animation) =>
-            animation.GetComponentsInChildren<Transform>(true).Select(t => (t.localPosition, t.localScale, t.localRotation, t.gameObject.activeSelf)).ToList();
+        static List<(Vector3, Vector3, Quaternion, bool)> Pose(Component root) =>
+            root.GetComponentsInChildren<Transform>(true).Select(t => (t.localPosition, t.localScale, t.localRotation, t.gameObject.activeSelf)).ToList();
     }
 }
