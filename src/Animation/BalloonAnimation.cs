@@ -133,13 +133,11 @@ namespace WOK.Animation {
             giftboxSequence.AppendInterval(0.2f).AppendCallback(() => {
                 animationAudioSource.PlayOneShot(animationAudioClip);
             });
-            // SetEase here applies to the whole sequence, not the single move, because Append
-            // returns the sequence.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f).SetEase(easyTypeAnim));
             // Bounce: rises 0.5 above the platform in 0.2 s and falls back in 0.2 s, so the
             // landing lasts 1.4 s in all.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => {
                 boxAnimator.SetTrigger("boxOpen");
             });

@@ -117,10 +117,9 @@ namespace WOK.Animation {
             giftboxSequence.AppendInterval(0.2f).AppendCallback(() => {
                 animationAudioSource.PlayOneShot(animationAudioClip);
             });
-            // SetEase applies to the whole sequence, because Append returns the sequence.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => {
                 boxAnimator.SetTrigger("boxOpen");
             });

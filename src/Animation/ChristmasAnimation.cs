@@ -152,11 +152,9 @@ namespace WOK.Animation
 
             giftboxSequence.AppendInterval(0.2f);
             giftboxSequence.AppendCallback(() => { animationAudioSource.PlayOneShot(animationAudioClip); });
-            // SetEase here applies to the whole sequence, not the single move, and the later calls
-            // overwrite it with the same value.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => { boxAnimator.SetTrigger("boxOpen"); });
             // Waits 3.5 s for the box opening clip to play before the tree appears.
             giftboxSequence.AppendInterval(3.5f);

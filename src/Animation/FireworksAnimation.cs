@@ -94,10 +94,9 @@ namespace WOK.Animation
 
             giftboxSequence.AppendInterval(0.2f);
             giftboxSequence.AppendCallback(() => { animationAudioSource.PlayOneShot(animationAudioClip); });
-            // This SetEase sets the sequence's ease, not this tween's.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => { boxAnimator.SetTrigger("boxOpen"); });
             giftboxSequence.AppendInterval(3.5f);
             giftboxSequence.AppendCallback(() =>

@@ -136,9 +136,9 @@ namespace WOK.Animation
 
             giftboxSequence.AppendInterval(0.2f);
             giftboxSequence.AppendCallback(() => { animationAudioSource.PlayOneShot(animationAudioClip); });
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => { boxAnimator.SetTrigger("boxOpen"); });
             giftboxSequence.AppendInterval(3.5f);
             giftboxSequence.AppendCallback(() =>

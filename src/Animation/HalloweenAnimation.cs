@@ -188,11 +188,10 @@ namespace WOK.Animation
             {
                 animationAudioSource.PlayOneShot(animationAudioClip);
             });
-            // SetEase here applies to the sequence as a whole, not to the single move: fall to
-            // yPlatfom, hop 0.5 up, land again.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            // Fall to yPlatfom, hop 0.5 up, land again.
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() =>
             {
                 // Needs at least two entries in ghostObjects; index 1 starts bobbing as the box

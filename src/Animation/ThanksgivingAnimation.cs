@@ -101,12 +101,9 @@ namespace WOK.Animation
                 {
                     animationAudioSource.PlayOneShot(animationAudioClip);
                 })
-                .Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1))
-                    .SetEase(easyTypeAnim)
-                .Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f))
-                    .SetEase(easyTypeAnim)
-                .Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f))
-                    .SetEase(easyTypeAnim)
+                .Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1).SetEase(easyTypeAnim))
+                .Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim))
+                .Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim))
                 .AppendCallback(() =>
                 {
                     boxAnimator.SetTrigger("boxOpen");

@@ -98,6 +98,21 @@ namespace WOK.Tests
             Assert.Equal(pose, Pose(Animation()));
         }
 
+        [Fact]
+        public void TheEaseShapesTheBoxDropAlone()
+        {
+            controller.ShowAnimation("pawprint", false, reports.Add);
+            FrameLoop.Frame();
+            // An inspector ease, set on the clone: the stand-in's Instantiate copies no DOTween-typed field.
+            var paw = (PawPrintAnimation)Animation();
+            paw.easyTypeAnim = Ease.InOutSine;
+            paw.yPlatfom = -2f;
+            paw.StartAnimation(null);
+            // Half of the 1 s drop, which starts 0.8 s in: InOutSine is then halfway.
+            FrameLoop.Run(1.3f);
+            Assert.InRange(paw.giftBox.transform.localPosition.y, -1.1f, -0.9f);
+        }
+
         GiftAnimations Animation() => controller.GiftAnimationsModel.GetComponentInChildren<GiftAnimations>();
 
         static List<(Vector3, Vector3, Quaternion, bool)> Pose(Component root) =>
