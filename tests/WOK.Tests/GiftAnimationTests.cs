@@ -113,6 +113,7 @@ namespace WOK.Tests
             Assert.InRange(paw.giftBox.transform.localPosition.y, -1.1f, -0.9f);
         }
 
+        /// <summary>The playing clone, once a frame has passed (the one destroyed before goes at the frame's end).</summary>
         GiftAnimations Animation() => controller.GiftAnimationsModel.GetComponentInChildren<GiftAnimations>();
 
         static List<(Vector3, Vector3, Quaternion, bool)> Pose(Component root) =>
