@@ -31,9 +31,11 @@ namespace WOK.Animation {
         private Sequence giftboxSequence;
         private Vector3 giftBoxStartPos;
         private Vector3 giftStartPos;
+        private Vector3 giftStartScale, cameraStartPos, txtStartPos, txtStartScale;
+        private bool giftStartActive;
         /// <summary>
-        /// Entries are added on every run and never removed or killed here, so the balloon spin
-        /// loops keep running after a stop and the list grows with each replay.
+        /// The endless balloon spin loops of the current run; StopAllAnimation kills them and
+        /// empties the list.
         /// </summary>
         public List<Tween> balloonObjectTween = new List<Tween>();
         #endregion
@@ -51,6 +53,11 @@ namespace WOK.Animation {
             // StartAnimation, and a second call would capture positions moved by an earlier run.
             giftBoxStartPos = giftBox.transform.localPosition;
             giftStartPos = balloonObject.transform.localPosition;
+            giftStartScale = balloonObject.transform.localScale;
+            giftStartActive = balloonObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            txtStartPos = balloonTxtObject.transform.localPosition;
+            txtStartScale = balloonTxtObject.transform.localScale;
             camera.targetTexture = renderTexture;
             Transform backgrounds = transform.Find("Background_Mesh");
             // Doubles the background width every time this runs; Background_Mesh must be a direct
@@ -102,6 +109,8 @@ namespace WOK.Animation {
 
             balloonParticles.Stop();
             balloonParticles.Clear();
+            balloonObjectTween.ForEach(x => x.Kill());
+            balloonObjectTween.Clear();
         }
         #endregion
 
@@ -110,21 +119,25 @@ namespace WOK.Animation {
         /// This function is responsible to display the animation.
         /// </summary>
         private void DisplayAnimation() {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             balloonObject.transform.localPosition = giftStartPos;
+            balloonObject.transform.localScale = giftStartScale;
+            balloonObject.SetActive(giftStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            balloonTxtObject.transform.localPosition = txtStartPos;
+            balloonTxtObject.transform.localScale = txtStartScale;
             boxAnimator.SetTrigger("resetBox");
             giftboxSequence?.Kill();
             giftboxSequence = DOTween.Sequence();
             giftboxSequence.AppendInterval(0.2f).AppendCallback(() => {
                 animationAudioSource.PlayOneShot(animationAudioClip);
             });
-            // SetEase here applies to the whole sequence, not the single move, because Append
-            // returns the sequence.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f).SetEase(easyTypeAnim));
             // Bounce: rises 0.5 above the platform in 0.2 s and falls back in 0.2 s, so the
             // landing lasts 1.4 s in all.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => {
                 boxAnimator.SetTrigger("boxOpen");
             });

@@ -24,6 +24,8 @@ namespace WOK.Animation {
         public Ease easyTypeAnim = Ease.Linear;
         private Sequence giftboxSequence;
         private Vector3 giftBoxStartPos;
+        private Vector3 txtStartScale, cameraStartPos;
+        private bool txtStartActive;
         /// <summary>
         /// Looping tweens are created outside the sequence, so killing the sequence alone does not
         /// stop them; StopAllAnimation kills them too.
@@ -43,6 +45,9 @@ namespace WOK.Animation {
         /// <param name="OnInitialized"></param>
         public override void InitAnimation(RenderTexture renderTexture, bool isSoundActive, System.Action OnInitialized) {
             giftBoxStartPos = giftBox.transform.localPosition;
+            txtStartScale = youAreBestTxtObject.transform.localScale;
+            txtStartActive = youAreBestTxtObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
             camera.targetTexture = renderTexture;
             Transform backgrounds = transform.Find("Background_Mesh");
             // Doubles the background width each time this runs; Background_Mesh must be a direct
@@ -101,17 +106,20 @@ namespace WOK.Animation {
         /// This function is responsible to display the animation.
         /// </summary>
         private void DisplayAnimation() {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
+            youAreBestTxtObject.transform.localScale = txtStartScale;
+            youAreBestTxtObject.SetActive(txtStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
             boxAnimator.SetTrigger("resetBox");
             giftboxSequence?.Kill();
             giftboxSequence = DOTween.Sequence();
             giftboxSequence.AppendInterval(0.2f).AppendCallback(() => {
                 animationAudioSource.PlayOneShot(animationAudioClip);
             });
-            // SetEase applies to the whole sequence, because Append returns the sequence.
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => {
                 boxAnimator.SetTrigger("boxOpen");
             });
@@ -136,7 +144,8 @@ namespace WOK.Animation {
                 fadeTween = youAreBestGlowSprite.DOFade(0.5f, 1.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine).SetDelay(1.5f);
             });
 
-            // The pulse keeps looping after completion; it only ends through Skip or Stop.
+            // The pulse keeps looping after completion; it only ends through Skip, Stop or a
+            // restart.
             giftboxSequence.AppendInterval(5f);
             giftboxSequence.AppendCallback(() => {
                 CompleteAnimation();

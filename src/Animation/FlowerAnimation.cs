@@ -33,6 +33,9 @@ namespace WOK.Animation
         Sequence flowerAroundSequence;
         Vector3 giftBoxStartPos;
         Vector3 giftStartPos;
+        Vector3 giftStartScale, cameraStartPos, txtStartPos, txtStartScale;
+        bool giftStartActive, firefliesStartActive;
+        List<Vector3> sphereStartPos, sphereStartScale;
 
         Tween scaleTween;
         Tween fadeTween;
@@ -43,6 +46,14 @@ namespace WOK.Animation
             // The flower position is stored as well, so replays put it back before the sequence
             // runs.
             giftStartPos = flowerObject.transform.localPosition;
+            giftStartScale = flowerObject.transform.localScale;
+            giftStartActive = flowerObject.activeSelf;
+            cameraStartPos = cameraObject.transform.localPosition;
+            txtStartPos = loveTxtObject.transform.localPosition;
+            txtStartScale = loveTxtObject.transform.localScale;
+            firefliesStartActive = firefliesParticle.gameObject.activeSelf;
+            sphereStartPos = sphereBloom.ConvertAll(x => x.transform.localPosition);
+            sphereStartScale = sphereBloom.ConvertAll(x => x.transform.localScale);
             camera.targetTexture = renderTexture;
             Transform bgTransform = transform.Find("Background_Mesh");
             bgTransform.localScale = new Vector3(bgTransform.localScale.x * 2, bgTransform.localScale.y, bgTransform.localScale.z);
@@ -73,13 +84,16 @@ namespace WOK.Animation
         }
 
         /// <summary>
-        /// This does not stop the orbit coroutine, the around sequence, or the text tweens; only
-        /// the listed tweens and particles are halted.
+        /// This does not stop the text tweens or the spheres' scale tweens, which end on their own
+        /// within 2 s; the sequences, the orbit coroutine and the particles are halted.
         /// </summary>
         void StopAllAnimation()
         {
             if (giftboxSequence != null)
                 giftboxSequence.Kill(false);
+            if (flowerAroundSequence != null)
+                flowerAroundSequence.Kill(false);
+            StopAllCoroutines();
 
             animationAudioSource.Stop();
 
@@ -99,8 +113,20 @@ namespace WOK.Animation
 
         void DisplayAnimation()
         {
+            StopAllAnimation();
             giftBox.transform.localPosition = giftBoxStartPos;
             flowerObject.transform.localPosition = giftStartPos;
+            flowerObject.transform.localScale = giftStartScale;
+            flowerObject.SetActive(giftStartActive);
+            cameraObject.transform.localPosition = cameraStartPos;
+            loveTxtObject.transform.localPosition = txtStartPos;
+            loveTxtObject.transform.localScale = txtStartScale;
+            firefliesParticle.gameObject.SetActive(firefliesStartActive);
+            for (int i = 0; i < sphereBloom.Count; i++)
+            {
+                sphereBloom[i].transform.localPosition = sphereStartPos[i];
+                sphereBloom[i].transform.localScale = sphereStartScale[i];
+            }
 
             boxAnimator.SetTrigger("resetBox");
             if (giftboxSequence != null)
@@ -110,9 +136,9 @@ namespace WOK.Animation
 
             giftboxSequence.AppendInterval(0.2f);
             giftboxSequence.AppendCallback(() => { animationAudioSource.PlayOneShot(animationAudioClip); });
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f)).SetEase(easyTypeAnim);
-            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f)).SetEase(easyTypeAnim);
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 1).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom + 0.5f, 0.2f).SetEase(easyTypeAnim));
+            giftboxSequence.Append(giftBox.transform.DOLocalMoveY(yPlatfom, 0.2f).SetEase(easyTypeAnim));
             giftboxSequence.AppendCallback(() => { boxAnimator.SetTrigger("boxOpen"); });
             giftboxSequence.AppendInterval(3.5f);
             giftboxSequence.AppendCallback(() =>
