@@ -38,7 +38,7 @@ namespace WOK.Models
                 Debug.Log("Canvas WebView Initailized");
                 isInitialized = true;
                 // Add URL changed listener
-                canvasWebViewPrefab.WebView.UrlChanged += (object a, UrlChangedEventArgs eventArgs) =>
+                canvasWebViewPrefab.WebView.UrlChanged += (object webView, UrlChangedEventArgs eventArgs) =>
                 {
                     Debug.Log("[CanvasWebViewDemo] URL changed: " + eventArgs.Url);
                     // Keeps the last visited URL so the close callback can report where the page
@@ -50,7 +50,7 @@ namespace WOK.Models
                 canvasWebViewPrefab.WebView.MessageEmitted += Controls_MessageEmitted;
 
                 // Close the web view when the web page calls `close()` on the window.
-                canvasWebViewPrefab.WebView.CloseRequested += (object b, EventArgs eventArgs) => {
+                canvasWebViewPrefab.WebView.CloseRequested += (object webView, EventArgs eventArgs) => {
                     Debug.Log("Destroying the WebViewPrefab because window.close() was called.");
                     CloseWebView();
                 };
