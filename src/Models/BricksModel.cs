@@ -215,14 +215,14 @@ namespace WOK.Models
         /// 1 like, 2 love, 3 cheer; sending one again takes it back. The counts come back and the
         /// details are shown again.
         /// </summary>
-        public void SendBrickReaction(int id, Action OnSuccess, Action<string> OnFailed)
+        public void SendBrickReaction(int reaction, Action OnSuccess, Action<string> OnFailed)
         {
             if (selectedBrick == null)
             {
                 OnFailed?.Invoke("No Data Found");
                 return;
             }
-            var request = new APIModel.SendBrickReactionRequest { Id = selectedBrick.Id, Reaction = id };
+            var request = new APIModel.SendBrickReactionRequest { Id = selectedBrick.Id, Reaction = reaction };
             APIModel.SendBrickReaction(request, response => Updated(response.ResponseData.Brick, OnSuccess), OnFailed);
         }
 

@@ -82,12 +82,12 @@ namespace WOK.Models
             }
             );
         }
-        public void SendBrickReaction(int id, Action OnSuccess, Action<string> OnFailed)
+        public void SendBrickReaction(int reaction, Action OnSuccess, Action<string> OnFailed)
         {
             APIModel.SendBrickReactionRequest requestData = new APIModel.SendBrickReactionRequest()
             {
                 Id = selectedBrick.Id,
-                Reaction = id
+                Reaction = reaction
             };
             APIModel.SendBrickReaction(requestData, delegate (APIModel.SendBrickReactionResponse response) {
                 OnSuccess?.Invoke();
