@@ -174,10 +174,10 @@ namespace WOK.Models
 
         public void GetBrickDetailsV2(bool pageReset,Action OnSuccess, Action<string> OnFailed)
         {
-            OrganizationBrickDetailsDispatcher.GetPingDetails(pageReset,APIModel, (data,a) =>
+            OrganizationBrickDetailsDispatcher.GetPingDetails(pageReset,APIModel, (data,reset) =>
             {
                 OnSuccess?.Invoke();
-                OnLoadedBrickDetails?.Invoke(data, a);
+                OnLoadedBrickDetails?.Invoke(data, reset);
             }, OnFailed);
         }
 
