@@ -53,10 +53,10 @@ namespace WOK.Models
 
                 if (forcedUpdateInfo != null)
                 {
-                    var availableVersion = new Version(Constant.CurrentVersion);
+                    var currentVersion = new Version(Constant.CurrentVersion);
                     var requiredVersion = new Version(forcedUpdateInfo.Version);
 
-                    if (availableVersion < requiredVersion)
+                    if (currentVersion < requiredVersion)
                     {
                         return forcedUpdateInfo;
                     }
