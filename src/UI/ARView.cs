@@ -52,8 +52,7 @@ namespace WOK.UI
             gridView.OnCellClicked(OnPingTapped);
             // Any type above 0 counts as filtered.
             gridView.SetFilter(type > 0);
-            IList<BrickData> iBricks = pings;
-            gridView.UpdateContents(iBricks);
+            gridView.UpdateContents(pings);
         }
 
         private void OnHorizontalScrollChanged(float value)
