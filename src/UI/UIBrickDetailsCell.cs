@@ -82,9 +82,9 @@ namespace WOK.UI
                 {
                     return;
                 }
-                Sprite profilePic = Sprite.Create(image, new Rect(0.0f, 0.0f, image.width, image.height), Vector2.zero);
-                item.OccasionImage = profilePic;
-                if (itemData == item) { occasionPic.sprite = profilePic; }
+                Sprite occasionSprite = Sprite.Create(image, new Rect(0.0f, 0.0f, image.width, image.height), Vector2.zero);
+                item.OccasionImage = occasionSprite;
+                if (itemData == item) { occasionPic.sprite = occasionSprite; }
             });
             brickIdText.text = "<color=#CA387D>Ping </color><color=#717171>#" + itemData.Code + "</color>";
             sendByNameText.text = itemData.SenderName;
@@ -115,8 +115,8 @@ namespace WOK.UI
                 if (itemData != item) { return; }
                 if (image != null)
                 {
-                    Sprite profilePic = Sprite.Create(image, new Rect(0.0f, 0.0f, image.width, image.height), Vector2.zero);
-                    brickPic.sprite = profilePic;
+                    Sprite brickSprite = Sprite.Create(image, new Rect(0.0f, 0.0f, image.width, image.height), Vector2.zero);
+                    brickPic.sprite = brickSprite;
                 }
                 else
                 {
