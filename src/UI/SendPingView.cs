@@ -596,9 +596,9 @@ namespace WOK.UI
                                              if (buttonName == "Photos")
                                              {
                                                  SendBrickController.ChoosePingImage(buttonName,
-                                                  (profilePic) =>
+                                                  (pingPic) =>
                                                   {
-                                                      pingImage.sprite = profilePic;
+                                                      pingImage.sprite = pingPic;
                                                       pingImage.gameObject.SetActive(true);
                                                       OnSendPingDataUpdated();
                                                   });
@@ -606,9 +606,9 @@ namespace WOK.UI
                                              else if (buttonName == "Gallery")
                                              {
                                                  SendBrickController.ChoosePingImage(buttonName,
-                                                  (profilePic) =>
+                                                  (pingPic) =>
                                                   {
-                                                      pingImage.sprite = profilePic;
+                                                      pingImage.sprite = pingPic;
                                                       pingImage.gameObject.SetActive(true);
                                                       OnSendPingDataUpdated();
                                                   });
