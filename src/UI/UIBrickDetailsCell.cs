@@ -156,14 +156,12 @@ namespace WOK.UI
 
             var pitch = 1f;
             // This is sin(π·p)·260. It is 0 at p = 0 and p = 1 and peaks at 260 when p = 0.5, so
-            // the centered cell is pushed 260 units toward the camera. The vector only carries the
-            // value into x.
-            var deg = Mathf.Sin(normalizedPosition * Mathf.PI * pitch) * 65f * 4f;
-            var vec = Vector3.right * deg;
+            // the centered cell is pushed 260 units toward the camera.
+            var offset = Mathf.Sin(normalizedPosition * Mathf.PI * pitch) * 65f * 4f;
 
             // The offset is added after base.UpdatePosition, which resets the position each call,
             // so it does not build up.
-            transform.localPosition += new Vector3(0,0, -vec.x);
+            transform.localPosition += new Vector3(0,0, -offset);
         }
 
     }
