@@ -191,19 +191,19 @@ namespace WOK.Animation
             christmasAroundSequence = DOTween.Sequence();
 
             float _height = 0.2f;
-            int _val = 1;
+            int _side = 1;
             float _timeMove = 0.3f;
             for (int i = 0; i < christmasAroundObject.Count; i++)
             {
                 // A random radius of 1.2 to 1.8 means the ornament spacing differs from run to
                 // run.
                 var _distance = UnityEngine.Random.Range(1.2f, 1.8f);
-                var _position = new Vector3(christmasObject.transform.localPosition.x, christmasObject.transform.localPosition.y + _height, christmasObject.transform.localPosition.z + (_distance * _val));
+                var _position = new Vector3(christmasObject.transform.localPosition.x, christmasObject.transform.localPosition.y + _height, christmasObject.transform.localPosition.z + (_distance * _side));
                 christmasAroundSequence.Append(christmasAroundObject[i].transform.DOLocalMove(_position, _timeMove));
                 // Example: the heights go 0.2, 0.6, 1.0 and so on, and the side flips between +z
-                // and -z through _val.
+                // and -z through _side.
                 _height += 0.4f;
-                _val = _val * -1;
+                _side = _side * -1;
             }
 
             // Only ornaments 0, 1, 3 and 5 spin around their own z axis; the others only orbit.
