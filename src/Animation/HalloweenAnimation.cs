@@ -53,7 +53,7 @@ namespace WOK.Animation
         Tween cauldinTween;
         Tween ghostOneTween;
         Tween ghostTwoTween;
-        Tween scrollTwoTween;
+        Tween scrollTween;
         Tween scaleTween;
         Tween fadeTween;
 
@@ -145,7 +145,7 @@ namespace WOK.Animation
             ghostTwoTween.Kill();
             ghostOneTween.Kill();
 
-            scrollTwoTween.Kill();
+            scrollTween.Kill();
             scaleTween.Kill();
             fadeTween.Kill();
         }
@@ -271,7 +271,7 @@ namespace WOK.Animation
 
             halloweenAroundSequence.AppendCallback(() =>
             {
-                scrollTwoTween = scrollObject.transform.DORotate(new Vector3(0, 0, -360f), 2f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
+                scrollTween = scrollObject.transform.DORotate(new Vector3(0, 0, -360f), 2f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
             });
 
             halloweenAroundSequence.AppendInterval(1f);
