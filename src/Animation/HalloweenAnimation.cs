@@ -80,9 +80,9 @@ namespace WOK.Animation
 
             camera.targetTexture = renderTexture;
 
-            Transform backgroundGameObj = transform.Find("Background_Mesh");
+            Transform backgroundTransform = transform.Find("Background_Mesh");
             // Doubles the background width on every call, so calling init twice widens it by four.
-            backgroundGameObj.localScale = new Vector3(backgroundGameObj.localScale.x * 2f, backgroundGameObj.localScale.y, backgroundGameObj.localScale.z);
+            backgroundTransform.localScale = new Vector3(backgroundTransform.localScale.x * 2f, backgroundTransform.localScale.y, backgroundTransform.localScale.z);
 
             UpdateSoundState(isSoundActive);
 

@@ -59,9 +59,9 @@ namespace WOK.Animation
 
             camera.targetTexture = renderTexture;
 
-            Transform backgroundGameObj = transform.Find("Background_Mesh");
+            Transform backgroundTransform = transform.Find("Background_Mesh");
             // Widened on each init call; a repeated init doubles it again.
-            backgroundGameObj.localScale = new Vector3(backgroundGameObj.localScale.x * 2f, backgroundGameObj.localScale.y, backgroundGameObj.localScale.z);
+            backgroundTransform.localScale = new Vector3(backgroundTransform.localScale.x * 2f, backgroundTransform.localScale.y, backgroundTransform.localScale.z);
 
             UpdateSoundState(isSoundActive);
 
