@@ -179,7 +179,7 @@ namespace WOK.Animation {
                 });
             });
             giftboxSequence.AppendCallback(() => {
-                birthdayTxtObject.gameObject.SetActive(true);
+                birthdayTxtObject.SetActive(true);
                 // The orbit starts at the same moment the objects begin moving to their slots, so
                 // they rotate while still moving into place.
                 StartCoroutine(RotateAround());
