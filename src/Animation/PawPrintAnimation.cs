@@ -164,7 +164,7 @@ namespace WOK.Animation
 
         private void PawPrintStartAnim()
         {
-            float speed = 0.2f;
+            float stepTime = 0.2f;
             float fadeTime = 0.3f;
 
             if (pawPrintSequence != null)
@@ -177,13 +177,13 @@ namespace WOK.Animation
             // For each print, the paw first moves to z 3.5 over that print, then drops onto the
             // print's own position. The turn alternates between -30, 30 and 0 degrees to give a
             // walking trail.
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawObject.transform.localPosition.x, pawObject.transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[0].transform.localPosition, speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, -30), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawObject.transform.localPosition.x, pawObject.transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[0].transform.localPosition, stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, -30), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             // A 0.01 s fade to full opacity makes the print appear at the moment the paw lands.
             pawPrintSequence.Append(pawSprite[0].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[1].transform.localPosition.x, pawSprite[1].transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[1].transform.localPosition.x, pawSprite[1].transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
             // Each print's fade-out is started as a separate tween, not appended to the sequence.
             // It runs alongside the paw's next move, so prints fade while the trail continues.
             // Killing pawPrintSequence does not stop these fades.
@@ -191,69 +191,69 @@ namespace WOK.Animation
             {
                 pawSprite[0].DOFade(0f, fadeTime);
             });
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[1].transform.localPosition, speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 30), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[1].transform.localPosition, stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 30), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             pawPrintSequence.Append(pawSprite[1].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[2].transform.localPosition.x, pawSprite[2].transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[2].transform.localPosition.x, pawSprite[2].transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
             pawPrintSequence.AppendCallback(() =>
             {
                 pawSprite[1].DOFade(0f, fadeTime);
             });
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[2].transform.localPosition, speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[2].transform.localPosition, stepTime).SetEase(easyTypeAnim));
 
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 0), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 0), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             pawPrintSequence.Append(pawSprite[2].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[3].transform.localPosition.x, pawSprite[3].transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[3].transform.localPosition.x, pawSprite[3].transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
             pawPrintSequence.AppendCallback(() =>
             {
                 pawSprite[2].DOFade(0f, fadeTime);
             });
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[3].transform.localPosition, speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, -30), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[3].transform.localPosition, stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, -30), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             pawPrintSequence.Append(pawSprite[3].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[4].transform.localPosition.x, pawSprite[4].transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[4].transform.localPosition.x, pawSprite[4].transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
             pawPrintSequence.AppendCallback(() =>
             {
                 pawSprite[3].DOFade(0f, fadeTime);
             });
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[4].transform.localPosition, speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 30), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[4].transform.localPosition, stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 30), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             pawPrintSequence.Append(pawSprite[4].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[5].transform.localPosition.x, pawSprite[5].transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[5].transform.localPosition.x, pawSprite[5].transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
             pawPrintSequence.AppendCallback(() =>
             {
                 pawSprite[4].DOFade(0f, fadeTime);
             });
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[5].transform.localPosition, speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 0), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[5].transform.localPosition, stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 0), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             pawPrintSequence.Append(pawSprite[5].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[6].transform.localPosition.x, pawSprite[6].transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[6].transform.localPosition.x, pawSprite[6].transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
             pawPrintSequence.AppendCallback(() =>
             {
                 pawSprite[5].DOFade(0f, fadeTime);
             });
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[6].transform.localPosition, speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, -30), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[6].transform.localPosition, stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, -30), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             pawPrintSequence.Append(pawSprite[6].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[7].transform.localPosition.x, pawSprite[7].transform.localPosition.y, 3.5f), speed).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(pawSprite[7].transform.localPosition.x, pawSprite[7].transform.localPosition.y, 3.5f), stepTime).SetEase(easyTypeAnim));
             pawPrintSequence.AppendCallback(() =>
             {
                 pawSprite[6].DOFade(0f, fadeTime);
             });
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[7].transform.localPosition, speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 30), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(pawSprite[7].transform.localPosition, stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 30), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
             pawPrintSequence.AppendInterval(0.01f);
             pawPrintSequence.Append(pawSprite[7].DOFade(1f, 0.01f).SetEase(easyTypeAnim));
             // After the last print, the paw returns to a fixed resting pose at (0, 1, 5) with no
             // tilt.
-            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(0, 1, 5), speed).SetEase(easyTypeAnim));
-            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 0), speed, RotateMode.Fast).SetEase(easyTypeAnim));
+            pawPrintSequence.Append(pawObject.transform.DOLocalMove(new Vector3(0, 1, 5), stepTime).SetEase(easyTypeAnim));
+            pawPrintSequence.Join(pawObject.transform.DOLocalRotate(new Vector3(0, 0, 0), stepTime, RotateMode.Fast).SetEase(easyTypeAnim));
 
             pawPrintSequence.AppendCallback(() =>
             {
