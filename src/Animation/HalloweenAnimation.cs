@@ -53,7 +53,7 @@ namespace WOK.Animation
         Tween cauldinTween;
         Tween ghostOneTween;
         Tween ghostTwoTween;
-        Tween scrollTwoTween;
+        Tween scrollTween;
         Tween scaleTween;
         Tween fadeTween;
 
@@ -80,9 +80,9 @@ namespace WOK.Animation
 
             camera.targetTexture = renderTexture;
 
-            Transform backgroundGameObj = transform.Find("Background_Mesh");
+            Transform backgroundTransform = transform.Find("Background_Mesh");
             // Doubles the background width on every call, so calling init twice widens it by four.
-            backgroundGameObj.localScale = new Vector3(backgroundGameObj.localScale.x * 2f, backgroundGameObj.localScale.y, backgroundGameObj.localScale.z);
+            backgroundTransform.localScale = new Vector3(backgroundTransform.localScale.x * 2f, backgroundTransform.localScale.y, backgroundTransform.localScale.z);
 
             UpdateSoundState(isSoundActive);
 
@@ -145,7 +145,7 @@ namespace WOK.Animation
             ghostTwoTween.Kill();
             ghostOneTween.Kill();
 
-            scrollTwoTween.Kill();
+            scrollTween.Kill();
             scaleTween.Kill();
             fadeTween.Kill();
         }
@@ -271,7 +271,7 @@ namespace WOK.Animation
 
             halloweenAroundSequence.AppendCallback(() =>
             {
-                scrollTwoTween = scrollObject.transform.DORotate(new Vector3(0, 0, -360f), 2f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
+                scrollTween = scrollObject.transform.DORotate(new Vector3(0, 0, -360f), 2f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
             });
 
             halloweenAroundSequence.AppendInterval(1f);
