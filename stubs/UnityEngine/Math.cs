@@ -113,8 +113,8 @@ namespace UnityEngine
     {
         public byte r, g, b, a;
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-        static byte B(float v) => (byte)Math.Round(Mathf.Clamp01(v) * 255);
+        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        static byte ToByte(float v) => (byte)Math.Round(Mathf.Clamp01(v) * 255);
     }
 
     public struct Rect
