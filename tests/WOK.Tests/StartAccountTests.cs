@@ -97,7 +97,7 @@ namespace WOK.Tests
 
             // The wallet's pings spent elsewhere, the player asks to send one.
             var api = (APIModel)Scene.Find("APIModel");
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < WOK.Server.Store.StartPings; i++)
             {
                 var request = new APIModel.SendPingRequest { FirstName = "Jo", LastName = "Ng", Email = "jo@example.com", Message = "Hi", CategoryId = "o1", FullImage = new Texture2D(2, 2).EncodeToPNG() };
                 bool sent = false;
