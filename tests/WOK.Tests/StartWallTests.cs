@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
+using WOK.Data;
 using WOK.Example;
 using WOK.UI;
 using Xunit;
@@ -34,9 +35,9 @@ namespace WOK.Tests
         {
             StartHost.Start();
             StartHost.SignIn();
-            Assert.Equal(50, Shown());
+            Assert.Equal(Pagination.DefaultLimit, Shown());
             Do("tap MainView/scrollRect JumpTo 49");
-            Assert.True(Shown() > 50);
+            Assert.True(Shown() > Pagination.DefaultLimit);
 
             Do("tap BottomMenuController/findBrickButton Press");
             Do("tap BricksController SetFilter 1 \"Ava Stone\"");
@@ -46,7 +47,7 @@ namespace WOK.Tests
             Assert.InRange(Shown(), 1, 49);
             Do("tap MainView/filterPanel/cancelButton Press");
             Assert.False(At("MainView/filterPanel/panel").activeSelf);
-            Assert.Equal(50, Shown());
+            Assert.Equal(Pagination.DefaultLimit, Shown());
         }
 
         [Fact]
