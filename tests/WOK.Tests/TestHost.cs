@@ -28,8 +28,7 @@ namespace WOK.Tests
             Environment.SetEnvironmentVariable("WOK_BASE_URL", $"http://127.0.0.1:{port}/");
             server = WOK.Server.Program.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
             server.StartAsync().Wait();
-            var original = Console.Out;
-            Console.SetOut(new Tee(original, console));
+            Console.SetOut(new Tee(Console.Out, console));
             FrameLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "wok-tests-" + Environment.ProcessId);
         }
 
