@@ -72,9 +72,9 @@ namespace WOK.Controllers
             BricksModel.UpdateBrickVisibilityStatus(isPrivate, OnSuccess, OnFailed);
         }
 
-        public void SendBrickReaction(int id, System.Action OnSuccess, System.Action<string> OnFailed)
+        public void SendBrickReaction(int reaction, System.Action OnSuccess, System.Action<string> OnFailed)
         {
-            BricksModel.SendBrickReaction(id, OnSuccess, OnFailed);
+            BricksModel.SendBrickReaction(reaction, OnSuccess, OnFailed);
         }
 
         public void ReportBrick(System.Action OnSuccess, System.Action<string> OnFailed)

@@ -113,9 +113,9 @@ namespace WOK.Controllers
         /// <summary>
         /// The reaction id is an int, unlike the string ids used elsewhere here.
         /// </summary>
-        public void SendBrickReaction(int id, Action OnSuccess, Action<string> OnFailed)
+        public void SendBrickReaction(int reaction, Action OnSuccess, Action<string> OnFailed)
         {
-            OrganizationBricksModel.SendBrickReaction(id, OnSuccess, OnFailed);
+            OrganizationBricksModel.SendBrickReaction(reaction, OnSuccess, OnFailed);
         }
 
         /// <summary>
